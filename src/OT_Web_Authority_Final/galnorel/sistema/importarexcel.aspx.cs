@@ -1,0 +1,198 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Data.SqlClient;
+using BririRen.galnorel.sistema.clases;
+namespace BririRen.galnorel.sistema
+{
+    public class importarexcel : System.Web.UI.Page
+    {
+        protected Label LblError;
+        protected Label LblInfo;
+        protected Label LblExito;
+        protected Label LblAlerta;
+        protected LinkButton LnkCancelar;
+        protected Table Table1;
+        protected TableRow CellArchivo;
+        protected FileUpload SubirArchivo;
+        protected TableRow CellNombreArchivo;
+        protected TextBox TxtNombreArchivo;
+        protected TableRow CellNombreHoja;
+        protected TextBox TxtNombreHoja;
+        protected TableRow CellNombreTabla;
+        protected TextBox TxtNombreTabla;
+        protected TableRow CellListaTablas;
+        protected DropDownList CmbListaTablas;
+        protected TableRow CellTxtId;
+        protected TextBox TxtLimite1;
+        protected TextBox TxtLimite2;
+        protected CheckBox ChkEliminarAnteriores;
+        protected Button BtnImportarDatos;
+        protected Table TblInstrucciones;
+        protected TextBox TxtActualizacion;
+        protected TextBox TxtSeleccion;
+        protected Button BtnEjecutarInstruccion;
+        protected HiddenField VarIdAgregado;
+        protected HiddenField VarExtension;
+        protected Label Label1;
+        protected GridView Grilla;
+
+        //Carga la pagina y carga automaticamente la tabla a la que se le importara el archivo
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                string NomTabla;
+                NomTabla = Request.QueryString["tabla"];
+                VarIdAgregado.Value = Request.QueryString["id"];
+                TxtNombreHoja.Text = NomTabla;
+                TxtNombreTabla.Text = NomTabla;
+                LblInfo.Text = "Indique el archivo de excel o xml que contiene los datos para la tabla: " + TxtNombreTabla.Text;
+                if (NomTabla == "importartodo")
+                {
+                    CellNombreHoja.Visible = false;
+                    CellNombreTabla.Visible = false;
+                    TblInstrucciones.Visible = false;
+                    ChkEliminarAnteriores.Visible = false;
+                    CellListaTablas.Visible = false;
+                    LblInfo.Text = "Indique el archivo zip con el respaldo de datos." + "<br/>" + "*Este proceso puede tardar varios minutos.";
+                }
+                if (NomTabla == "exportartablas" || NomTabla == "importartablas") {
+                    clsAccesoDatos Acceso = new clsAccesoDatos();
+                    string Consulta = "SELECT CAST(table_name AS VARCHAR(50)) AS NombreTabla FROM INFORMATION_SCHEMA.TABLES WHERE table_name LIKE '%" + Convert.ToString(Session["Rfc"]).Replace("'", "''") + Convert.ToString(Session["sucursal"]).Replace("'", "''") + "%'";
+
+                    CellNombreHoja.Visible = false;
+                    CellNombreTabla.Visible = false;
+                    TblInstrucciones.Visible = false;
+                    ChkEliminarAnteriores.Visible = false;
+                    if (NomTabla == "exportartablas") {
+                        CellArchivo.Visible = false;
+                        CellNombreArchivo.Visible = false;
+                        CellTxtId.Visible = true;
+                        BtnImportarDatos.Text = "Exportar";
+                    }
+                    CmbListaTablas.DataSource = (DataTable)(Acceso.RegistroConsultado(Consulta));
+                    CmbListaTablas.DataTextField = "NombreTabla";
+                    CmbListaTablas.DataValueField = "NombreTabla";
+                    CmbListaTablas.DataBind();
+                }
+            }
+
+            if (SubirArchivo.HasFile)
+            {
+                //Obtiene el nombre y la ruta del archivo a copiar
+                string CopiarArchivo = System.Web.HttpContext.Current.Server.MapPath("arc\\" + SubirArchivo.FileName);
+                //Guarda la extencion del archivo
+                VarExtension.Value = System.IO.Path.GetExtension(SubirArchivo.FileName);
+
+                //Aqui se guarda el archivo con la ruta que anteriormente se asigno 
+                SubirArchivo.SaveAs(CopiarArchivo);
+                //Muestra el el textbox el nombre del archivo
+                TxtNombreArchivo.Text = SubirArchivo.FileName;
+                LblError.Text = "";
+            }
+        }
+
+        //Metodo que manda a llamar las diferentes clases para importar los archivos xls 2003, 2007, 2010 o xml segun sea el caso
+        protected void BtnImportarDatos_Click(object sender, System.EventArgs e)
+        {
+            string Error = "";
+            string Exito = "";
+            clsImportarExcel Exportar = new clsImportarExcel();
+            clsAccesoDatos AccDatos = new clsAccesoDatos();
+            string TablaImportar = Request.QueryString["tabla"];
+            if (TablaImportar == "importartodo")
+            {
+                clsAutorizacion Autorizacion = new clsAutorizacion();
+                string ValidaPermiso = Autorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), "EmpresasModificar");
+                if (ValidaPermiso == "1" || ValidaPermiso == "2")
+                {
+                    if (VarExtension.Value == ".zip" || VarExtension.Value == ".ZIP")
+                        Error = Exportar.ImportarTodo(TxtNombreArchivo.Text);
+                    else
+                        Error = "El archivo no contiene la extencion zip";
+                    if (Error == "") Exito = "Proceso de recuperación exitoso.";
+                }
+                else Error = "No tiene permisos para realizar esta accion.";
+            }
+            else if (TablaImportar == "exportartablas")
+            {
+                clsExportarDatos Exportador = new clsExportarDatos();
+                Exportador.ExportarTablas(out Error, CmbListaTablas.SelectedValue, TxtLimite1.Text, TxtLimite2.Text);
+            }
+            else if (TablaImportar == "importartablas")
+            {
+                clsAutorizacion Autorizacion = new clsAutorizacion();
+                string ValidaPermiso = Autorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), "EmpresasModificar");
+                if (ValidaPermiso == "1" || ValidaPermiso == "2")
+                {
+                    if (VarExtension.Value == ".zip" || VarExtension.Value == ".ZIP")
+                        Error = Exportar.ImportarTablas(TxtNombreArchivo.Text, CmbListaTablas.SelectedValue);
+                    else
+                        Error = "El archivo no contiene la extencion zip";
+                    if (Error == "") Exito = "Proceso de recuperación exitoso.";
+                }
+                else Error = "No tiene permisos para realizar esta accion.";
+            }
+            else
+            {
+                if (TxtNombreArchivo.Text == "") Error = "No indicaste un archivo para importar los datos";
+                    else Error = Exportar.Importar(TxtNombreArchivo.Text, VarExtension.Value, TxtNombreHoja.Text, TxtNombreTabla.Text, ChkEliminarAnteriores.Checked, VarIdAgregado.Value, "");
+                TxtNombreArchivo.Text = "";
+                if (Error != "")
+                {
+                    Grilla.DataSource = (DataTable)(Exportar.ListarCampos(out Error, TxtNombreTabla.Text));
+                    Grilla.DataBind();
+                    Error = Error + " Compruebe que el formato del archivo sea (.xls)";
+                }
+                else
+                {
+                    Grilla.DataSource = (DataTable)(Exportar.ListarDatos(out Error, TxtNombreTabla.Text));
+                    Grilla.DataBind();                    
+                    Exito = "Proceso exitoso, se muestran los ultimos 100 registros ingresados" + "<br>" + "Ha finalizado el proceso de importacion.";
+                }
+            }
+
+            LblError.Text = Error;
+            LblExito.Text = Exito;
+        }
+
+        //Metodo que ejecuta instrucciones de actualizacion de datos o seleccion de datos
+        protected void BtnEjecutarInstruccion_Click(object sender, EventArgs e)
+        {
+            clsAccesoDatos AccDatos = new clsAccesoDatos();
+            string Actualizar = TxtActualizacion.Text;
+            string Mostrar = TxtSeleccion.Text;
+            Actualizar = Actualizar.Replace("Tabla.", Session["Rfc"].ToString() + Session["Sucursal"].ToString());
+            Mostrar = Mostrar.Replace("Tabla.", Session["Rfc"].ToString() + Session["Sucursal"].ToString());
+            try
+            {
+                string TipoBase = Request.QueryString["bd"];
+                if (Actualizar != "")
+                {
+                    if (TipoBase == "general")
+                        AccDatos.RegistroModificado2(Actualizar, "");
+                    else
+                        AccDatos.RegistroModificado(Actualizar, "");
+                }
+                if (Mostrar != "")
+                {
+                    if (TipoBase == "general")
+                        Grilla.DataSource = (DataTable)(AccDatos.RegistroConsultado2(Mostrar));
+                    else
+                        Grilla.DataSource = (DataTable)(AccDatos.RegistroConsultado(Mostrar));
+                    Grilla.DataBind();
+                }
+            }
+            catch (Exception ex)
+            {
+                LblError.Text = ex.Message + " No se pudo ejecutar la instrucción.";
+            }
+        }
+    }
+}
