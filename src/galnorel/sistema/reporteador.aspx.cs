@@ -8,8 +8,6 @@ using System.Data;
 
 using Ionic.Zip;
 using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
-using ThoughtWorks.QRCode.Codec.Util;
 using BririRen.galnorel.sistema.clases;
 
 namespace BririRen.galnorel.sistema

@@ -7,8 +7,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlTypes;
 using System.Data.SqlClient;
-using Microsoft.ReportingServices.ReportRendering;
-using Microsoft.ReportingServices;
 using System.Xml.Serialization;
 using Ionic.Zip;
 
