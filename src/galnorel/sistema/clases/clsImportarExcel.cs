@@ -126,19 +126,23 @@ namespace BririRen.galnorel.sistema.clases
                         File.Delete(PathConexion + NombreArchivo);
                 }
             }
-            //Jala los datos de las tablas de excel que utilizan OLEDB
-            string Consultado = "SELECT * FROM [" + HojaLibro + "]";
-
-            OleDbConnection conexionOLE = new OleDbConnection(StringConexion);
-            OleDbCommand comando = new OleDbCommand(Consultado, conexionOLE);
+            //Jala los datos de la hoja de excel con ExcelDataReader (los proveedores OLEDB de Jet/ACE solo existen en Windows)
+            FileStream conexionOLE = File.OpenRead(PathConexion + NombreArchivo);
+            ExcelDataReader.IExcelDataReader comando = null;
 
             try
             {
-                conexionOLE.Open();
+                comando = ExcelDataReader.ExcelReaderFactory.CreateReader(conexionOLE);
+                while (comando.Name != Hoja && comando.NextResult()) ;
+                if (comando.Name != Hoja)
+                    throw new Exception("No existe la hoja " + Hoja + " en el archivo.");
                 if (EliminarAnteriores)
                     cnn.RegistroModificado("DELETE FROM " + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla, "");
 
-                OleDbDataReader datos = comando.ExecuteReader();
+                DataTable datos = new DataTable();
+                comando.Read(); //HDR=YES: la primera fila es el encabezado
+                for (int i = 0; i < comando.FieldCount; i++) datos.Columns.Add();
+                while (comando.Read()) { object[] Fila = new object[comando.FieldCount]; comando.GetValues(Fila); datos.Rows.Add(Fila); }
                 //Destino en base de datos
                 SqlBulkCopy InsercionMasiva = new SqlBulkCopy(Archivo);
                 InsercionMasiva.DestinationTableName = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla;
@@ -153,7 +157,7 @@ namespace BririRen.galnorel.sistema.clases
             {
                 conexionOLE.Close();
                 conexionOLE.Dispose();
-                comando.Dispose();
+                if (comando != null) comando.Dispose();
                 File.Delete(PathConexion + NombreArchivo); //Elimina el archivo que se guarda en la carpeta arc
             }
         }
