@@ -240,8 +240,8 @@ namespace BririRen.galnorel.sistema
             {
                 VarTipoCampo1.Value = "Numero";
                 CmbCriterio1.Items.Insert(0, new ListItem("Igual a:", "="));
-                CmbCriterio1.Items.Insert(1, new ListItem("Entre los valores:", " BETWEEN"));
-                CmbCriterio1.Items.Insert(2, new ListItem("Contiene los valores:", " IN")); 
+                CmbCriterio1.Items.Insert(1, new ListItem("Entre los valores:", "BETWEEN"));
+                CmbCriterio1.Items.Insert(2, new ListItem("Contiene los valores:", "IN")); 
                 CmbCriterio1.Items.Insert(3, new ListItem("Mayor que:", ">"));
                 CmbCriterio1.Items.Insert(4, new ListItem("Menor que:", "<"));
                 CmbCriterio1.Items.Insert(5, new ListItem("Diferente de:", "<>"));
@@ -271,7 +271,7 @@ namespace BririRen.galnorel.sistema
                 VarTipoCampo2.Value = "Numero";
                 CmbCriterio2.Items.Insert(0, new ListItem("Igual a:", "="));
                 CmbCriterio2.Items.Insert(1, new ListItem("Entre los valores:", "BETWEEN"));
-                CmbCriterio2.Items.Insert(2, new ListItem("Contiene los valores:", " IN"));
+                CmbCriterio2.Items.Insert(2, new ListItem("Contiene los valores:", "IN"));
                 CmbCriterio2.Items.Insert(3, new ListItem("Mayor que:", ">"));
                 CmbCriterio2.Items.Insert(4, new ListItem("Menor que:", "<"));
                 CmbCriterio2.Items.Insert(5, new ListItem("Diferente de:", "<>"));
