@@ -168,7 +168,7 @@ namespace BririRen.galnorel.sistema
         protected void BtnCancelarPopup_Click(object sender, EventArgs e)
         {
             Origen = Page.Request.QueryString["origen"];
-            if (Origen == "List") { Response.Redirect("listados.aspx?listado=Articulo"); } else { Response.Redirect("Index.aspx"); }
+            if (Origen == "List") { Response.Redirect("listados.aspx?listado=Articulo"); } else { Response.Redirect("index.aspx"); }
         }
     }
 }

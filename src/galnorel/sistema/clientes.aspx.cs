@@ -185,7 +185,7 @@ namespace BririRen.galnorel.sistema
             if (Origen == "List")
                 Response.Redirect("listados.aspx?listado=Cliente");
             else
-                Response.Redirect("Index.aspx");
+                Response.Redirect("index.aspx");
 
         }
 

@@ -201,7 +201,7 @@ namespace BririRen.galnorel.sistema
                     LblError.Text = Error;
                 }
                 else
-                    Response.Redirect("Listados.aspx?listado=Formatoimpresion");
+                    Response.Redirect("listados.aspx?listado=Formatoimpresion");
             }
         }
 
@@ -210,9 +210,9 @@ namespace BririRen.galnorel.sistema
         {
             TipoFormato = Request.QueryString["Formato"];
             if (TipoFormato != "ticket")
-                Response.Redirect("Listados.aspx?listado=Formatoimpresion");
+                Response.Redirect("listados.aspx?listado=Formatoimpresion");
             else
-                Response.Redirect("Listados.aspx?listado=Formatoticket");
+                Response.Redirect("listados.aspx?listado=Formatoticket");
         }
 
         //Metodo que se usa cuando se selecciona editar o borrar 

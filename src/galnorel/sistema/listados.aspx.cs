@@ -653,19 +653,19 @@ namespace BririRen.galnorel.sistema
             
             Listado = Request.QueryString["listado"];
             if (Listado == "Configuracion")
-                Response.Redirect("Configuraciones.aspx?origen=List&registro=IdModificar&Id=" + Id);
+                Response.Redirect("configuraciones.aspx?origen=List&registro=IdModificar&Id=" + Id);
             else if (Listado == "Articulo")
-                Response.Redirect("Articulos.aspx?origen=List&registro=IdModificar&Id=" + Id);
+                Response.Redirect("articulos.aspx?origen=List&registro=IdModificar&Id=" + Id);
             else if (Listado == "Cliente")
-                Response.Redirect("Clientes.aspx?origen=List&registro=IdModificar&Id=" + Id);
+                Response.Redirect("clientes.aspx?origen=List&registro=IdModificar&Id=" + Id);
             else if (Listado == "Proveedor")
-                Response.Redirect("Proveedores.aspx?origen=List&registro=IdModificar&Id=" + Id);
+                Response.Redirect("proveedores.aspx?origen=List&registro=IdModificar&Id=" + Id);
             else if (Listado == "Empresa")
-                Response.Redirect("Empresas.aspx?origen=List&registro=IdModificar&Id=" + Id);
+                Response.Redirect("empresas.aspx?origen=List&registro=IdModificar&Id=" + Id);
             else if (Listado == "Usuario")
-                Response.Redirect("Usuarios.aspx?origen=List&registro=IdModificar&Id=" + Id);
+                Response.Redirect("usuarios.aspx?origen=List&registro=IdModificar&Id=" + Id);
             else if (Listado == "Registroactividades")
-                Response.Redirect("Registroactividades.aspx?origen=List&registro=IdModificar&Id=" + Id);
+                Response.Redirect("registroactividades.aspx?origen=List&registro=IdModificar&Id=" + Id);
 
             else if (Listado == "Venta") //Para Visualizar o Imprimir un ticket
             {
@@ -684,13 +684,13 @@ namespace BririRen.galnorel.sistema
                     LblError.Text = "Esta caja esta activa";
             }
             else if (Listado == "Reportes")
-                Response.Redirect("Reportes.aspx?origen=list&registro=IdModificar&Id=" + Id);
+                Response.Redirect("reportes.aspx?origen=list&registro=IdModificar&Id=" + Id);
             else if (Listado == "Reportescampos")
-                Response.Redirect("ReportesCampos.aspx?origen=list&registro=IdModificar&Id=" + Id);
+                Response.Redirect("reportescampos.aspx?origen=list&registro=IdModificar&Id=" + Id);
             else if (Listado == "Reportesfiltros")
-                Response.Redirect("ReportesFiltros.aspx?origen=list&registro=IdModificar&Id=" + Id);
+                Response.Redirect("reportesfiltros.aspx?origen=list&registro=IdModificar&Id=" + Id);
             else if (Listado == "Formatoimpresion")
-                Response.Redirect("Formatoimpresion.aspx?registro=IdModificar&Id=" + Id);
+                Response.Redirect("formatoimpresion.aspx?registro=IdModificar&Id=" + Id);
 
             else if (Listado == "Cobrar" || Listado == "Pagar")
             {
@@ -740,7 +740,7 @@ namespace BririRen.galnorel.sistema
             else if (Listado == "Grupos")
                 Response.Redirect("grupos.aspx?origen=List&registro=IdModificar&Id=" + Id);
             else if (Listado == "Formatoticket")
-                Response.Redirect("Formatoimpresion.aspx?Formato=ticket&Condicion=" + Id);
+                Response.Redirect("formatoimpresion.aspx?Formato=ticket&Condicion=" + Id);
         }
 
         protected void GrillaListado_RowDeleting(object sender, GridViewDeleteEventArgs e)
@@ -998,16 +998,16 @@ namespace BririRen.galnorel.sistema
         {
             Listado = Request.QueryString["listado"];
             if (Listado == "Articulo")
-            Response.Redirect("Articulos.aspx?registro=IdNuevo&Id=0&origen=List");
+            Response.Redirect("articulos.aspx?registro=IdNuevo&Id=0&origen=List");
 
             if (Listado == "Cliente")
-                Response.Redirect("Clientes.aspx?registro=IdNuevo&Id=0&origen=List");
+                Response.Redirect("clientes.aspx?registro=IdNuevo&Id=0&origen=List");
 
             if (Listado == "Proveedor")
-                Response.Redirect("Proveedores.aspx?registro=IdNuevo&Id=0&origen=List");
+                Response.Redirect("proveedores.aspx?registro=IdNuevo&Id=0&origen=List");
 
             if (Listado == "Usuario")
-                Response.Redirect("Usuarios.aspx?registro=IdNuevo&Id=0&origen=List");
+                Response.Redirect("usuarios.aspx?registro=IdNuevo&Id=0&origen=List");
 
             if (Listado == "Compra")
                 Response.Redirect("compras.aspx");
@@ -1016,13 +1016,13 @@ namespace BririRen.galnorel.sistema
                 Response.Redirect("facturas.aspx?registro=IdNuevo&Id=0&origen=list&listado=" + Listado);
 
             if (Listado == "Reportes")
-                Response.Redirect("Reportes.aspx?registro=IdNuevo&Id=0&origen=List");
+                Response.Redirect("reportes.aspx?registro=IdNuevo&Id=0&origen=List");
             
             if (Listado == "Reportescampos")
-                Response.Redirect("ReportesCampos.aspx?registro=IdNuevo&Id=0&origen=List");
+                Response.Redirect("reportescampos.aspx?registro=IdNuevo&Id=0&origen=List");
             
             if (Listado == "Reportesfiltros")
-                Response.Redirect("ReportesFiltros.aspx?registro=IdNuevo&Id=0&origen=List");
+                Response.Redirect("reportesfiltros.aspx?registro=IdNuevo&Id=0&origen=List");
 
             if (Listado == "Corte")
                 Response.Redirect("cortecaja.aspx?");

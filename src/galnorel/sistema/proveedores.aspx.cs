@@ -121,12 +121,12 @@ namespace BririRen.galnorel.sistema
             }
 
             if (Comprobar == "")
-                Response.Redirect("Listados.aspx?listado=Proveedor");
+                Response.Redirect("listados.aspx?listado=Proveedor");
         }
 
         protected void BtnCancelar_Click(object sender, EventArgs e)
         {
-            Response.Redirect("Listados.aspx?listado=Proveedor");
+            Response.Redirect("listados.aspx?listado=Proveedor");
         }
 
         protected void BtnAceptarPopup_Click(object sender, EventArgs e) 
@@ -151,9 +151,9 @@ namespace BririRen.galnorel.sistema
         {
             String Origen = Request.QueryString["origen"];
             if (Origen == "List")
-                Response.Redirect("Listados.aspx?listado=Proveedor");
+                Response.Redirect("listados.aspx?listado=Proveedor");
             else
-                Response.Redirect("Index.aspx");
+                Response.Redirect("index.aspx");
         }
     }
 }

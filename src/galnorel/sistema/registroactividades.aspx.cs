@@ -50,7 +50,7 @@ namespace BririRen.galnorel.sistema
 
         protected void BtnCancelar_Click(object sender, EventArgs e)
         {
-            Response.Redirect("Listados.aspx?listado=Registroactividades");
+            Response.Redirect("listados.aspx?listado=Registroactividades");
         } //BtnCancelar_Click
     } //registroactividades
 }

@@ -108,9 +108,9 @@ namespace BririRen.galnorel.sistema
         {
             string Pagina = Request.QueryString["origen"];
             if (Pagina == "List")
-                Response.Redirect("Listados.aspx?listado=Reportes");
+                Response.Redirect("listados.aspx?listado=Reportes");
             else
-                Response.Redirect("Index.aspx");
+                Response.Redirect("index.aspx");
         }
 
         protected void LnkGuardar_Click(object sender, EventArgs e)

@@ -120,12 +120,12 @@ namespace BririRen.galnorel.sistema
             }
             else
                 RegistroGuardar();
-            Response.Redirect("Listados.aspx?listado=Reportescampos");
+            Response.Redirect("listados.aspx?listado=Reportescampos");
         }
 
         protected void BtnCancelar_Click(object sender, EventArgs e)
         {
-            Response.Redirect("Listados.aspx?listado=Reportescampos");
+            Response.Redirect("listados.aspx?listado=Reportescampos");
         }
 
         protected void BtnAceptarPopup_Click(object sender, EventArgs e)
@@ -150,9 +150,9 @@ namespace BririRen.galnorel.sistema
         {                        
             string Origen = Request.QueryString["origen"];
             if (Origen == "List")
-                Response.Redirect("Listados.aspx?listado=Reportescampos");
+                Response.Redirect("listados.aspx?listado=Reportescampos");
             else
-                Response.Redirect("Index.aspx");
+                Response.Redirect("index.aspx");
         }
            
     }

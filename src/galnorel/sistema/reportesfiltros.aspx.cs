@@ -92,11 +92,11 @@ namespace BririRen.galnorel.sistema
             }
             else
                 RegistroGuardar();
-            Response.Redirect("Listados.aspx?listado=Reportesfiltros");
+            Response.Redirect("listados.aspx?listado=Reportesfiltros");
         }
         protected void BtnCancelar_Click(object sender, EventArgs e)
         {
-            Response.Redirect("Listados.aspx?listado=Reportesfiltros");
+            Response.Redirect("listados.aspx?listado=Reportesfiltros");
         }
         #endregion
         #region Botones Popup Usuario
@@ -122,9 +122,9 @@ namespace BririRen.galnorel.sistema
         {
             String Pantalla = Request.QueryString["origen"];
             if (Pantalla == "List")
-                Response.Redirect("Listados.aspx?listado=Reportesfiltros");
+                Response.Redirect("listados.aspx?listado=Reportesfiltros");
             else
-                Response.Redirect("Index.aspx");
+                Response.Redirect("index.aspx");
         }
         #endregion
     }

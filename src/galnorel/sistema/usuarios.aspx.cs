@@ -174,12 +174,12 @@ namespace BririRen.galnorel.sistema
                     Actividad.Agregar(VarId.Value, "Usuarios", "Modificar", Session["Usuario"].ToString(), Registro.ConsultaSQL());
                 if (VarUsuario.Value == Session["Usuario"].ToString()) Session["Usuario"] = TxtUsuario.Text;
             }
-            if (Comprobar == "") Response.Redirect("Listados.aspx?listado=Usuario");
+            if (Comprobar == "") Response.Redirect("listados.aspx?listado=Usuario");
         }
 
         protected void BtnCancelar_Click(object sender, EventArgs e)
         {
-            Response.Redirect("Listados.aspx?listado=Usuario");
+            Response.Redirect("listados.aspx?listado=Usuario");
         }
 
         protected void BtnAceptarPopup_Click(object sender, EventArgs e)
@@ -203,8 +203,8 @@ namespace BririRen.galnorel.sistema
         protected void BtnCancelarPopup_Click(object sender, EventArgs e)
         {
             string Objeto = Request.QueryString["origen"];
-            if (Objeto == "List") Response.Redirect("Listados.aspx?listado=Usuario");
-            else Response.Redirect("Index.aspx");
+            if (Objeto == "List") Response.Redirect("listados.aspx?listado=Usuario");
+            else Response.Redirect("index.aspx");
         }
     }
 }
