@@ -196,7 +196,7 @@ namespace BririRen.galnorel.sistema
                 Tabla = "documentosalida";
             else if (Listado == "Descuentos")
                 Tabla = "descuentos";
-            else if (Listado == "grupos")
+            else if (Listado == "Grupos")
                 Tabla = "grupos";
             else if (Listado == "Formatoticket")
                 Tabla = "formatoticket";
@@ -255,6 +255,19 @@ namespace BririRen.galnorel.sistema
                         LblAlerta.Text = "No se encontraron resultados.";
                 }
             }
+            else if (Listado == "Configuracion")
+            {
+                LblCabecera.Text = "Listado de Configuraciones";
+                if (Permiso == "0" || Permiso == "Error")
+                    VarPermisosModalPopupExtender.Show();
+                else
+                {
+                    GrillaListado.DataSource = Configuraciones.Listar(Condiciones);
+                    GrillaListado.DataBind();
+                    if (GrillaListado.Rows.Count == 0)
+                        LblAlerta.Text = "No se encontraron resultados.";
+                }
+            }
             else if (Listado == "Usuario")
             {
                 LblCabecera.Text = "Listado de Usuarios";
@@ -262,7 +275,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 else if (Permiso == "1")
                 {
-                    if (Busqueda == "Activo")
+                    if (Condiciones != "")
                         Condiciones += " AND ";
                     Condiciones += "IdEmpresa = " + Session["IdEmpresa"].ToString();
                     GrillaListado.DataSource = Usuarios.Listar(Condiciones,0);
@@ -285,7 +298,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 else if (Permiso == "1")
                 {
-                    Condiciones += "Id = " + Session["IdEmpresa"].ToString();
+                    Condiciones += (Condiciones != "" ? " AND " : "") + "Id = " + Session["IdEmpresa"].ToString();
                     GrillaListado.DataSource = Empresas.Listar(Condiciones,0);
                     GrillaListado.DataBind();
                     if (GrillaListado.Rows.Count == 0)
@@ -1363,13 +1376,19 @@ namespace BririRen.galnorel.sistema
             }
             else if (Listado == "Usuario")
             {
-                GrillaListado.DataSource = Usuarios.Listar(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Usuarios.Listar(VarCondicion.Value + (Permiso == "2" ? "" : (VarCondicion.Value != "" ? " AND " : "") + "IdEmpresa = " + Session["IdEmpresa"].ToString()), 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Empresa")
             {
-                GrillaListado.DataSource = Empresas.Listar(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Empresas.Listar(VarCondicion.Value + (Permiso == "2" ? "" : (VarCondicion.Value != "" ? " AND " : "") + "Id = " + Session["IdEmpresa"].ToString()), 0);
+                GrillaListado.PageIndex = e.NewPageIndex;
+                GrillaListado.DataBind();
+            }
+            else if (Listado == "Configuracion")
+            {
+                GrillaListado.DataSource = Configuraciones.Listar(VarCondicion.Value);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
