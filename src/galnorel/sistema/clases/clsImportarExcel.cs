@@ -142,7 +142,7 @@ namespace BririRen.galnorel.sistema.clases
                 DataTable datos = new DataTable();
                 comando.Read(); //HDR=YES: la primera fila es el encabezado
                 for (int i = 0; i < comando.FieldCount; i++) datos.Columns.Add();
-                while (comando.Read()) { object[] Fila = new object[comando.FieldCount]; comando.GetValues(Fila); datos.Rows.Add(Fila); }
+                while (comando.Read()) { object[] Fila = new object[comando.FieldCount]; for (int i = 0; i < Fila.Length; i++) Fila[i] = comando.GetValue(i); datos.Rows.Add(Fila); }
                 //Destino en base de datos
                 SqlBulkCopy InsercionMasiva = new SqlBulkCopy(Archivo);
                 InsercionMasiva.DestinationTableName = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla;
