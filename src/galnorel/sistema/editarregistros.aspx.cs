@@ -364,7 +364,7 @@ namespace BririRen.galnorel.sistema
             {
                 Lvl = "Cliente";
             }
-            if (Listado == "Artculos")
+            if (Listado == "Articulos")
             {
                 Lvl = "Articulo";
             }

@@ -89,6 +89,8 @@ namespace BririRen.galnorel.sistema
 
             Registro = Request.QueryString["registro"];
             IdRecibe = Request.QueryString["Id"];
+            if (TxtDiasCredito.Text == "") { TxtDiasCredito.Text = "0"; }
+            if (TxtLimiteCredito.Text == "") { TxtLimiteCredito.Text = "0"; }
 
             if (Registro == "IdNuevo")
             {

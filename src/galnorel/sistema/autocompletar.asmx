@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="autocompletar.asmx.cs" Class="BririRen.galnorel.sistema.autocompletar" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="zimagen.ashx.cs" Class="BririRen.galnorel.sistema.zimagen" %>
