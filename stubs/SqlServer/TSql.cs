@@ -460,7 +460,11 @@ sealed class Translator
     {
         if (e.Count == 1 && e[0].IsName) return Lookup(refs, null, e[0].V)?.Type;
         if (e.Count == 3 && e[0].IsName && e[1].IsOp(".") && e[2].IsName) return Lookup(refs, e[0].V, e[2].V)?.Type;
-        return null;
+        // a sum or difference of money or decimal columns keeps their type (IepsTotal+IvaTotal)
+        int op = e.FindIndex(k => k.IsOp("+") || k.IsOp("-"));
+        if (op <= 0 || op == e.Count - 1) return null;
+        string l = ColType(e.GetRange(0, op), refs), r = ColType(e.GetRange(op + 1, e.Count - op - 1), refs);
+        return l != null && r != null && Types.Of(l).Kind is SqlKind.Money or SqlKind.Decimal && Types.Of(l).Kind == Types.Of(r).Kind ? l : null;
     }
 
     // ---------------------------------------------------------------- SELECT list
@@ -1125,6 +1129,10 @@ sealed class Translator
         nullableWithDefault = !notNull && def != null && !identity;
         if (identity) return $"{TSql.Quote(name)} INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL";
         var sb = new StringBuilder(TSql.Quote(name));
+        // decimal and money get REAL affinity ("decimal real(18,4)"): SQLite would keep 20.0 as the integer 20
+        // and divide it as an integer, where SQL Server keeps the fraction
+        if (Types.Of(type).Kind is SqlKind.Decimal or SqlKind.Money or SqlKind.SmallMoney)
+            type = type.Contains('(') ? type.Insert(type.IndexOf('('), " real") : type + " real";
         if (type != "") sb.Append(' ').Append(type);
         if (pk) sb.Append(" PRIMARY KEY");
         if (unique) sb.Append(" UNIQUE");
