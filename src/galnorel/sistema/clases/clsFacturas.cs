@@ -563,7 +563,7 @@ namespace BririRen.galnorel.sistema.clases
             try
             {
                 String Mensaje = Consultar.RegistroModificado(Instruccion);
-                CalcularImportes(Tabla, DesglosePrecio, FormaDescuento, "individual");
+                CalcularImportes(Tabla, FolioAux, DesglosePrecio, FormaDescuento);
 
                 return Mensaje;
             }

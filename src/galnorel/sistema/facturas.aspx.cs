@@ -1,0 +1,184 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using BririRen.galnorel.sistema.clases;
+
+namespace BririRen.galnorel.sistema
+{
+    public partial class facturas : System.Web.UI.Page
+    {
+        private string Comprobar;
+        private string Listado;
+        private string Permiso;
+        private const string FolioAux = "1"; //Folio de los conceptos en la tabla temporal de este documento
+        private const string Desglosar = "Desglosar"; //Los impuestos se calculan aparte del precio
+        private const string Version = "3.2";
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            Listado = Request.QueryString["listado"];
+            if (!IsPostBack)
+            {
+                LlenarRegistro();
+            } //IsPostBack
+        } //Page_Load
+
+        protected void LlenarRegistro()
+        {
+            clsFacturas ObjFacturas = new clsFacturas();
+            clsClientes ObjClientes = new clsClientes();
+            clsArticulos ObjArticulos = new clsArticulos();
+            clsAccesoDatos ObjAcceso = new clsAccesoDatos();
+            clsAutorizacion ObjPermiso = new clsAutorizacion();
+
+            Permiso = ObjPermiso.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), Listado + "sCrear");
+            if (Permiso == "0" || Permiso == "Error")
+                VarPermisosModalPopupExtender.Show();
+
+            LblCabecera.Text = Listado == "Credito" ? "Nota de crédito" : "Factura";
+            PnlTimbrado.Visible = Session["ServicioContratado"].ToString().Contains("CFDI");
+
+            CmbCliente.DataSource = ObjClientes.Listar("", 0);
+            CmbCliente.DataTextField = "RazonSocial";
+            CmbCliente.DataValueField = "Id";
+            CmbCliente.DataBind();
+
+            CmbArticulo.DataSource = ObjArticulos.Listar("", 0);
+            CmbArticulo.DataTextField = "Descripcion";
+            CmbArticulo.DataValueField = "Id";
+            CmbArticulo.DataBind();
+
+            //Las consultas de clsFacturas agregan el prefijo de la empresa al nombre de la tabla
+            VarTabla.Value = ObjFacturas.CrearTablaDocumento().Replace(Session["Rfc"].ToString() + Session["Sucursal"].ToString(), "");
+            TxtSerie.Text = ObjFacturas.SerieDocumento(Listado);
+            TxtFolio.Text = ObjFacturas.FolioDocumento(Listado);
+            TxtFecha.Text = ObjAcceso.FechaActual();
+            ListarConceptos();
+        } //LlenarRegistro
+
+        protected void ListarConceptos()
+        {
+            clsFacturas ObjFacturas = new clsFacturas();
+
+            GrillaConceptos.DataSource = ObjFacturas.ListarArticulo(VarTabla.Value, FolioAux);
+            GrillaConceptos.DataBind();
+            GrillaImpuestos.DataSource = ObjFacturas.CalcularImpuestos(VarTabla.Value, FolioAux);
+            GrillaImpuestos.DataBind();
+
+            DataTable Totales = ObjFacturas.CalcularTotales(VarTabla.Value, FolioAux);
+            LblSubtotal.Text = Totales.Rows[0]["Importes"].ToString();
+            LblDescuento.Text = Totales.Rows[0]["Descuento"].ToString();
+            LblTrasladados.Text = Totales.Rows[0]["ImpuestosTrasladados"].ToString();
+            LblRetenidos.Text = Totales.Rows[0]["ImpuestosRetenidos"].ToString();
+            LblTotal.Text = Totales.Rows[0]["Total"].ToString();
+        } //ListarConceptos
+
+        protected void BtnAgregar_Click(object sender, EventArgs e)
+        {
+            clsFacturas ObjFacturas = new clsFacturas();
+            clsClientes ObjClientes = new clsClientes();
+            clsArticulos ObjArticulos = new clsArticulos();
+            string Error;
+
+            DataRow Articulo = ObjArticulos.SeleccionarArticulo(CmbArticulo.SelectedValue).Rows[0];
+            string Precio = ObjClientes.Seleccionar(CmbCliente.SelectedValue).Rows[0]["PrecioPreferente"].ToString();
+            if (Precio == "") Precio = "Precio1";
+
+            Comprobar = ObjFacturas.ComprobarArticulo(Articulo["Descripcion"].ToString(), TxtCantidad.Text, CmbArticulo.SelectedValue, ChkInventario.Checked);
+            if (Comprobar != "Correcto")
+            {
+                LblError.Text = Comprobar;
+                return;
+            }
+
+            ObjFacturas.AgregarArticulo(out Error, VarTabla.Value, FolioAux, Convert.ToInt32(CmbArticulo.SelectedValue), Articulo["CodigoBarras"].ToString(),
+                Articulo["Descripcion"].ToString(), Convert.ToDecimal(TxtCantidad.Text), Convert.ToDouble(Articulo[Precio]), Convert.ToDouble(Articulo["Descuento"]),
+                Convert.ToDecimal(Articulo["TasaIva"]), Convert.ToDecimal(Articulo["TasaRetenido"]), Convert.ToDecimal(Articulo["TasaIeps"]), Convert.ToDecimal(Articulo["TasaIsr"]),
+                Articulo["UnidadMedida"].ToString(), "Porcentaje", Desglosar);
+            LblError.Text = Error;
+            ListarConceptos();
+        } //BtnAgregar_Click
+
+        protected void GrillaConceptos_RowDeleting(object sender, GridViewDeleteEventArgs e)
+        {
+            clsFacturas ObjFacturas = new clsFacturas();
+            ObjFacturas.EliminarArticulo(VarTabla.Value, FolioAux, GrillaConceptos.DataKeys[e.RowIndex].Value.ToString());
+            ListarConceptos();
+        } //GrillaConceptos_RowDeleting
+
+        protected void BtnGuardar_Click(object sender, EventArgs e)
+        {
+            clsFacturas ObjFacturas = new clsFacturas();
+            clsClientes ObjClientes = new clsClientes();
+            clsAccesoDatos ObjAcceso = new clsAccesoDatos();
+            string Error, Folio;
+
+            //Datos del emisor (la empresa) y del receptor (el cliente)
+            DataRow E = ObjAcceso.DatosEmpresa(Session["Usuario"].ToString()).Rows[0];
+            DataRow R = ObjClientes.Seleccionar(CmbCliente.SelectedValue).Rows[0];
+            int Conceptos = ObjFacturas.ListarArticulo(VarTabla.Value, FolioAux).Rows.Count;
+            string LugarExpedicion = E["Municipio"] + ", " + E["Estado"];
+
+            if (Session["ServicioContratado"].ToString().Contains("CFDI"))
+                Comprobar = ObjFacturas.ComprobarDocumentoCFDI(Version, TxtSerie.Text, TxtFolio.Text, out Folio, TxtFecha.Text, CmbFormaDePago.SelectedValue,
+                    D(E, "Rfc"), D(E, "RazonSocial"), D(E, "Calle"), D(E, "Municipio"), D(E, "Estado"), D(E, "Pais"), D(E, "CodigoPostal"), D(E, "Pais"),
+                    D(R, "Rfc"), D(R, "Pais"), D(R, "Correo"), Conceptos, CmbTipoTimbrado.SelectedValue, LugarExpedicion, D(E, "RegimenFiscal"),
+                    D(R, "MetodoDePago"), D(R, "NumCtaPago"), Listado, FolioAux, ChkInventario.Checked, false);
+            else
+                Comprobar = ObjFacturas.ComprobarDocumentoCBB(Version, TxtSerie.Text, TxtFolio.Text, out Folio, TxtFecha.Text,
+                    D(E, "Rfc"), D(E, "RazonSocial"), D(E, "Calle"), D(E, "Municipio"), D(E, "Estado"), D(E, "Pais"), D(E, "CodigoPostal"),
+                    D(R, "Rfc"), Conceptos, Listado, FolioAux, ChkInventario.Checked, false);
+
+            if (Comprobar != "Correcto")
+            {
+                LblError.Text = Comprobar;
+                return;
+            }
+
+            DataRow T = ObjFacturas.CalcularTotales(VarTabla.Value, FolioAux).Rows[0];
+            ObjFacturas.Agregar(out Error, "", "Porcentaje", D(R, "PrecioPreferente"), D(R, "Correo"), Version, "", "", "", "", "", D(E, "Telefono"), D(R, "Telefono"), "",
+                TxtSerie.Text, Folio, TxtFecha.Text, CmbFormaDePago.SelectedValue, TxtCondicionesDePago.Text, Convert.ToDouble(T["Importes"]), Convert.ToDouble(T["Descuento"]), "",
+                Convert.ToDouble(TxtTipoCambio.Text), CmbMoneda.SelectedValue, Convert.ToDouble(T["Total"]), D(R, "MetodoDePago"), Listado == "Credito" ? "egreso" : "ingreso",
+                D(E, "Rfc"), D(E, "RazonSocial"), D(E, "Calle"), D(E, "NoExterior"), D(E, "NoInterior"), D(E, "Colonia"), D(E, "Localidad"), D(E, "Referencia"),
+                D(E, "Municipio"), D(E, "Estado"), D(E, "Pais"), D(E, "CodigoPostal"),
+                D(E, "Calle"), D(E, "NoExterior"), D(E, "NoInterior"), D(E, "Colonia"), D(E, "Localidad"), D(E, "Referencia"),
+                D(E, "Municipio"), D(E, "Estado"), D(E, "Pais"), D(E, "CodigoPostal"),
+                "", D(R, "Codigo"), D(R, "Rfc"), D(R, "RazonSocial"), D(R, "NombreEmpresa"), D(R, "Calle"), D(R, "NoExterior"), D(R, "NoInterior"), D(R, "Colonia"),
+                D(R, "Localidad"), D(R, "Referencia"), D(R, "Municipio"), D(R, "Estado"), D(R, "Pais"), D(R, "CodigoPostal"),
+                "", "", "", "", "", "", "", "", "", "", "", "", "",
+                Convert.ToDouble(T["ImpuestosRetenidos"]), Convert.ToDouble(T["ImpuestosTrasladados"]), VarTabla.Value, FolioAux, D(R, "NumCtaPago"),
+                LugarExpedicion, D(E, "RegimenFiscal"), Listado, "", CmbTipoTimbrado.SelectedValue, ChkInventario.Checked, Desglosar, CmbCliente.SelectedValue);
+
+            if (Error != "")
+                LblError.Text = Error;
+            else
+                Response.Redirect("listados.aspx?listado=" + Listado);
+        } //BtnGuardar_Click
+
+        //El valor de un campo como texto
+        private static string D(DataRow Registro, string Campo)
+        {
+            return Registro[Campo].ToString();
+        } //D
+
+        protected void BtnCancelar_Click(object sender, EventArgs e)
+        {
+            Response.Redirect("listados.aspx?listado=" + Listado);
+        } //BtnCancelar_Click
+
+        protected void BtnAceptarPopup_Click(object sender, EventArgs e)
+        {
+            clsAutorizacion ObjPermiso = new clsAutorizacion();
+
+            Permiso = ObjPermiso.Confirmar(TxtUsuarioPopup.Text, TxtContrasenaPopup.Text, Session["IdEmpresa"].ToString(), Listado + "sCrear");
+
+            if (Permiso == "0")
+            { LblUsuario.Text = "Ingresa un nombre de usuario y contraseña válidos"; VarPermisosModalPopupExtender.Show(); }
+            else
+            if (Permiso == "Error")
+            { LblUsuario.Text = "Nombre de usuario o contraseña incorrectos."; VarPermisosModalPopupExtender.Show(); }
+        } //BtnAceptarPopup_Click
+    } //facturas
+}
