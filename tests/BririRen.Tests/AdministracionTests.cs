@@ -211,6 +211,7 @@ namespace BririRen.Tests
             m = c.Post(m, "BtnAceptarPersonal", D("ctl00$TxtUsuario", Usuario, "ctl00$TxtContrasena", "mala"));
             Assert.Equal("El nombre de usuario o contraseña son incorrectos.", m.Etiqueta("ctl00_LblError"));
             Assert.Matches("ModalPopupExtender3\"[^;]*show:true", m.Html);
+            Assert.Equal(Segundo, c.Get("sistema/index.aspx").Etiqueta("LblUsuario")); // el rechazo no cambia de usuario
         }
     }
 }

@@ -82,6 +82,7 @@ public partial class l15 : System.Web.UI.MasterPage
             }
             else
             {
+                Session["Usuario"] = ""; //LlenarSession ya lleno la sesion con el usuario rechazado
                 LblError.Text = "El nombre de usuario o contraseña son incorrectos.";
                 ModalPopupExtender3.Show();
             }
