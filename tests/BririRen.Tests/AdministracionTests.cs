@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
@@ -15,13 +16,6 @@ namespace BririRen.Tests
     {
         readonly Programa P;
         public AdministracionTests(Programa P) { this.P = P; }
-
-        static Dictionary<string, string> D(params string[] kv)
-        {
-            var d = new Dictionary<string, string>();
-            for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
-            return d;
-        }
 
         // La fila (tr sin tablas dentro) que tiene una celda con el texto exacto
         static string Fila(Pagina p, params string[] Celdas)
@@ -35,12 +29,6 @@ namespace BririRen.Tests
         {
             Assert.NotNull(Fila);
             return ClienteWeb.Atributo(Regex.Match(Fila, "<input[^>]*" + Patron + "[^>]*>").Value, "name");
-        }
-
-        static string Valor(Pagina p, string Id)
-        {
-            var v = ClienteWeb.Formulario(p.Html);
-            return v[ClienteWeb.Nombre(p.Html, v, Id)];
         }
 
         static bool Emergente(Pagina p) { return Regex.IsMatch(p.Html, "VarPermisosModalPopupExtender\"[^;]*show:true"); }

@@ -6,6 +6,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
@@ -16,13 +17,6 @@ namespace BririRen.Tests
     {
         readonly Programa P;
         public CatalogosTests(Programa P) { this.P = P; }
-
-        static Dictionary<string, string> D(params string[] kv)
-        {
-            var d = new Dictionary<string, string>();
-            for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
-            return d;
-        }
 
         static Dictionary<string, Tuple<string, byte[]>> Archivo(string Id, byte[] Datos)
         {
@@ -38,13 +32,6 @@ namespace BririRen.Tests
         {
             var f = c.Post(Lista(c, Listado), "BtnNuevo");
             return c.Post(f, "LnkGuardar", Campos, Archivos);
-        }
-
-        static string Valor(Pagina p, string Id)
-        {
-            var v = ClienteWeb.Formulario(p.Html);
-            string n = ClienteWeb.Nombre(p.Html, v, Id);
-            return v.ContainsKey(n) ? v[n] : null;
         }
 
         // La fila (tr sin tablas anidadas) de la pagina que contiene el texto

@@ -124,6 +124,22 @@ namespace BririRen.Tests
             return m.Success ? m.Groups[1].Value : null;
         }
 
+        // Campos de un formulario por pares: D("TxtRfc", "AAA010101AAA", "TxtNombre", "Ana")
+        public static Dictionary<string, string> D(params string[] kv)
+        {
+            var d = new Dictionary<string, string>();
+            for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
+            return d;
+        }
+
+        // El valor que el formulario de la pagina envia para el control, o null
+        public static string Valor(Pagina p, string Id)
+        {
+            var v = Formulario(p.Html);
+            string n = Nombre(p.Html, v, Id);
+            return v.ContainsKey(n) ? v[n] : null;
+        }
+
         string Completa(string Url) { return Url.StartsWith("http") ? Url : Base + Url; }
 
         Pagina Enviar(HttpWebRequest req, byte[] Cuerpo, string Referente)

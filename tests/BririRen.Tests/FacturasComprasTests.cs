@@ -4,6 +4,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
@@ -167,13 +168,6 @@ namespace BririRen.Tests
 
         static Pagina Lista(ClienteWeb c, string Listado) { return c.Get("sistema/listados.aspx?listado=" + Listado); }
 
-        static Dictionary<string, string> D(params string[] kv)
-        {
-            var d = new Dictionary<string, string>();
-            for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
-            return d;
-        }
-
         // El valor de la opcion cuyo texto se indica
         static string Opcion(Pagina p, string Texto)
         {
@@ -195,11 +189,5 @@ namespace BririRen.Tests
             return Regex.Match(f, "name=\"([^\"]*\\$" + Boton + ")\"").Groups[1].Value;
         }
 
-        static string Valor(Pagina p, string Id)
-        {
-            var v = ClienteWeb.Formulario(p.Html);
-            string n = ClienteWeb.Nombre(p.Html, v, Id);
-            return v.ContainsKey(n) ? v[n] : null;
-        }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Security;
 using Xunit;
+using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
@@ -13,13 +14,6 @@ namespace BririRen.Tests
     {
         readonly Programa P;
         public ImportarExportarTests(Programa P) { this.P = P; }
-
-        static Dictionary<string, string> D(params string[] kv)
-        {
-            var d = new Dictionary<string, string>();
-            for (int i = 0; i < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
-            return d;
-        }
 
         static Dictionary<string, Tuple<string, byte[]>> Archivo(string Nombre, byte[] Bytes)
         {

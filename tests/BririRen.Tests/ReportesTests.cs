@@ -5,6 +5,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
+using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
@@ -80,11 +81,6 @@ namespace BririRen.Tests
             Assert.True(t.Success, "El visor no muestra " + DataSet + ": " + p.Texto);
             return Regex.Matches(t.Groups[1].Value, "<tr>(.*?)</tr>", RegexOptions.Singleline).Cast<Match>().Skip(1)
                 .Select(m => WebUtility.HtmlDecode(Regex.Replace(m.Groups[1].Value, "<[^>]*>", " "))).ToList();
-        }
-
-        static string Valor(Pagina p, string Id)
-        {
-            return ClienteWeb.Formulario(p.Html)[ClienteWeb.Nombre(p.Html, ClienteWeb.Formulario(p.Html), Id)];
         }
 
         static string[] Nombres(List<string> Filas) { return Clientes.Where(n => Filas.Any(f => f.Contains(n))).ToArray(); }
