@@ -471,7 +471,7 @@ namespace BririRen.galnorel.sistema.clases
             try
             {
                 string APP_MensajeInterno;
-                InformacionEmpresa = LoginEmpresas.RegistroConsultado(out APP_MensajeInterno, "SELECT * FROM empresas E INNER JOIN usuarios U ON E.Id=U.IdEmpresa WHERE Usuario='" + EscaparComillas(Usuario) + "'");
+                InformacionEmpresa = LoginEmpresas.RegistroConsultado(out APP_MensajeInterno, "SELECT * FROM empresas E INNER JOIN usuarios U ON E.Id=U.IdEmpresa WHERE Usuario='" + EscaparComillas(Usuario) + "' OR E.Rfc='" + EscaparComillas(Usuario) + "'");
                 return InformacionEmpresa;
             }
             catch (Exception ex)

@@ -158,7 +158,7 @@ namespace BririRen.galnorel.sistema.clases
 
             try
             {
-                accesoDatos.RegistroModificado(Instruccion,"cortecaja");
+                Session["IdCaja"] = accesoDatos.RegistroModificado(Instruccion,"cortecaja");
 
             }
             catch (Exception ex)
