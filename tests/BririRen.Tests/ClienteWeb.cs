@@ -140,6 +140,21 @@ namespace BririRen.Tests
             return v.ContainsKey(n) ? v[n] : null;
         }
 
+        // El renglon (sin renglones anidados) que contiene el texto, o null
+        public static string Fila(Pagina p, string Texto)
+        {
+            return Regex.Matches(p.Html, "<tr[^>]*>(?:(?!<tr).)*?</tr>", RegexOptions.Singleline).Cast<Match>()
+                .Select(m => m.Value).FirstOrDefault(f => WebUtility.HtmlDecode(f).Contains(Texto));
+        }
+
+        // El nombre del boton del renglon que contiene el texto
+        public static string EnFila(Pagina p, string Texto, string Boton)
+        {
+            string f = Fila(p, Texto);
+            Xunit.Assert.True(f != null, "No hay renglon con " + Texto);
+            return Regex.Match(f, "name=\"([^\"]*\\$" + Boton + ")\"").Groups[1].Value;
+        }
+
         string Completa(string Url) { return Url.StartsWith("http") ? Url : Base + Url; }
 
         Pagina Enviar(HttpWebRequest req, byte[] Cuerpo, string Referente)

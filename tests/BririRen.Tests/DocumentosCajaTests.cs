@@ -286,19 +286,5 @@ namespace BririRen.Tests
         {
             return c.Post(c.Get("sistema/cortecaja.aspx"), "GrillaCajas", null, null, "Select$0");
         }
-
-        // El renglon de la tabla que contiene el texto, o null
-        static string Fila(Pagina p, string Texto)
-        {
-            return Regex.Matches(p.Html, "<tr[^>]*>.*?</tr>", RegexOptions.Singleline).Cast<Match>().Select(m => m.Value).FirstOrDefault(f => f.Contains(Texto));
-        }
-
-        // El nombre del boton del renglon que contiene el texto
-        static string EnFila(Pagina p, string Texto, string Boton)
-        {
-            string f = Fila(p, Texto);
-            Assert.True(f != null, "No hay renglon con " + Texto);
-            return Regex.Match(f, "name=\"([^\"]*\\$" + Boton + ")\"").Groups[1].Value;
-        }
     }
 }

@@ -173,21 +173,5 @@ namespace BririRen.Tests
         {
             return Regex.Match(p.Html, "<option[^>]*value=\"([^\"]*)\">" + Regex.Escape(Texto) + "</option>").Groups[1].Value;
         }
-
-        // El renglon (sin renglones anidados) que contiene el texto, o null
-        static string Fila(Pagina p, string Texto)
-        {
-            return Regex.Matches(p.Html, "<tr[^>]*>(?:(?!<tr).)*?</tr>", RegexOptions.Singleline).Cast<Match>()
-                .Select(m => m.Value).FirstOrDefault(f => WebUtility.HtmlDecode(f).Contains(Texto));
-        }
-
-        // El nombre del boton del renglon que contiene el texto
-        static string EnFila(Pagina p, string Texto, string Boton)
-        {
-            string f = Fila(p, Texto);
-            Assert.True(f != null, "No hay renglon con " + Texto);
-            return Regex.Match(f, "name=\"([^\"]*\\$" + Boton + ")\"").Groups[1].Value;
-        }
-
     }
 }
