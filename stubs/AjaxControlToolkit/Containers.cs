@@ -19,14 +19,14 @@ namespace AjaxControlToolkit
     [PersistChildren(true)]
     public class TabContainer : WebControl, INamingContainer, IPostBackDataHandler
     {
-        private readonly TabPanelCollection _tabs;
+        private readonly ChildControlCollection<TabPanel> _tabs;
 
         public TabContainer() : base(HtmlTextWriterTag.Div)
         {
-            _tabs = new TabPanelCollection(this);
+            _tabs = new ChildControlCollection<TabPanel>(this);
         }
 
-        public TabPanelCollection Tabs { get { return _tabs; } }
+        public ChildControlCollection<TabPanel> Tabs { get { return _tabs; } }
 
         public int ActiveTabIndex
         {
@@ -158,24 +158,24 @@ namespace AjaxControlToolkit
         }
     }
 
-    /// <summary>The TabPanels of a TabContainer (kept as the container's child controls).</summary>
-    public sealed class TabPanelCollection : CollectionBase
+    /// <summary>The TabPanels of a TabContainer or the panes of an Accordion (kept as its child controls).</summary>
+    public sealed class ChildControlCollection<T> : CollectionBase where T : Control
     {
-        private readonly TabContainer _owner;
+        private readonly Control _owner;
 
-        internal TabPanelCollection(TabContainer owner) { _owner = owner; }
+        internal ChildControlCollection(Control owner) { _owner = owner; }
 
-        public TabPanel this[int index] { get { return (TabPanel)List[index]; } }
+        public T this[int index] { get { return (T)List[index]; } }
 
-        public void Add(TabPanel tab) { List.Add(tab); }
+        public void Add(T item) { List.Add(item); }
 
-        public void Remove(TabPanel tab) { List.Remove(tab); }
+        public void Remove(T item) { List.Remove(item); }
 
-        public int IndexOf(TabPanel tab) { return List.IndexOf(tab); }
+        public int IndexOf(T item) { return List.IndexOf(item); }
 
         protected override void OnValidate(object value)
         {
-            if (!(value is TabPanel)) throw new ArgumentException("Only TabPanel objects can be added.");
+            if (!(value is T)) throw new ArgumentException("Only " + typeof(T).Name + " objects can be added.");
         }
 
         protected override void OnInsertComplete(int index, object value) { _owner.Controls.AddAt(index, (Control)value); }
@@ -190,15 +190,15 @@ namespace AjaxControlToolkit
     [PersistChildren(false)]
     public class Accordion : WebControl
     {
-        private readonly AccordionPaneCollection _panes;
+        private readonly ChildControlCollection<AccordionPane> _panes;
 
         public Accordion() : base(HtmlTextWriterTag.Div)
         {
-            _panes = new AccordionPaneCollection(this);
+            _panes = new ChildControlCollection<AccordionPane>(this);
         }
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
-        public AccordionPaneCollection Panes { get { return _panes; } }
+        public ChildControlCollection<AccordionPane> Panes { get { return _panes; } }
 
         public string HeaderCssClass
         {
@@ -282,30 +282,4 @@ namespace AjaxControlToolkit
         public AccordionContentPanel() : base(HtmlTextWriterTag.Div) { }
     }
 
-    /// <summary>The panes of an Accordion (kept as the accordion's child controls).</summary>
-    public sealed class AccordionPaneCollection : CollectionBase
-    {
-        private readonly Accordion _owner;
-
-        internal AccordionPaneCollection(Accordion owner) { _owner = owner; }
-
-        public AccordionPane this[int index] { get { return (AccordionPane)List[index]; } }
-
-        public void Add(AccordionPane pane) { List.Add(pane); }
-
-        public void Remove(AccordionPane pane) { List.Remove(pane); }
-
-        public int IndexOf(AccordionPane pane) { return List.IndexOf(pane); }
-
-        protected override void OnValidate(object value)
-        {
-            if (!(value is AccordionPane)) throw new ArgumentException("Only AccordionPane objects can be added.");
-        }
-
-        protected override void OnInsertComplete(int index, object value) { _owner.Controls.AddAt(index, (Control)value); }
-
-        protected override void OnRemoveComplete(int index, object value) { _owner.Controls.Remove((Control)value); }
-
-        protected override void OnClearComplete() { _owner.Controls.Clear(); }
-    }
 }
