@@ -127,11 +127,14 @@ namespace BririRen.Tests
         {
             string Usuario, Impresora;
             var c = Preparar(out Usuario, out Impresora);
+            Importar(c, "Compra", "C300", 80m);
+            Cobrar(c, "Pagar", "C300", "30", false);
             var s = ElegirCaja(c);
-            Assert.Equal("0", Valor(s, "TxtEfectivoRegistrado"));
-            var g = c.Post(s, "LnkGuardar", D("TxtNumMoneda100", "2"));
+            Assert.Equal("30.00", Valor(s, "TxtGastos"));
+            Assert.Equal("570.00", Valor(s, "TxtEfectivoRegistrado")); // 500 iniciales + 100 de caja chica - 30 pagados
+            var g = c.Post(s, "LnkGuardar", D("TxtNumMoneda500", "1", "TxtNumMoneda100", "1"));
             Assert.True(string.IsNullOrEmpty(g.Etiqueta("LblError")), g.Etiqueta("LblError"));
-            Assert.Equal("200.00", Valor(g, "TxtEfectivoDiferencia"));
+            Assert.Equal("30.00", Valor(g, "TxtEfectivoDiferencia"));
             Assert.Contains(Usuario, Fila(c.Get("sistema/listados.aspx?listado=Corte"), "<td>1</td>"));
         }
 

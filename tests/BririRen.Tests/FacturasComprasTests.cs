@@ -85,6 +85,8 @@ namespace BririRen.Tests
             var l = c.Post(f, "LnkGuardar");
             Assert.Contains("listados.aspx?listado=Credito", l.Url);
             Assert.Contains("<td>Facturado</td><td>23.2000</td>", Fila(l, "Tienda Lupita SA"));
+            Assert.Equal("3.0000", Existencias(c, "Jabon de olivo")); // la devolucion lleva las lineas de la nota, no las de la factura 1
+            Assert.Equal("4.0000", Existencias(c, "Shampoo"));
         }
 
         [Fact]

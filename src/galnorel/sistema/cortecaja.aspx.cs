@@ -274,6 +274,9 @@ namespace BririRen.galnorel.sistema
         {
             DataTable table = new DataTable();
             table = Caja.SeleccionarValores(Id);
+            foreach (DataColumn Columna in table.Columns)
+                if (table.Rows[0][Columna].ToString() == "")
+                    table.Rows[0][Columna] = 0;
             if (table.Rows[0]["Vale"].ToString() != "")
             {
                 TxtValeRegistrado.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["Vale"]), "Moneda");
@@ -318,8 +321,6 @@ namespace BririRen.galnorel.sistema
                 TxtEfectivoRegistrado.Text = Acceso.Formato(((Convert.ToDouble(table.Rows[0]["Efectivo"]) + Convert.ToDouble(TxtCajaChica.Text)) + Convert.ToDouble(TxtDineroCaja.Text)) - Convert.ToDouble(TxtGastos.Text), "Moneda");
                 TxtTotalRegistrado.Text = Convert.ToString(((((((Convert.ToDouble(TxtEfectivoRegistrado.Text) + Convert.ToDouble(table.Rows[0]["Vale"])) + Convert.ToDouble(table.Rows[0]["Tarjeta"])) + Convert.ToDouble(table.Rows[0]["Cheque"])) + Convert.ToDouble(table.Rows[0]["Deposito"])) + Convert.ToDouble(table.Rows[0]["Dolares"]))));
             }
-            else
-                TxtGastos.Text = TxtEfectivoRegistrado.Text = TxtValeRegistrado.Text = TxtTarjetaRegistrado.Text = TxtChequeRegistrado.Text = TxtDepositoRegistrado.Text = TxtDolarRegistrado.Text = TxtTotalRegistrado.Text = "0";
         }
 
         protected void CargarLista()
