@@ -83,8 +83,6 @@ sealed class Engine : ISchema, IDisposable
         string cat = Lit(catalog), user = "substr(m.name,1,7) <> 'sqlite_' AND substr(m.name,1,5) <> 'tsql_'";
         Exec($"CREATE TEMP VIEW tsql_is_tables AS SELECT {cat} AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name COLLATE TSQL AS TABLE_NAME, " +
              $"CASE m.type WHEN 'view' THEN 'VIEW' ELSE 'BASE TABLE' END AS TABLE_TYPE FROM main.sqlite_master m WHERE m.type IN ('table','view') AND {user}");
-        Exec($"CREATE TEMP VIEW tsql_is_views AS SELECT {cat} AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name COLLATE TSQL AS TABLE_NAME, m.sql AS VIEW_DEFINITION " +
-             $"FROM main.sqlite_master m WHERE m.type = 'view' AND {user}");
         Exec($"CREATE TEMP VIEW tsql_is_columns AS SELECT {cat} AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name COLLATE TSQL AS TABLE_NAME, " +
              "p.name COLLATE TSQL AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, p.dflt_value AS COLUMN_DEFAULT, " +
              "CASE WHEN p.\"notnull\" <> 0 OR p.pk <> 0 THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, tsql_datatype(p.type) AS DATA_TYPE, " +
@@ -94,9 +92,6 @@ sealed class Engine : ISchema, IDisposable
              "CASE m.type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' WHEN 'trigger' THEN 'TR' ELSE 'PK' END AS type, " +
              "CASE m.type WHEN 'table' THEN 'USER_TABLE' WHEN 'view' THEN 'VIEW' WHEN 'trigger' THEN 'SQL_TRIGGER' ELSE 'PRIMARY_KEY_CONSTRAINT' END AS type_desc, " +
              $"1 AS schema_id FROM main.sqlite_master m WHERE {user}");
-        Exec("CREATE TEMP VIEW tsql_sys_tables AS SELECT * FROM tsql_sys_objects WHERE type = 'U'");
-        Exec("CREATE TEMP VIEW tsql_sys_columns AS SELECT m.name COLLATE TSQL AS object_id, p.name COLLATE TSQL AS name, p.cid + 1 AS column_id, " +
-             $"CASE WHEN p.\"notnull\" <> 0 THEN 0 ELSE 1 END AS is_nullable FROM main.sqlite_master m JOIN pragma_table_info(m.name, 'main') p WHERE m.type = 'table' AND {user}");
     }
 
     public string Attach(string catalog)
@@ -174,7 +169,6 @@ sealed class Engine : ISchema, IDisposable
             "isidentity" => c.IsIdentity ? 1L : 0L,
             "precision" => ty.Numeric ? ty.Prec : Conv.CharLen(c.Type),
             "scale" => ty.Numeric ? ty.Scale : null,
-            "length" => ty.Kind == SqlKind.Text ? (ty.Max ? -1L : ty.Len * 2L) : ty.Kind == SqlKind.Binary ? (ty.Max ? -1L : ty.Len) : (long)ty.Len,
             "columnid" => (long)(t.Cols.IndexOf(c) + 1),
             _ => 0L
         };

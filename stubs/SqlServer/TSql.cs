@@ -213,18 +213,12 @@ static class TSql
         if (first.Is("BEGIN") && !(i + 1 < t.Count && (t[i + 1].Is("TRAN") || t[i + 1].Is("TRANSACTION") || t[i + 1].Is("DISTRIBUTED"))))
         {
             i++;
-            if (i < t.Count && (t[i].Is("TRY") || t[i].Is("CATCH"))) i++;
             var b = new BlockStmt();
             while (i < t.Count)
             {
                 while (i < t.Count && t[i].IsOp(";")) i++;
                 if (i >= t.Count) break;
-                if (t[i].Is("END"))
-                {
-                    i++;
-                    if (i < t.Count && (t[i].Is("TRY") || t[i].Is("CATCH"))) i++;
-                    break;
-                }
+                if (t[i].Is("END")) { i++; break; }
                 int before = i;
                 var s = ParseStmt(t, ref i);
                 if (s != null) b.Body.Add(s);
@@ -354,11 +348,7 @@ sealed class Translator
     {
         ["INFORMATION_SCHEMA.TABLES"] = "tsql_is_tables",
         ["INFORMATION_SCHEMA.COLUMNS"] = "tsql_is_columns",
-        ["INFORMATION_SCHEMA.VIEWS"] = "tsql_is_views",
         ["sys.objects"] = "tsql_sys_objects",
-        ["sys.tables"] = "tsql_sys_tables",
-        ["sys.columns"] = "tsql_sys_columns",
-        ["sysobjects"] = "tsql_sys_objects",
     };
 
     // ---------------------------------------------------------------- names
@@ -369,16 +359,8 @@ sealed class Translator
         for (int i = 0; i < t.Count; i++)
         {
             var k = t[i];
-            if (k.K == TK.Word && k.Is("sysobjects") && (i == 0 || !t[i - 1].IsOp(".")))
-            { r.Add(Tok.W(Views["sysobjects"])); continue; }
             if (!((k.K == TK.Word || k.K == TK.QIdent) && i + 1 < t.Count && t[i + 1].IsOp(".")) || (i > 0 && t[i - 1].IsOp(".")))
-            {
-                // (NOLOCK) style table hints
-                if (k.Is("WITH") && i + 3 < t.Count && t[i + 1].IsOp("(") && IsHint(t[i + 2])) { i = TSql.Match(t, i + 1); continue; }
-                if (k.IsOp("(") && i + 2 < t.Count && IsHint(t[i + 1]) && t[i + 2].IsOp(")") && i > 0 && t[i - 1].IsName) { i += 2; continue; }
-                r.Add(k);
-                continue;
-            }
+            { r.Add(k); continue; }
             var parts = new List<Tok> { k };
             int j = i + 1;
             while (j < t.Count && t[j].IsOp("."))
@@ -392,8 +374,6 @@ sealed class Translator
         }
         return r;
     }
-
-    static bool IsHint(Tok k) => k.K == TK.Word && (k.Is("NOLOCK") || k.Is("READUNCOMMITTED") || k.Is("ROWLOCK") || k.Is("UPDLOCK") || k.Is("HOLDLOCK") || k.Is("TABLOCK") || k.Is("TABLOCKX") || k.Is("NOWAIT") || k.Is("READPAST"));
 
     List<Tok> ResolveName(List<Tok> parts)
     {
@@ -480,8 +460,6 @@ sealed class Translator
         {
             i++;
             i = i < t.Count && t[i].IsOp("(") ? TSql.Match(t, i) + 1 : i + 1;
-            if (i < t.Count && t[i].Is("PERCENT")) i++;
-            if (i + 1 < t.Count && t[i].Is("WITH") && t[i + 1].Is("TIES")) i += 2;
         }
         int end = TSql.FindTop(t, i, k => k.Is("FROM") || k.Is("INTO") || k.Is("WHERE") || k.Is("GROUP") || k.Is("ORDER") || k.Is("UNION") || k.Is("EXCEPT") || k.Is("INTERSECT") || k.Is("HAVING") || k.Is("LIMIT"));
         if (end < 0) end = t.Count;
@@ -535,7 +513,7 @@ sealed class Translator
                 var a = TSql.SplitTop(inner);
                 return a.Count > 0 ? (ColType(a[0], refs) ?? Hint(a[0], refs)) : null;
             case "IDENT_CURRENT": return "numeric(38,0)";
-            case "GETDATE": case "GETUTCDATE": case "SYSDATETIME": case "DATEADD": return "datetime";
+            case "GETDATE": return "datetime";
             case "ROUND": case "ABS":
                 var r = TSql.SplitTop(inner);
                 return r.Count > 0 ? (ColType(r[0], refs) ?? Hint(r[0], refs)) : null;
@@ -653,14 +631,8 @@ sealed class Translator
             switch (k.Upper)
             {
                 case "ISNULL": t[i] = Tok.W("ifnull"); break;
-                case "LEFT": t[i] = Tok.W("tsql_left"); break;
-                case "RIGHT": t[i] = Tok.W("tsql_right"); break;
                 case "SCOPE_IDENTITY": t[i] = Tok.W("last_insert_rowid"); break;
-                case "COUNT_BIG": t[i] = Tok.W("count"); break;
-                case "DB_NAME": t.RemoveRange(i, TSql.Match(t, i + 1) - i + 1); t.Insert(i, Tok.S(db.Catalog)); break;
-                case "USER_NAME": case "SUSER_SNAME": case "SUSER_NAME": case "CURRENT_USER":
-                    t.RemoveRange(i, TSql.Match(t, i + 1) - i + 1); t.Insert(i, Tok.S("dbo")); break;
-                case "DATEPART": case "DATEADD": case "DATEDIFF": case "DATENAME":
+                case "DATEPART":
                     if (i + 2 < t.Count && t[i + 2].K == TK.Word) t[i + 2] = Tok.S(t[i + 2].V);
                     break;
                 case "IDENT_CURRENT":
@@ -672,7 +644,6 @@ sealed class Translator
                         break;
                     }
                 case "CAST":
-                case "TRY_CAST":
                     {
                         int close = TSql.Match(t, i + 1), asAt = -1, d = 0;
                         for (int j = i + 2; j < close; j++)
@@ -689,7 +660,6 @@ sealed class Translator
                         break;
                     }
                 case "CONVERT":
-                case "TRY_CONVERT":
                     {
                         int close = TSql.Match(t, i + 1);
                         var args = TSql.SplitTop(t.GetRange(i + 2, close - i - 2));
@@ -773,11 +743,8 @@ sealed class Translator
             List<Tok> n;
             if (a < t.Count && t[a].IsOp("(")) { b = TSql.Match(t, a); n = t.GetRange(a + 1, b - a - 1); b++; }
             else { n = new List<Tok> { t[a] }; b = a + 1; }
-            bool percent = b < t.Count && t[b].Is("PERCENT");
-            if (percent) b++;
-            if (b + 1 < t.Count && t[b].Is("WITH") && t[b + 1].Is("TIES")) b += 2;
             t.RemoveRange(j, b - j);
-            if (!sel || percent) continue;
+            if (!sel) continue;
             // end of this SELECT's scope: the closing parenthesis of its group, or the end
             int d = 0, end = t.Count;
             bool hasLimit = false;
@@ -1148,8 +1115,8 @@ sealed class Translator
         var inner = d;
         while (inner.Count >= 2 && inner[0].IsOp("(") && TSql.Match(inner, 0) == inner.Count - 1) inner = inner.GetRange(1, inner.Count - 2);
         if (inner.Count == 0) return "NULL";
-        if (inner.Count >= 1 && inner[0].K == TK.Word && (inner[0].Is("getdate") || inner[0].Is("sysdatetime") || inner[0].Is("CURRENT_TIMESTAMP") || inner[0].Is("getutcdate")))
-            return "(strftime('%Y-%m-%d %H:%M:%f','now'" + (inner[0].Is("getutcdate") ? "" : ",'localtime'") + "))";
+        if (inner.Count >= 1 && inner[0].K == TK.Word && inner[0].Is("getdate"))
+            return "(strftime('%Y-%m-%d %H:%M:%f','now','localtime'))";
         if (kind == SqlKind.DateTime && inner.Count == 1 && (inner[0].K == TK.Str || inner[0].K == TK.Num))
         {
             var v = Conv.ToDateTime(inner[0].K == TK.Num ? Conv.Number(inner[0].V) : inner[0].V);

@@ -1,7 +1,7 @@
 // Stands in for Microsoft SQL Server for the galnorel tests and runs.
 // This file: the TDS 7.4 protocol as Mono's System.Data.SqlClient speaks it. PRELOGIN (no
-// encryption), LOGIN7, SQL batches, RPC (sp_executesql), transaction manager requests, attention,
-// reset-connection, and SqlBulkCopy's bulk load; result sets go out as COLMETADATA/ROW/DONE tokens.
+// encryption), LOGIN7, SQL batches, RPC (sp_executesql), attention, reset-connection, and
+// SqlBulkCopy's bulk load; result sets go out as COLMETADATA/ROW/DONE tokens.
 using System.Globalization;
 using System.Net.Sockets;
 using System.Numerics;
@@ -422,14 +422,13 @@ sealed class TdsSession
 
     void Dispatch(byte type, byte status, byte[] payload)
     {
-        if ((status & 0x18) != 0 && engine != null && type is 0x01 or 0x03 or 0x0E) engine.Reset(loginCatalog);
+        if ((status & 0x18) != 0 && engine != null && type is 0x01 or 0x03) engine.Reset(loginCatalog);
         switch (type)
         {
             case 0x12: PreLogin(); break;
             case 0x10: Login(payload); break;
             case 0x01: Batch(payload); break;
             case 0x03: Rpc(payload); break;
-            case 0x0E: Transaction(payload); break;
             case 0x07: BulkLoad(payload); break;
             case 0x06: { var w = new TokenWriter(); w.Done(0xFD, 0x20, 0, 0); Send(w.ToArray()); break; }
             default: throw new NotSupportedException($"TDS message type 0x{type:X2} is not supported by this stand-in.");
@@ -579,48 +578,6 @@ sealed class TdsSession
             w.Done(0xFE, 0, 0, 0);
         }
         else if (outs.Count == 0) w.Done(0xFD, 0, 0, 0);
-    }
-
-    void Transaction(byte[] p)
-    {
-        var c = new Cursor(p, SkipHeaders(p));
-        ushort req = c.U16();
-        var w = new TokenWriter();
-        try
-        {
-            switch (req)
-            {
-                case 5:   // TM_BEGIN_XACT
-                    engine.Begin();
-                    w.EnvChange(8, BitConverter.GetBytes(engine.TranId), Array.Empty<byte>());
-                    break;
-                case 7:   // TM_COMMIT_XACT
-                case 8:   // TM_ROLLBACK_XACT
-                    {
-                        c.BVarChar();
-                        byte flags = c.End ? (byte)0 : c.U8();
-                        var old = BitConverter.GetBytes(engine.TranId);
-                        if (req == 7) { while (engine.TranCount > 1) engine.Commit(); engine.Commit(); }
-                        else engine.Rollback();
-                        w.EnvChange(req == 7 ? 9 : 10, Array.Empty<byte>(), old);
-                        if ((flags & 1) != 0)
-                        {
-                            engine.Begin();
-                            w.EnvChange(8, BitConverter.GetBytes(engine.TranId), Array.Empty<byte>());
-                        }
-                        break;
-                    }
-                case 9: break;   // TM_SAVE_XACT: savepoints are not kept
-                default: throw new NotSupportedException($"Transaction manager request {req} is not supported by this stand-in.");
-            }
-            w.Done(0xFD, 0, 0, 0);
-        }
-        catch (Exception ex)
-        {
-            w.Message(true, ex is TSqlException te ? te.Number : 50000, ex.Message);
-            w.Done(0xFD, 0x02, 0, 0);
-        }
-        Send(w.ToArray());
     }
 
     void BulkLoad(byte[] p)
