@@ -42,20 +42,6 @@ namespace AjaxControlToolkit
                 int i = ActiveTabIndex;
                 return i >= 0 && i < _tabs.Count ? _tabs[i] : null;
             }
-            set
-            {
-                int i = _tabs.IndexOf(value);
-                if (i < 0) throw new ArgumentException("The tab is not in this TabContainer.");
-                ActiveTabIndex = i;
-            }
-        }
-
-        protected override void AddParsedSubObject(object obj)
-        {
-            TabPanel tab = obj as TabPanel;
-            if (tab != null) _tabs.Add(tab);
-            else if (!(obj is LiteralControl))
-                throw new HttpException("TabContainer accepts only TabPanel children, not " + obj.GetType().Name + ".");
         }
 
         bool IPostBackDataHandler.LoadPostData(string postDataKey, NameValueCollection postCollection)
@@ -120,33 +106,17 @@ namespace AjaxControlToolkit
         }
     }
 
-    /// <summary>One tab: its HeaderText, and its controls (added in code or from ContentTemplate).</summary>
+    /// <summary>One tab: its HeaderText, and its controls (added in code).</summary>
     [ParseChildren(true)]
     [PersistChildren(false)]
     public class TabPanel : WebControl
     {
-        private ITemplate _content;
-
         public TabPanel() : base(HtmlTextWriterTag.Div) { }
 
         public string HeaderText
         {
             get { return (string)ViewState["HeaderText"] ?? ""; }
             set { ViewState["HeaderText"] = value; }
-        }
-
-        /// <summary>Instantiated once, when set, so the page's fields for its controls are assigned.</summary>
-        [PersistenceMode(PersistenceMode.InnerProperty)]
-        [TemplateInstance(TemplateInstance.Single)]
-        [TemplateContainer(typeof(TabPanel))]
-        public ITemplate ContentTemplate
-        {
-            get { return _content; }
-            set
-            {
-                _content = value;
-                if (value != null) value.InstantiateIn(this);
-            }
         }
 
         internal bool IsActive { get; set; }
@@ -169,20 +139,12 @@ namespace AjaxControlToolkit
 
         public void Add(T item) { List.Add(item); }
 
-        public void Remove(T item) { List.Remove(item); }
-
-        public int IndexOf(T item) { return List.IndexOf(item); }
-
         protected override void OnValidate(object value)
         {
             if (!(value is T)) throw new ArgumentException("Only " + typeof(T).Name + " objects can be added.");
         }
 
         protected override void OnInsertComplete(int index, object value) { _owner.Controls.AddAt(index, (Control)value); }
-
-        protected override void OnRemoveComplete(int index, object value) { _owner.Controls.Remove((Control)value); }
-
-        protected override void OnClearComplete() { _owner.Controls.Clear(); }
     }
 
     /// <summary>Panes, each a header and a content, rendered one under the other.</summary>
@@ -199,18 +161,6 @@ namespace AjaxControlToolkit
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public ChildControlCollection<AccordionPane> Panes { get { return _panes; } }
-
-        public string HeaderCssClass
-        {
-            get { return (string)ViewState["HeaderCssClass"] ?? ""; }
-            set { ViewState["HeaderCssClass"] = value; }
-        }
-
-        public string ContentCssClass
-        {
-            get { return (string)ViewState["ContentCssClass"] ?? ""; }
-            set { ViewState["ContentCssClass"] = value; }
-        }
     }
 
     /// <summary>One accordion pane. Header and Content are instantiated once, when set, into
@@ -262,17 +212,6 @@ namespace AjaxControlToolkit
                 _contentContainer.Controls.Clear();
                 if (value != null) value.InstantiateIn(_contentContainer);
             }
-        }
-
-        protected override void Render(HtmlTextWriter writer)
-        {
-            Accordion owner = Parent as Accordion;
-            if (owner != null)
-            {
-                _headerContainer.CssClass = owner.HeaderCssClass;
-                _contentContainer.CssClass = owner.ContentCssClass;
-            }
-            base.Render(writer);
         }
     }
 

@@ -72,7 +72,7 @@ namespace AjaxControlToolkit
     }
 
     /// <summary>Shows the panel PopupControlID over a grey overlay when the target is clicked
-    /// (client side) or after a request in which Show() was called; Ok/Cancel controls hide it.</summary>
+    /// (client side) or after a request in which Show() was called; the Cancel control hides it.</summary>
     public class ModalPopupExtender : ExtenderControlBase
     {
         private bool _show;
@@ -82,13 +82,6 @@ namespace AjaxControlToolkit
         {
             get { return (string)ViewState["PopupControlID"] ?? ""; }
             set { ViewState["PopupControlID"] = value; }
-        }
-
-        [IDReferenceProperty]
-        public string OkControlID
-        {
-            get { return (string)ViewState["OkControlID"] ?? ""; }
-            set { ViewState["OkControlID"] = value; }
         }
 
         [IDReferenceProperty]
@@ -104,17 +97,8 @@ namespace AjaxControlToolkit
             set { ViewState["BackgroundCssClass"] = value; }
         }
 
-        public bool DropShadow
-        {
-            get { return ViewState["DropShadow"] is bool && (bool)ViewState["DropShadow"]; }
-            set { ViewState["DropShadow"] = value; }
-        }
-
         /// <summary>Shows the popup when the page of this request loads.</summary>
         public void Show() { _show = true; }
-
-        /// <summary>Cancels a Show() of this request: the popup stays hidden.</summary>
-        public void Hide() { _show = false; }
 
         protected override void OnPreRender(EventArgs e)
         {
@@ -128,10 +112,8 @@ namespace AjaxControlToolkit
         {
             return "ActStub.modal(" + Js(ClientID) + ",{target:" + Js(target)
                 + ",popup:" + Js(ClientIdOf(PopupControlID, "PopupControlID"))
-                + ",ok:" + Js(ClientIdOf(OkControlID, "OkControlID"))
                 + ",cancel:" + Js(ClientIdOf(CancelControlID, "CancelControlID"))
                 + ",bg:" + Js(BackgroundCssClass)
-                + ",shadow:" + (DropShadow ? "true" : "false")
                 + ",show:" + (_show ? "true" : "false") + "});";
         }
     }
@@ -218,13 +200,6 @@ namespace AjaxControlToolkit
             set { ViewState["Maximum"] = value; }
         }
 
-        /// <summary>Width of the target in pixels (0: unchanged).</summary>
-        public int Width
-        {
-            get { return ViewState["Width"] is int ? (int)ViewState["Width"] : 0; }
-            set { ViewState["Width"] = value; }
-        }
-
         private string Num(string key)
         {
             return ViewState[key] is double ? ((double)ViewState[key]).ToString("R", CultureInfo.InvariantCulture) : "null";
@@ -232,7 +207,7 @@ namespace AjaxControlToolkit
 
         protected override string StartupScript(string target)
         {
-            return "ActStub.updown(" + Js(target) + "," + Num("Minimum") + "," + Num("Maximum") + "," + Width + ");";
+            return "ActStub.updown(" + Js(target) + "," + Num("Minimum") + "," + Num("Maximum") + ");";
         }
     }
 
@@ -257,8 +232,7 @@ A.modal = function(id, o){
   A.mp[id] = o;
   var p = $(o.popup); if (p) p.style.display = 'none';
   on($(o.target), 'click', function(e){ e.preventDefault(); A.show(id); });
-  var close = function(e){ e.preventDefault(); A.hide(id); };
-  on($(o.ok), 'click', close); on($(o.cancel), 'click', close);
+  on($(o.cancel), 'click', function(e){ e.preventDefault(); A.hide(id); });
   if (o.show) A.show(id);
 };
 A.show = function(id){
@@ -278,7 +252,6 @@ A.show = function(id){
   s.position = 'fixed'; s.zIndex = '10001'; s.left = '50%'; s.top = '50%';
   s.transform = 'translate(-50%,-50%)'; s.maxHeight = '95%'; s.overflow = 'auto'; s.display = 'block';
   if (transparent(getComputedStyle(p).backgroundColor)) s.backgroundColor = '#fff';
-  if (o.shadow) s.boxShadow = '5px 5px 8px #333';
 };
 A.hide = function(id){
   var o = A.mp[id], p = o && $(o.popup), bg = $(id + '_backgroundElement');
@@ -308,9 +281,8 @@ A.calendar = function(id, fmt){
     d.style.display = 'none';
   });
 };
-A.updown = function(id, min, max, w){
+A.updown = function(id, min, max){
   var t = $(id); if (!t) return;
-  if (w) t.style.width = w + 'px';
   function button(text, step, suffix){
     var b = document.createElement('input'); b.type = 'button'; b.value = text; b.id = id + suffix;
     on(b, 'click', function(){

@@ -3,10 +3,8 @@
 // names and their Fields, and those decide which tables and columns are shown (HTML table), written as text
 // lines (a plain PDF 1.4 in Helvetica) or as tab-separated UTF-8 text ("Excel").
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Data;
 using System.Globalization;
 using System.IO;
@@ -37,32 +35,14 @@ namespace Microsoft.Reporting.WebForms
     public sealed class ReportDataSource
     {
         public ReportDataSource() { }
-        public ReportDataSource(string name) { Name = name; }
         public ReportDataSource(string name, DataTable dataSourceValue) { Name = name; Value = dataSourceValue; }
-        public ReportDataSource(string name, object dataSourceValue) { Name = name; Value = dataSourceValue; }
         public string Name { get; set; }
-        /// <summary>DataTable, DataView, DataSet (first table) or any IEnumerable of objects (public properties are columns).</summary>
+        /// <summary>A DataTable (the only kind the callers pass).</summary>
         public object Value { get; set; }
 
         internal DataTable ToTable()
         {
-            if (Value == null) return new DataTable(Name);
-            if (Value is DataTable) return (DataTable)Value;
-            if (Value is DataView) return ((DataView)Value).ToTable();
-            if (Value is DataSet) return ((DataSet)Value).Tables.Count > 0 ? ((DataSet)Value).Tables[0] : new DataTable(Name);
-            var t = new DataTable(Name);
-            var items = Value is IEnumerable && !(Value is string) ? ((IEnumerable)Value).Cast<object>().ToList() : new List<object> { Value };
-            PropertyDescriptorCollection props = null;
-            foreach (var item in items)
-            {
-                if (props == null)
-                {
-                    props = TypeDescriptor.GetProperties(item);
-                    foreach (PropertyDescriptor p in props) t.Columns.Add(p.Name, typeof(object));
-                }
-                t.Rows.Add(props.Cast<PropertyDescriptor>().Select(p => p.GetValue(item) ?? DBNull.Value).ToArray());
-            }
-            return t;
+            return Value == null ? new DataTable(Name) : (DataTable)Value;
         }
     }
 
@@ -94,7 +74,6 @@ namespace Microsoft.Reporting.WebForms
     public sealed class LocalReport
     {
         private string reportPath, definition, displayName;
-        private readonly Dictionary<string, string> subDefinitions = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public LocalReport() { DataSources = new ReportDataSourceCollection(); }
 
@@ -121,14 +100,6 @@ namespace Microsoft.Reporting.WebForms
 
         public void LoadReportDefinition(Stream report) { LoadReportDefinition(new StreamReader(report, Encoding.UTF8, true)); }
         public void LoadReportDefinition(TextReader report) { definition = report.ReadToEnd(); }
-        public void LoadSubreportDefinition(string reportName, Stream report)
-        { subDefinitions[reportName] = new StreamReader(report, Encoding.UTF8, true).ReadToEnd(); }
-
-        public byte[] Render(string format)
-        {
-            string m, e, x; string[] s; Warning[] w;
-            return Render(format, null, out m, out e, out x, out s, out w);
-        }
 
         public byte[] Render(string format, string deviceInfo, out string mimeType, out string encoding,
                              out string fileNameExtension, out string[] streams, out Warning[] warnings)
@@ -214,8 +185,8 @@ namespace Microsoft.Reporting.WebForms
             foreach (var sub in Elements(doc.DocumentElement, "Subreport"))
             {
                 string subName = Elements(sub, "ReportName").Select(e => e.InnerText.Trim()).FirstOrDefault() ?? sub.GetAttribute("Name");
-                string subXml, dummy;
-                if (!subDefinitions.TryGetValue(subName, out subXml) && baseDir != null)
+                string subXml = null, dummy;
+                if (baseDir != null)
                     subXml = LoadFile(Path.Combine(baseDir, subName.Replace('\\', '/') + (Path.HasExtension(subName) ? "" : ".rdlc")), out dummy);
                 var names = new List<string>();
                 if (subXml != null)
@@ -365,13 +336,6 @@ namespace Microsoft.Reporting.WebForms
                 }
                 return localReport;
             }
-        }
-
-        public void Reset()
-        {
-            var session = HttpContext.Current != null ? HttpContext.Current.Session : null;
-            if (session != null && stateKey != null) session.Remove(stateKey);
-            localReport = null; stateKey = null;
         }
 
         protected override HtmlTextWriterTag TagKey { get { return HtmlTextWriterTag.Div; } }

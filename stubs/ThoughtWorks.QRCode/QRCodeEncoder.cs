@@ -25,8 +25,6 @@ namespace ThoughtWorks.QRCode.Codec
             QRCodeErrorCorrect = ERROR_CORRECTION.M;
             QRCodeScale = 4;
             QRCodeVersion = 7;
-            QRCodeBackgroundColor = Color.White;
-            QRCodeForegroundColor = Color.Black;
         }
 
         /// <summary>Recorded only: QRCoder picks the segment mode (numeric/alphanumeric/byte) from the text.</summary>
@@ -37,10 +35,6 @@ namespace ThoughtWorks.QRCode.Codec
         public int QRCodeVersion { get; set; }
         /// <summary>Pixels per module.</summary>
         public int QRCodeScale { get; set; }
-        public Color QRCodeBackgroundColor { get; set; }
-        public Color QRCodeForegroundColor { get; set; }
-
-        public Bitmap Encode(string content) { return Encode(content, Encoding.UTF8); }
 
         public Bitmap Encode(string content, Encoding encoding)
         {
@@ -56,12 +50,11 @@ namespace ThoughtWorks.QRCode.Codec
             int scale = Math.Max(1, QRCodeScale), size = matrix.Count;
             var bitmap = new Bitmap(size * scale, size * scale);
             using (var g = Graphics.FromImage(bitmap))
-            using (var dark = new SolidBrush(QRCodeForegroundColor))
             {
-                g.Clear(QRCodeBackgroundColor);
+                g.Clear(Color.White);
                 for (int y = 0; y < size; y++)
                     for (int x = 0; x < size; x++)
-                        if (matrix[y][x]) g.FillRectangle(dark, x * scale, y * scale, scale, scale);
+                        if (matrix[y][x]) g.FillRectangle(Brushes.Black, x * scale, y * scale, scale, scale);
             }
             data.Dispose();
             return bitmap;
