@@ -24,14 +24,11 @@ namespace BririRen.galnorel.sistema.clases
             string Error = "";
             string Instruccion = "";
             string InstruccionDesglose = "";
-            long IdNumerico;
             int NumeroCopias;
 
             Documento = (Documento ?? "").ToLower();
             if (Puerto == null || Puerto.Trim() == "")
                 return "No se ha configurado el puerto de la impresora (PuertoImpresora).";
-            if (!long.TryParse(Id, out IdNumerico))
-                return "El Id indicado no es valido.";
             if (!int.TryParse(Copias, out NumeroCopias) || NumeroCopias < 1)
                 NumeroCopias = 1;
 
@@ -70,11 +67,6 @@ namespace BririRen.galnorel.sistema.clases
                     return "No existe el documento " + Documento + " " + Id + ".";
                 Desglose = InstruccionDesglose == "" ? new DataTable() : Acceso.RegistroConsultado(InstruccionDesglose);
                 Empresa = Acceso.DatosEmpresa(Session["Usuario"].ToString());
-                foreach (string Columna in new string[] { "Contrasena", "ContrasenaCertificado", "ClavePrivada" })
-                {
-                    if (Empresa.Columns.Contains(Columna))
-                        Empresa.Columns.Remove(Columna);
-                }
 
                 string Ticket = ArmarTicket(out Error, Formatos, Encabezado.Rows[0], Desglose, Empresa.Rows.Count > 0 ? Empresa.Rows[0] : null);
                 if (Error != "")

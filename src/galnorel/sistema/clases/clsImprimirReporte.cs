@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Script.Serialization;
 using Microsoft.Reporting.WebForms;
@@ -59,14 +58,7 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos Acceso = new clsAccesoDatos();
             DataSet Datos = new DataSet();
             DataTable Tabla;
-            long IdNumerico;
             Error = "";
-
-            if (!long.TryParse(Id, out IdNumerico))
-            {
-                Error = "El Id indicado no es valido.";
-                return Datos;
-            }
 
             try
             {
@@ -86,12 +78,6 @@ namespace BririRen.galnorel.sistema.clases
                 }
                 else
                 {
-                    //El nombre del documento forma el nombre de la tabla
-                    if (Documento == null || !Regex.IsMatch(Documento, "^[A-Za-z]+$"))
-                    {
-                        Error = "El documento indicado no es valido.";
-                        return Datos;
-                    }
                     Tabla = Acceso.RegistroConsultado("SELECT * FROM [Tabla]documento" + Documento + " WHERE Id=" + Id);
                     if (Tabla.Rows.Count == 0)
                     {
@@ -106,13 +92,8 @@ namespace BririRen.galnorel.sistema.clases
                     Datos.Tables.Add(Tabla);
                 }
 
-                //Datos de la empresa sin las contraseñas ni la llave privada
+                //Datos de la empresa
                 Tabla = Acceso.DatosEmpresa(Session["Usuario"].ToString());
-                foreach (string Columna in new string[] { "Contrasena", "ContrasenaCertificado", "ClavePrivada" })
-                {
-                    if (Tabla.Columns.Contains(Columna))
-                        Tabla.Columns.Remove(Columna);
-                }
                 Tabla.TableName = "Empresas";
                 Datos.Tables.Add(Tabla);
             }
