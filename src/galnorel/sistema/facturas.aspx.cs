@@ -116,20 +116,20 @@ namespace BririRen.galnorel.sistema
             string Error, Folio;
 
             //Datos del emisor (la empresa) y del receptor (el cliente)
-            DataRow E = ObjAcceso.DatosEmpresa(Session["Usuario"].ToString()).Rows[0];
-            DataRow R = ObjClientes.Seleccionar(CmbCliente.SelectedValue).Rows[0];
+            DataRow Emisor = ObjAcceso.DatosEmpresa(Session["Usuario"].ToString()).Rows[0];
+            DataRow Receptor = ObjClientes.Seleccionar(CmbCliente.SelectedValue).Rows[0];
             int Conceptos = ObjFacturas.ListarArticulo(VarTabla.Value, FolioAux).Rows.Count;
-            string LugarExpedicion = E["Municipio"] + ", " + E["Estado"];
+            string LugarExpedicion = Emisor["Municipio"] + ", " + Emisor["Estado"];
 
             if (Session["ServicioContratado"].ToString().Contains("CFDI"))
                 Comprobar = ObjFacturas.ComprobarDocumentoCFDI(Version, TxtSerie.Text, TxtFolio.Text, out Folio, TxtFecha.Text, CmbFormaDePago.SelectedValue,
-                    D(E, "Rfc"), D(E, "RazonSocial"), D(E, "Calle"), D(E, "Municipio"), D(E, "Estado"), D(E, "Pais"), D(E, "CodigoPostal"), D(E, "Pais"),
-                    D(R, "Rfc"), D(R, "Pais"), D(R, "Correo"), Conceptos, CmbTipoTimbrado.SelectedValue, LugarExpedicion, D(E, "RegimenFiscal"),
-                    D(R, "MetodoDePago"), D(R, "NumCtaPago"), Listado, FolioAux, ChkInventario.Checked, false);
+                    Dato(Emisor, "Rfc"), Dato(Emisor, "RazonSocial"), Dato(Emisor, "Calle"), Dato(Emisor, "Municipio"), Dato(Emisor, "Estado"), Dato(Emisor, "Pais"), Dato(Emisor, "CodigoPostal"), Dato(Emisor, "Pais"),
+                    Dato(Receptor, "Rfc"), Dato(Receptor, "Pais"), Dato(Receptor, "Correo"), Conceptos, CmbTipoTimbrado.SelectedValue, LugarExpedicion, Dato(Emisor, "RegimenFiscal"),
+                    Dato(Receptor, "MetodoDePago"), Dato(Receptor, "NumCtaPago"), Listado, FolioAux, ChkInventario.Checked, false);
             else
                 Comprobar = ObjFacturas.ComprobarDocumentoCBB(Version, TxtSerie.Text, TxtFolio.Text, out Folio, TxtFecha.Text,
-                    D(E, "Rfc"), D(E, "RazonSocial"), D(E, "Calle"), D(E, "Municipio"), D(E, "Estado"), D(E, "Pais"), D(E, "CodigoPostal"),
-                    D(R, "Rfc"), Conceptos, Listado, FolioAux, ChkInventario.Checked, false);
+                    Dato(Emisor, "Rfc"), Dato(Emisor, "RazonSocial"), Dato(Emisor, "Calle"), Dato(Emisor, "Municipio"), Dato(Emisor, "Estado"), Dato(Emisor, "Pais"), Dato(Emisor, "CodigoPostal"),
+                    Dato(Receptor, "Rfc"), Conceptos, Listado, FolioAux, ChkInventario.Checked, false);
 
             if (Comprobar != "Correcto")
             {
@@ -137,19 +137,19 @@ namespace BririRen.galnorel.sistema
                 return;
             }
 
-            DataRow T = ObjFacturas.CalcularTotales(VarTabla.Value, FolioAux).Rows[0];
-            ObjFacturas.Agregar(out Error, "", "Porcentaje", D(R, "PrecioPreferente"), D(R, "Correo"), Version, "", "", "", "", "", D(E, "Telefono"), D(R, "Telefono"), "",
-                TxtSerie.Text, Folio, TxtFecha.Text, CmbFormaDePago.SelectedValue, TxtCondicionesDePago.Text, Convert.ToDouble(T["Importes"]), Convert.ToDouble(T["Descuento"]), "",
-                Convert.ToDouble(TxtTipoCambio.Text), CmbMoneda.SelectedValue, Convert.ToDouble(T["Total"]), D(R, "MetodoDePago"), Listado == "Credito" ? "egreso" : "ingreso",
-                D(E, "Rfc"), D(E, "RazonSocial"), D(E, "Calle"), D(E, "NoExterior"), D(E, "NoInterior"), D(E, "Colonia"), D(E, "Localidad"), D(E, "Referencia"),
-                D(E, "Municipio"), D(E, "Estado"), D(E, "Pais"), D(E, "CodigoPostal"),
-                D(E, "Calle"), D(E, "NoExterior"), D(E, "NoInterior"), D(E, "Colonia"), D(E, "Localidad"), D(E, "Referencia"),
-                D(E, "Municipio"), D(E, "Estado"), D(E, "Pais"), D(E, "CodigoPostal"),
-                "", D(R, "Codigo"), D(R, "Rfc"), D(R, "RazonSocial"), D(R, "NombreEmpresa"), D(R, "Calle"), D(R, "NoExterior"), D(R, "NoInterior"), D(R, "Colonia"),
-                D(R, "Localidad"), D(R, "Referencia"), D(R, "Municipio"), D(R, "Estado"), D(R, "Pais"), D(R, "CodigoPostal"),
+            DataRow Totales = ObjFacturas.CalcularTotales(VarTabla.Value, FolioAux).Rows[0];
+            ObjFacturas.Agregar(out Error, "", "Porcentaje", Dato(Receptor, "PrecioPreferente"), Dato(Receptor, "Correo"), Version, "", "", "", "", "", Dato(Emisor, "Telefono"), Dato(Receptor, "Telefono"), "",
+                TxtSerie.Text, Folio, TxtFecha.Text, CmbFormaDePago.SelectedValue, TxtCondicionesDePago.Text, Convert.ToDouble(Totales["Importes"]), Convert.ToDouble(Totales["Descuento"]), "",
+                Convert.ToDouble(TxtTipoCambio.Text), CmbMoneda.SelectedValue, Convert.ToDouble(Totales["Total"]), Dato(Receptor, "MetodoDePago"), Listado == "Credito" ? "egreso" : "ingreso",
+                Dato(Emisor, "Rfc"), Dato(Emisor, "RazonSocial"), Dato(Emisor, "Calle"), Dato(Emisor, "NoExterior"), Dato(Emisor, "NoInterior"), Dato(Emisor, "Colonia"), Dato(Emisor, "Localidad"), Dato(Emisor, "Referencia"),
+                Dato(Emisor, "Municipio"), Dato(Emisor, "Estado"), Dato(Emisor, "Pais"), Dato(Emisor, "CodigoPostal"),
+                Dato(Emisor, "Calle"), Dato(Emisor, "NoExterior"), Dato(Emisor, "NoInterior"), Dato(Emisor, "Colonia"), Dato(Emisor, "Localidad"), Dato(Emisor, "Referencia"),
+                Dato(Emisor, "Municipio"), Dato(Emisor, "Estado"), Dato(Emisor, "Pais"), Dato(Emisor, "CodigoPostal"),
+                "", Dato(Receptor, "Codigo"), Dato(Receptor, "Rfc"), Dato(Receptor, "RazonSocial"), Dato(Receptor, "NombreEmpresa"), Dato(Receptor, "Calle"), Dato(Receptor, "NoExterior"), Dato(Receptor, "NoInterior"), Dato(Receptor, "Colonia"),
+                Dato(Receptor, "Localidad"), Dato(Receptor, "Referencia"), Dato(Receptor, "Municipio"), Dato(Receptor, "Estado"), Dato(Receptor, "Pais"), Dato(Receptor, "CodigoPostal"),
                 "", "", "", "", "", "", "", "", "", "", "", "", "",
-                Convert.ToDouble(T["ImpuestosRetenidos"]), Convert.ToDouble(T["ImpuestosTrasladados"]), VarTabla.Value, FolioAux, D(R, "NumCtaPago"),
-                LugarExpedicion, D(E, "RegimenFiscal"), Listado, "", CmbTipoTimbrado.SelectedValue, ChkInventario.Checked, Desglosar, CmbCliente.SelectedValue);
+                Convert.ToDouble(Totales["ImpuestosRetenidos"]), Convert.ToDouble(Totales["ImpuestosTrasladados"]), VarTabla.Value, FolioAux, Dato(Receptor, "NumCtaPago"),
+                LugarExpedicion, Dato(Emisor, "RegimenFiscal"), Listado, "", CmbTipoTimbrado.SelectedValue, ChkInventario.Checked, Desglosar, CmbCliente.SelectedValue);
 
             if (Error != "")
                 LblError.Text = Error;
@@ -158,10 +158,10 @@ namespace BririRen.galnorel.sistema
         } //BtnGuardar_Click
 
         //El valor de un campo como texto
-        private static string D(DataRow Registro, string Campo)
+        private static string Dato(DataRow Registro, string Campo)
         {
             return Registro[Campo].ToString();
-        } //D
+        } //Dato
 
         protected void BtnCancelar_Click(object sender, EventArgs e)
         {

@@ -73,7 +73,6 @@
             <asp:TableRow runat="server"><asp:TableCell runat="server">Comentarios:</asp:TableCell><asp:TableCell runat="server"><asp:TextBox ID="TxtComentarios" runat="server" /></asp:TableCell></asp:TableRow>
         </asp:Table>
         <asp:Button ID="BtnGuardarTicket" runat="server" Text="Guardar" OnClick="LnkGuardar_Click" />
-        <asp:Button ID="BtnCancelarTicket" runat="server" Text="Cancelar" />
     </asp:Panel>
 
     <asp:GridView ID="Grilla" runat="server" AutoGenerateColumns="False" OnRowCommand="AccionGrilla">
