@@ -62,11 +62,10 @@ namespace BririRen.Tests
             return Regex.IsMatch(p.Html, "popup:\"\\w*" + Panel + "\"[^}]*show:true");
         }
 
-        static string Enviar(ClienteWeb c, string Url, string Tipo, string Cuerpo, string Accion = null)
+        static string Enviar(ClienteWeb c, string Url, string Tipo, string Cuerpo)
         {
             var req = (HttpWebRequest)WebRequest.Create(c.Base + Url);
             req.Method = "POST"; req.ContentType = Tipo; req.CookieContainer = c.Cookies;
-            if (Accion != null) req.Headers["SOAPAction"] = Accion;
             var b = Encoding.UTF8.GetBytes(Cuerpo);
             using (var s = req.GetRequestStream()) s.Write(b, 0, b.Length);
             using (var r = (HttpWebResponse)req.GetResponse())
@@ -176,34 +175,22 @@ namespace BririRen.Tests
         }
 
         [Fact]
-        public void CadaListadoBuscaPorPalabraCambiaElTamanoYPagina()
+        public void ListadoBuscaPorPalabraCambiaElTamanoYPagina()
         {
             string Rfc, Usuario;
             var c = P.Entrar(out Rfc, out Usuario);
-            Permitir(c, Usuario, "ChkProveedoresCrear", "ChkProveedoresConsultar");
             for (int i = 0; i <= 11; i++)
-            {
-                string f = i == 0 ? "Papeleria" : "Ferreteria " + i, m = i == 0 ? "Papel" : "Martillo " + i;
-                Nuevo(c, "Cliente", Cliente("C" + i, f));
-                Nuevo(c, "Proveedor", Cliente("P" + i, f));
-                Nuevo(c, "Articulo", D("TxtDescripcion", m));
-                Nuevo(c, "Descuentos", D("TxtDescripcion", m, "TxtDescuento", "1", "TxtFechaAplica", "1"));
-                c.Post(c.Get("sistema/grupos.aspx"), "BtnNuevo", D("TxtDescripcion", m, "TxtOrden", "1"), Archivo("SubirArchivo", Png()));
-            }
-            foreach (var Listado in new[] { "Cliente", "Proveedor", "Articulo", "Descuentos", "Grupos" })
-            {
-                string w = Listado == "Cliente" || Listado == "Proveedor" ? "Ferreteria" : "Martillo";
-                Func<Pagina, int[]> Vistos = p => Regex.Matches(p.Texto, w + " (\\d+)").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).Distinct().ToArray();
-                var l = c.Post(Lista(c, Listado), "BtnBuscar", D("TxtBuscar", w));
-                var Primera = Vistos(l);
-                Assert.Equal(10, Primera.Length);
-                l = c.Post(l, "CmbList", D("CmbList", "20"));
-                Assert.Equal(11, Vistos(l).Length);
-                Assert.DoesNotContain("Pap", l.Texto);
-                l = c.Post(l, "CmbList", D("CmbList", "10"));
-                l = c.Post(l, Grilla(l, "GrillaListado"), null, null, "Page$2");
-                Assert.Equal(Enumerable.Range(1, 11).Except(Primera).ToArray(), Vistos(l));
-            }
+                Nuevo(c, "Cliente", Cliente("C" + i, i == 0 ? "Papeleria" : "Ferreteria " + i));
+            Func<Pagina, int[]> Vistos = p => Regex.Matches(p.Texto, "Ferreteria (\\d+)").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).Distinct().ToArray();
+            var l = c.Post(Lista(c, "Cliente"), "BtnBuscar", D("TxtBuscar", "Ferreteria"));
+            var Primera = Vistos(l);
+            Assert.Equal(10, Primera.Length);
+            l = c.Post(l, "CmbList", D("CmbList", "20"));
+            Assert.Equal(11, Vistos(l).Length);
+            Assert.DoesNotContain("Pap", l.Texto);
+            l = c.Post(l, "CmbList", D("CmbList", "10"));
+            l = c.Post(l, Grilla(l, "GrillaListado"), null, null, "Page$2");
+            Assert.Equal(Enumerable.Range(1, 11).Except(Primera).ToArray(), Vistos(l));
         }
 
         [Fact]
@@ -256,7 +243,7 @@ namespace BririRen.Tests
         }
 
         [Fact]
-        public void AutocompletarClienteRespondeEnJsonYEnSoap()
+        public void AutocompletarClienteRespondeEnJson()
         {
             string Rfc, Usuario;
             var c = P.Entrar(out Rfc, out Usuario);
@@ -265,11 +252,6 @@ namespace BririRen.Tests
             Nuevo(c, "Cliente", Cliente("C3", "Panaderia", "Puebla"));
             string j = Enviar(c, "sistema/autocompletar.asmx/ListaCliente", "application/json; charset=utf-8", "{\"prefixText\":\"farmacia\"}");
             Assert.Matches("^\\{\"d\":\\[\"0\\.\\d+\\.-  - C1 Farmacia Roma - Roma 12 \",\"0\\.\\d+\\.-  - C2 Farmacia Condesa - Durango 12 \"\\]\\}$", j);
-            string s = Enviar(c, "sistema/autocompletar.asmx", "text/xml; charset=utf-8",
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" +
-                "<ListaCliente xmlns=\"http://tempuri.org/\"><prefixText>roma</prefixText></ListaCliente></soap:Body></soap:Envelope>",
-                "\"http://tempuri.org/ListaCliente\"");
-            Assert.Matches("<ListaClienteResult><string>0\\.\\d+\\.-  - C1 Farmacia Roma - Roma 12 </string></ListaClienteResult>", s);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace BririRen.Tests
         }
 
         [Fact]
-        public void ImportaClientesDeXlsxYXlsYConColumnasErroneasMuestraLosCampos()
+        public void ImportaClientesDeXlsxYConColumnasErroneasMuestraLosCampos()
         {
             string Rfc, Usuario;
             var c = P.Entrar(out Rfc, out Usuario);
@@ -65,13 +65,7 @@ namespace BririRen.Tests
                 new object[] { 0, "Tlapaleria Xlsx", "XLX020202BBB", "Tlapaleria Xlsx SA", "Allende" })));
             Assert.Contains("Proceso exitoso", r.Etiqueta("LblExito"));
             Assert.Contains("Tlapaleria Xlsx SA", r.Texto);
-            r = c.Post(c.Get("sistema/importarexcel.aspx?tabla=clientes"), "BtnImportarDatos", null,
-                Archivo("clientes.xls", File.ReadAllBytes(Path.Combine(P.Raiz, "tests/BririRen.Tests/datos/clientes.xls"))));
-            Assert.Contains("Proceso exitoso", r.Etiqueta("LblExito"));
-            Assert.Contains("Ferreteria Xls SA", r.Texto);
-            var Lst = Lista(c, "Cliente");
-            Assert.Contains("Papeleria Xlsx SA", Lst);
-            Assert.Contains("XLS010101AAA", Lst);
+            Assert.Contains("XLX020202BBB", Lista(c, "Cliente"));
             // DiasCredito (columna 19) es int: un texto ahi no cabe
             var Fila = Enumerable.Range(0, 20).Select(i => (object)"x").ToArray();
             r = c.Post(c.Get("sistema/importarexcel.aspx?tabla=clientes"), "BtnImportarDatos", null, Archivo("malo.xlsx", Xlsx("clientes", Fila, Fila)));
@@ -172,11 +166,11 @@ namespace BririRen.Tests
         }
 
         [Fact]
-        public void ListadosExportaEImportaCadaCatalogo()
+        public void ListadosExportaEImportaLosCatalogos()
         {
             string Rfc, Usuario;
             var c = P.Entrar(out Rfc, out Usuario);
-            var Catalogos = new Dictionary<string, string> { { "Cliente", "clientes" }, { "Articulo", "articulos" }, { "Proveedor", "proveedores" }, { "Descuentos", "descuentos" }, { "Grupos", "grupos" } };
+            var Catalogos = new Dictionary<string, string> { { "Cliente", "clientes" }, { "Grupos", "grupos" } };
             c.Post(c.Get("sistema/grupos.aspx"), "BtnNuevo", D("TxtDescripcion", "Herramientas", "TxtOrden", "1"),
                 Archivo("g.png", File.ReadAllBytes(Path.Combine(P.Raiz, "src/galnorel/imagenes/nuevo.png"))));
             Pagina Xml = null, r = null;

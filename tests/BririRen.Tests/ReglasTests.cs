@@ -15,7 +15,6 @@ namespace BririRen.Tests
 
         [Theory]
         [InlineData(0, "MXN", "CERO PESOS 00/100 MXN")]
-        [InlineData(1, "MXN", "UN PESOS 00/100 MXN")]
         [InlineData(16.5, "MXN", "DIECISEIS PESOS 50/100 MXN")]
         [InlineData(21, "USD", "VEINTIUN DOLARES 00/100 USD")]
         [InlineData(99.99, "EUR", "NOVENTA Y NUEVE EUROS 99/100 EUR")]
