@@ -28,7 +28,7 @@ namespace BririRen.galnorel.sistema.clases
         /// </summary>
         /// <param name="InstruccionSQL">Instruccion SQL a ejecutar en el motor de base de datos</param>
         /// <returns>Resultado de la instruccion es retornada como una tabla</returns>
-        public DataTable RegistroConsultado(string InstruccionSQL)
+        public DataTable RegistroConsultado(string InstruccionSQL, params SqlParameter[] Parametros)
         {
             try { InstruccionSQL = InstruccionSQL.Replace("[Tabla]", Session["Rfc"].ToString() + Session["Sucursal"].ToString()); }
             catch { LlenarSession(""); }
@@ -36,6 +36,7 @@ namespace BririRen.galnorel.sistema.clases
             SqlConnection ConexionBD = new SqlConnection(this.ConexionBD());
             SqlCommand MiComando = new SqlCommand(InstruccionSQL, ConexionBD);
             MiComando.CommandType = CommandType.Text;            
+            MiComando.Parameters.AddRange(Parametros);
             try
             {
                 SqlDataAdapter MiAdapatador = new SqlDataAdapter(MiComando);
@@ -61,7 +62,7 @@ namespace BririRen.galnorel.sistema.clases
         /// <param name="InstruccionSQL">Instruccion SQL a ejecutar en el motor de base de datos</param>
         /// <param name="Tabla">Nombre de la tabla donde fue afectado el registro</param>
         /// <returns>Resultado de la instruccion. Si se indico el nombre de la tabla el valor de la llave primaria es devuelto, de lo contrario una cadena vacia</returns>
-        public string RegistroModificado(string InstruccionSQL, string Tabla="")
+        public string RegistroModificado(string InstruccionSQL, string Tabla="", params SqlParameter[] Parametros)
         {
             try { InstruccionSQL = InstruccionSQL.Replace("[Tabla]", Session["Rfc"].ToString() + Session["Sucursal"].ToString()); }
             catch { LlenarSession(""); }
@@ -69,12 +70,13 @@ namespace BririRen.galnorel.sistema.clases
             SqlConnection ConexionBD = new SqlConnection(this.ConexionBD());
             SqlCommand MiComando = new SqlCommand(InstruccionSQL, ConexionBD);
             MiComando.CommandType = CommandType.Text;
+            MiComando.Parameters.AddRange(Parametros);
             try
             {
                 ConexionBD.Open();
                 MiComando.ExecuteNonQuery();
                 if (Tabla != "")
-                    Tabla = DatoTablas("SELECT IDENT_CURRENT('" + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla + "')");
+                    Tabla = new SqlCommand("SELECT @@IDENTITY", ConexionBD).ExecuteScalar().ToString();
                 return Tabla;
             }
             catch (Exception ex)
@@ -140,7 +142,7 @@ namespace BririRen.galnorel.sistema.clases
                 ConexionBD.Open();
                 MiComando.ExecuteNonQuery();
                 if (Tabla != "")
-                    Tabla = DatoTablas("SELECT IDENT_CURRENT('" + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla + "')");
+                    Tabla = new SqlCommand("SELECT @@IDENTITY", ConexionBD).ExecuteScalar().ToString();
                 return Tabla;
             }
             catch (Exception ex)
@@ -229,7 +231,7 @@ namespace BririRen.galnorel.sistema.clases
         /// </summary>
         /// <param name="InstruccionSQL">Instruccion SQL a ejecutar en el motor de base de datos</param>
         /// <returns>Valor de la primera columna del primer registro, o "Error" si no hubo resultado</returns>
-        public string DatoTablas(string InstruccionSQL)
+        public string DatoTablas(string InstruccionSQL, params SqlParameter[] Parametros)
         {
             try { InstruccionSQL = InstruccionSQL.Replace("[Tabla]", Session["Rfc"].ToString() + Session["Sucursal"].ToString()); }
             catch { LlenarSession(""); }
@@ -237,6 +239,7 @@ namespace BririRen.galnorel.sistema.clases
             SqlConnection ConexionBD = new SqlConnection(this.ConexionBD());
             SqlCommand MiComando = new SqlCommand(InstruccionSQL, ConexionBD);
             MiComando.CommandType = CommandType.Text;
+            MiComando.Parameters.AddRange(Parametros);
             try
             {
                 SqlDataAdapter MiAdapatador = new SqlDataAdapter(MiComando);

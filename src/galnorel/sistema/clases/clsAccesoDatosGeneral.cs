@@ -29,12 +29,13 @@ namespace BririRen.galnorel.sistema.clases
         /// devuelve una clase de tipo dataTable con 
         /// la información obtenida.
         /// </summary>
-        public DataTable RegistroConsultado(out string Error, string InstruccionSQL)
+        public DataTable RegistroConsultado(out string Error, string InstruccionSQL, params SqlParameter[] Parametros)
         {
             SqlConnection ConexionSql = new SqlConnection(
                                                     ConfigurationManager.ConnectionStrings["l15ConexionBDGeneral"].ConnectionString);
             SqlCommand ComandoSql = new SqlCommand(InstruccionSQL, ConexionSql);
             ComandoSql.CommandType = CommandType.Text;
+            ComandoSql.Parameters.AddRange(Parametros);
             Error = "";
             try
             {
@@ -71,19 +72,20 @@ namespace BririRen.galnorel.sistema.clases
         /// la tabla afectada, el cual retorna
         /// el Id del registro.
         /// </summary>
-        public string RegistroModificado(out string Error, string InstruccionSQL, string Tabla = "")
+        public string RegistroModificado(out string Error, string InstruccionSQL, string Tabla = "", params SqlParameter[] Parametros)
         {
             SqlConnection ConexionSql = new SqlConnection(
                                                     ConfigurationManager.ConnectionStrings["l15ConexionBDGeneral"].ConnectionString);
             SqlCommand ComandoSql = new SqlCommand(InstruccionSQL, ConexionSql);
             ComandoSql.CommandType = CommandType.Text;
+            ComandoSql.Parameters.AddRange(Parametros);
             Error = "";
             try
             {
                 ConexionSql.Open();
                 ComandoSql.ExecuteNonQuery();
                 if (Tabla != "")
-                    Tabla = DatoTablas(out Error, "SELECT IDENT_CURRENT('" + (Tabla ?? "").Replace("'", "''") + "')");
+                    Tabla = new SqlCommand("SELECT @@IDENTITY", ConexionSql).ExecuteScalar().ToString();
                 return Tabla;
             }
             catch (Exception ex)
@@ -192,12 +194,13 @@ namespace BririRen.galnorel.sistema.clases
         /// instrucción SQL, que devuelve el resultado en
         /// forma de cadena de texto.
         /// </summary>
-        public string DatoTablas(out string Error, string InstruccionSQL)
+        public string DatoTablas(out string Error, string InstruccionSQL, params SqlParameter[] Parametros)
         {
             SqlConnection ConexionSql = new SqlConnection(
                                                     ConfigurationManager.ConnectionStrings["l15ConexionBDGeneral"].ConnectionString);
             SqlCommand ComandoSql = new SqlCommand(InstruccionSQL, ConexionSql);
             ComandoSql.CommandType = CommandType.Text;
+            ComandoSql.Parameters.AddRange(Parametros);
             Error = "";
             try
             {
