@@ -76,6 +76,35 @@ namespace BririRen.Tests
             Assert.Contains("checked", Regex.Match(u.Html, "<input[^>]*ChkClientesConsultar[^>]*>").Value);
             Assert.DoesNotContain("checked", Regex.Match(u.Html, "<input[^>]*ChkUsuariosConsultar[^>]*>").Value);
             Assert.Equal(Segundo, Entrar(Segundo, "Clave2").Get("sistema/index.aspx").Etiqueta("LblUsuario"));
+            c.Post(Abrir(c, "Usuario", Segundo), "LnkGuardar", D("ctl00$contenido$TxtContrasena", "Cla\\ve2", "TxtConfirmarContrasena", "Cla\\ve2"));
+            Assert.Equal(Segundo, Entrar(Segundo, "Cla\\ve2").Get("sistema/index.aspx").Etiqueta("LblUsuario")); // la diagonal invertida se guarda tal cual
+        }
+
+        [Fact]
+        public void SinPermisoNiSeCreaUnUsuarioNiSeVeOGuardaLaEmpresaHastaQueOtroLoAutoriza()
+        {
+            string Rfc, Usuario;
+            var c = P.Entrar(out Rfc, out Usuario);
+            var d = Entrar(CrearSegundo(c, Usuario), "Clave2");
+            var Autoriza = D("TxtUsuarioPopup", Usuario, "TxtContrasenaPopup", "Clave1");
+            var Tercero = D("ctl00$contenido$TxtUsuario", Usuario + "c", "ctl00$contenido$TxtContrasena", "Clave3", "TxtConfirmarContrasena", "Clave3", "TxtNombre", "Carla Diaz");
+            var r = d.Post(d.Get("sistema/usuarios.aspx?registro=IdNuevo&origen=List"), "LnkGuardar", Tercero);
+            Assert.True(Emergente(r));
+            Assert.Null(Fila(c.Get("sistema/listados.aspx?listado=Usuario"), Usuario + "c"));
+            r = d.Post(d.Post(r, "AceptarPopup", Autoriza), "LnkGuardar", Tercero);
+            Assert.Contains("listados.aspx?listado=Usuario", r.Url);
+            Assert.NotNull(Fila(c.Get("sistema/listados.aspx?listado=Usuario"), Usuario + "c"));
+
+            var e = d.Get(Abrir(c, "Empresa", Rfc).Url);
+            Assert.True(Emergente(e));
+            Assert.Equal("", Valor(e, "TxtCalle"));
+            e = d.Post(e, "LnkGuardar", D("TxtCalle", "Hidalgo"));
+            Assert.True(Emergente(e));
+            Assert.Equal("Juarez", Valor(Abrir(c, "Empresa", Rfc), "TxtCalle"));
+            e = d.Post(e, "AceptarPopup", Autoriza);
+            Assert.Equal("Juarez", Valor(e, "TxtCalle"));
+            d.Post(e, "LnkGuardar", D("TxtCalle", "Hidalgo"));
+            Assert.Equal("Hidalgo", Valor(Abrir(c, "Empresa", Rfc), "TxtCalle"));
         }
 
         [Fact]
@@ -158,6 +187,8 @@ namespace BririRen.Tests
             string Rfc, Usuario;
             var c = P.Entrar(out Rfc, out Usuario);
             c.Post(Abrir(c, "Empresa", Rfc), "LnkGuardar", D("ctl00$contenido$TxtContrasena", "Secreto1"));
+            Assert.DoesNotContain("Secreto1", Abrir(c, "Empresa", Rfc).Html);
+            c.Post(Abrir(c, "Empresa", Rfc), "LnkGuardar", D("TxtCalle", "Reforma")); // sin contrasena se conserva la guardada
             var z = c.Post(c.Get("sistema/listadoconfiguraciones.aspx"), "LinkButton1"); // Respaldar
             Assert.StartsWith("application/zip", z.Tipo);
             using (var Zip = Ionic.Zip.ZipFile.Read(new MemoryStream(z.Bytes)))

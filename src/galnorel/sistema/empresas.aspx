@@ -13,7 +13,6 @@
 <asp:Content ID="Content3" ContentPlaceHolderID="contenido" runat="server">
     <asp:HiddenField ID="VarId" runat="server" />
     <asp:HiddenField ID="VarServicioContratado" runat="server" />
-    <asp:HiddenField ID="varContrasenaCertificado" runat="server" />
     <p>Los campos indicados con * son obligatorios.</p>
     <table>
         <tr><td>RFC *:</td><td><asp:TextBox ID="TxtRFC" runat="server" MaxLength="13" /></td></tr>
@@ -45,7 +44,7 @@
     <h3>Servicio</h3>
     <p>
         <asp:RadioButton ID="OptCFDI" runat="server" GroupName="Servicio" Text="Factura electrónica (CFDI)" />
-        <asp:RadioButton ID="OptCFCBB" runat="server" GroupName="Servicio" Text="Factura con código de barras bidimensional (CBB)" />
+        <asp:RadioButton ID="OptCFCBB" runat="server" GroupName="Servicio" Checked="true" Text="Factura con código de barras bidimensional (CBB)" />
     </p>
     <table>
         <tr><td>Certificado digital (.cer):</td><td><asp:FileUpload ID="SubirCertificadoDigital" runat="server" /></td></tr>

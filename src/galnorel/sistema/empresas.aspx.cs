@@ -26,8 +26,11 @@ namespace BririRen.galnorel.sistema
             clsAutorizacion nAutorizacion = new clsAutorizacion();
 
             Permiso = nAutorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), "EmpresasModificar");
-            if (Permiso == "0" || Permiso == "Error")
+            if ((Permiso == "0" || Permiso == "Error") && ViewState["Autorizado"] == null)
+            {
                 VarPermisosModalPopupExtender.Show();
+                return;
+            }
             if (Permiso == "2")
                 PnlDatosConfiguracion.Visible = true;
             
@@ -52,7 +55,6 @@ namespace BririRen.galnorel.sistema
             TxtPais.Text = Registros.Rows[0]["Pais"].ToString();
             TxtCodigoPostal.Text = Registros.Rows[0]["CodigoPostal"].ToString();
             TxtTelefono.Text = Registros.Rows[0]["Telefono"].ToString();
-            this.varContrasenaCertificado.Value = Registros.Rows[0]["ContrasenaCertificado"].ToString();
             VarServicioContratado.Value = Registros.Rows[0]["ServicioContratado"].ToString();
 
             if (VarServicioContratado.Value.Contains("CFDI"))
@@ -88,6 +90,14 @@ namespace BririRen.galnorel.sistema
             clsEmpresas nEmpresas = new clsEmpresas();
             clsRegistroActividades nActividades = new clsRegistroActividades();
             clsAccesoDatos nDatos = new clsAccesoDatos();
+            clsAutorizacion nAutorizacion = new clsAutorizacion();
+
+            Permiso = nAutorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), "EmpresasModificar");
+            if ((Permiso == "0" || Permiso == "Error") && ViewState["Autorizado"] == null)
+            {
+                VarPermisosModalPopupExtender.Show();
+                return;
+            }
 
             String wMensaje = "";
             String wId = Request.QueryString["Id"];
@@ -106,7 +116,7 @@ namespace BririRen.galnorel.sistema
                     this.VarServicioContratado.Value = this.VarServicioContratado.Value.Replace("CBB", "CFDI");
             }
             if (TxtContrasena.Text == "")
-                wContrasenaCertificado = this.varContrasenaCertificado.Value ;
+                wContrasenaCertificado = nEmpresas.Seleccionar(wId).Rows[0]["ContrasenaCertificado"].ToString();
             else
                 wContrasenaCertificado = TxtContrasena.Text;
 
@@ -172,6 +182,11 @@ namespace BririRen.galnorel.sistema
             {
                 LblUsuario.Text = "Nombre de usuario o contraseña incorrectos.";
                 VarPermisosModalPopupExtender.Show();
+            }
+            else
+            {
+                ViewState["Autorizado"] = Permiso;
+                LlenarRegistro();
             }
         }
 

@@ -154,6 +154,14 @@ namespace BririRen.galnorel.sistema
             string Comando = Request.QueryString["Registro"];
             string Id = Request.QueryString["Id"];
 
+            clsAutorizacion AutorizaPermiso = new clsAutorizacion();
+            Permiso = AutorizaPermiso.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), Comando == "IdNuevo" ? "UsuariosCrear" : "UsuariosModificar");
+            if ((Permiso == "0" || Permiso == "Error") && ViewState["Autorizado"] == null)
+            {
+                VarPermisosModalPopupExtender.Show();
+                return;
+            }
+
             if (Comando == "IdNuevo")
             {
                 Comprobar = Registro.Agregar(CmbIdEmpresas.SelectedValue, TxtUsuario.Text, TxtNombre.Text, TxtCorreo.Text, TxtContrasena.Text, TxtConfirmarContrasena.Text, TxtCalle.Text, TxtNoExterior.Text, TxtNoInterior.Text, TxtColonia.Text, TxtLocalidad.Text, TxtReferencia.Text, TxtMunicipio.Text, TxtEstado.Text, TxtPais.Text, TxtCodigoPostal.Text, TxtTelefono.Text, Convert.ToInt16(ChkConfiguracionesConsultar.Checked), Convert.ToInt16(ChkConfiguracionesModificar.Checked), Convert.ToInt16(ChkClientesCrear.Checked), Convert.ToInt16(ChkClientesConsultar.Checked), Convert.ToInt16(ChkClientesModificar.Checked), Convert.ToInt16(ChkClientesEliminar.Checked), Convert.ToInt16(ChkProveedoresCrear.Checked), Convert.ToInt16(ChkProveedoresConsultar.Checked), Convert.ToInt16(ChkProveedoresModificar.Checked), Convert.ToInt16(ChkProveedoresEliminar.Checked), Convert.ToInt16(ChkArticulosCrear.Checked), Convert.ToInt16(ChkArticulosConsultar.Checked), Convert.ToInt16(ChkArticulosModificar.Checked), Convert.ToInt16(ChkArticulosEliminar.Checked), Convert.ToInt16(ChkPedidosCrear.Checked), Convert.ToInt16(ChkPedidosConsultar.Checked), Convert.ToInt16(ChkPedidosModificar.Checked), Convert.ToInt16(ChkPedidosCancelar.Checked), Convert.ToInt16(ChkCotizacionesCrear.Checked), Convert.ToInt16(ChkCotizacionesConsultar.Checked), Convert.ToInt16(ChkCotizacionesModificar.Checked), Convert.ToInt16(ChkCotizacionesCancelar.Checked), Convert.ToInt16(ChkVentasCrear.Checked), Convert.ToInt16(ChkVentasConsultar.Checked), Convert.ToInt16(ChkVentasModificar.Checked), Convert.ToInt16(ChkVentasCancelar.Checked), Convert.ToInt16(ChkFacturasCrear.Checked), Convert.ToInt16(ChkFacturasConsultar.Checked), Convert.ToInt16(ChkFacturasCancelar.Checked), Convert.ToInt16(ChkCreditosCrear.Checked), Convert.ToInt16(ChkCreditosConsultar.Checked), Convert.ToInt16(ChkCreditosCancelar.Checked), Convert.ToInt16(ChkDevolucionesCrear.Checked), Convert.ToInt16(ChkDevolucionesConsultar.Checked), Convert.ToInt16(ChkDevolucionesCancelar.Checked), Convert.ToInt16(ChkCobrosCrear.Checked), Convert.ToInt16(ChkCobrosConsultar.Checked), Convert.ToInt16(ChkCobrosCancelar.Checked), Convert.ToInt16(ChkComprasCrear.Checked), Convert.ToInt16(ChkComprasConsultar.Checked), Convert.ToInt16(ChkComprasModificar.Checked), Convert.ToInt16(ChkComprasCancelar.Checked), Convert.ToInt16(ChkRechazosCrear.Checked), Convert.ToInt16(ChkRechazosConsultar.Checked), Convert.ToInt16(ChkRechazosCancelar.Checked), Convert.ToInt16(ChkPagosCrear.Checked), Convert.ToInt16(ChkPagosConsultar.Checked), Convert.ToInt16(ChkPagosCancelar.Checked), Convert.ToInt16(ChkReportesConsultar.Checked), Convert.ToInt32(CmbActivo.SelectedValue), Convert.ToInt16(ChkUsuariosCrear.Checked), Convert.ToInt16(ChkUsuariosConsultar.Checked), Convert.ToInt16(ChkUsuariosModificar.Checked), Convert.ToInt16(ChkUsuariosEliminar.Checked), Convert.ToInt16(ChkEmpresasModificar.Checked), Convert.ToInt16(ChkEntradasCrear.Checked), Convert.ToInt16(ChkEntradasConsultar.Checked), Convert.ToInt16(ChkSalidasCrear.Checked), Convert.ToInt16(ChkSalidasConsultar.Checked), Convert.ToInt16(ChkDescuentoVentaModificar.Checked), Convert.ToInt16(ChkCrearCaja.Checked));
@@ -198,6 +206,7 @@ namespace BririRen.galnorel.sistema
                 LblUsuario.Text = "Nombre de usuario o contraseña incorrectos.";
                 VarPermisosModalPopupExtender.Show();
             }
+            else ViewState["Autorizado"] = Permiso;
         }
 
         protected void BtnCancelarPopup_Click(object sender, EventArgs e)

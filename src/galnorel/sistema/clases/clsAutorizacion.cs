@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 
 namespace BririRen.galnorel.sistema.clases
 {
@@ -11,15 +12,15 @@ namespace BririRen.galnorel.sistema.clases
             //Conexion para accesar a datos
             clsAccesoDatosGeneral Acceso = new clsAccesoDatosGeneral();
             string Error;
-            return Acceso.DatoTablas(out Error, "SELECT " + Permiso + " FROM Usuarios WHERE Usuario = '" + (Usuario ?? "").Replace("'", "''") + " '" +
-                                    "AND Contrasena = '" + (Contrasena ?? "").Replace("'", "''") + "' AND IdEmpresa = " + IdEmpresa);
+            return Acceso.DatoTablas(out Error, "SELECT [" + Permiso.Replace("]", "]]") + "] FROM Usuarios WHERE Usuario = @Usuario " +
+                                    "AND Contrasena = @Contrasena AND IdEmpresa = @IdEmpresa", new SqlParameter("@Usuario", Usuario ?? ""), new SqlParameter("@Contrasena", Contrasena ?? ""), new SqlParameter("@IdEmpresa", IdEmpresa));
         }
         public string ValidaPermiso(string Usuario, string IdEmpresa, string Permiso)
         {
             //Conexion para accesar a datos
             clsAccesoDatosGeneral Acceso = new clsAccesoDatosGeneral();
             string Error;
-            return Acceso.DatoTablas(out Error, "SELECT " + Permiso + " FROM Usuarios WHERE Usuario = '" + (Usuario ?? "").Replace("'", "''") + "' AND IdEmpresa = " + IdEmpresa);
+            return Acceso.DatoTablas(out Error, "SELECT [" + Permiso.Replace("]", "]]") + "] FROM Usuarios WHERE Usuario = @Usuario AND IdEmpresa = @IdEmpresa", new SqlParameter("@Usuario", Usuario ?? ""), new SqlParameter("@IdEmpresa", IdEmpresa));
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System.Data;
+using System.Data.SqlClient;
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -54,10 +55,10 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos Datos = new clsAccesoDatos();
 
-        Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "Configuraciones WHERE Id = " + Id;
+        Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "Configuraciones WHERE Id = @Id";
         try
         {
-            return Datos.RegistroConsultado(Instruccion);
+            return Datos.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
         }
         catch (Exception ex)
         {
@@ -122,11 +123,11 @@ namespace BririRen.galnorel.sistema.clases
     {
         clsAccesoDatos Datos = new clsAccesoDatos();
 
-        Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "Configuraciones WHERE Id = " + Id;
+        Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "Configuraciones WHERE Id = @Id";
 
         try
         {
-            Datos.RegistroModificado(Instruccion, "configuraciones");
+            Datos.RegistroModificado(Instruccion, "configuraciones", new SqlParameter("@Id", Id));
         }
         catch (Exception ex)
         {

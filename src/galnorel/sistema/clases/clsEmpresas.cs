@@ -208,12 +208,12 @@ namespace BririRen.galnorel.sistema.clases
                           + ", ServicioContratado = '" + Escapar(ServicioContratado)
                           + "', NombreBD = '" + Escapar(NombreBD)
                           + "', FechaCorte = '" + FechaCorte
-                          + "', FolioCorte = " + FolioCorte
-                          + ", FolioCorteCreditos = " + FolioCorteCreditos
+                          + "', FolioCorte = @FolioCorte"
+                          + ", FolioCorteCreditos = @FolioCorteCreditos"
                           + ", RegimenFiscal = '" + Escapar(RegimenFiscal)
                           + "' WHERE Id = " + Id;
 
-                    string Etiqueta = AccesoDatosGeneral.RegistroModificado(out Error, Instruccion, "empresas");
+                    string Etiqueta = AccesoDatosGeneral.RegistroModificado(out Error, Instruccion, "empresas", new SqlParameter("@FolioCorte", FolioCorte), new SqlParameter("@FolioCorteCreditos", FolioCorteCreditos));
                     if (Error != "")
                     {
                         Error = "Error al guardar los datos: "+ Error;

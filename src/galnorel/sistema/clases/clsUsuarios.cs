@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI;
 using System.Data;
+using System.Data.SqlClient;
 using ThoughtWorks.QRCode.Codec;
 namespace BririRen.galnorel.sistema.clases
 {
@@ -11,7 +12,7 @@ namespace BririRen.galnorel.sistema.clases
         private static string Escapar(string Valor)
         {
             if (Valor == null) return Valor;
-            return Valor.Replace("\\", "\\\\").Replace("'", "''");
+            return Valor.Replace("'", "''");
         }
         //Método que verifica si los datos son correctos
         public string ComprobarDatos(string Usuario, string Contrasena, string ConfirmarContrasena, string Accion, string IdEmpresa, string Id)
@@ -91,11 +92,11 @@ namespace BririRen.galnorel.sistema.clases
         public DataTable Seleccionar(string Id)
         {
             clsAccesoDatosGeneral AccesoDatosGeneral = new clsAccesoDatosGeneral();
-            Instruccion = "SELECT * FROM Usuarios WHERE Id = " + Id;            
+            Instruccion = "SELECT * FROM Usuarios WHERE Id = @Id";            
             try
             {
                 String Error;
-                return AccesoDatosGeneral.RegistroConsultado(out Error, Instruccion);
+                return AccesoDatosGeneral.RegistroConsultado(out Error, Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -193,7 +194,7 @@ namespace BririRen.galnorel.sistema.clases
             string Error;
             if(resultado == "Usuario con permisos")
             {
-                Contrasena = AccesoDatosGeneral.DatoTablas(out Error, "SELECT Contrasena FROM usuarios WHERE id=" + Id);
+                Contrasena = AccesoDatosGeneral.DatoTablas(out Error, "SELECT Contrasena FROM usuarios WHERE id=@Id", new SqlParameter("@Id", Id));
                 resultado = "";
             }
             if (resultado == "")
@@ -387,7 +388,7 @@ namespace BririRen.galnorel.sistema.clases
                     "ComprasCrear, ComprasConsultar, ComprasModificar, ComprasCancelar, RechazosCrear, RechazosConsultar, RechazosCancelar, PagosCrear, PagosConsultar, PagosCancelar, ReportesConsultar," +
                     "Activo, UsuariosCrear, UsuariosConsultar, UsuariosModificar, UsuariosEliminar, EmpresasModificar, EntradasCrear, EntradasConsultar, SalidasCrear, SalidasConsultar," +
                     "DescuentoVentasModificar, CrearCaja) " +
-                    "VALUES (" + IdEmpresa + ",'" + Escapar(Usuario) + "','" + Escapar(Nombre) + "','" + Escapar(Correo) + "','" + Escapar(Contrasena) + "','" + Escapar(Calle) + "','" + Escapar(NoExterior) + "','" + Escapar(NoInterior) + "','" + Escapar(Colonia) + "','" + Escapar(Localidad) + "','" +
+                    "VALUES (@IdEmpresa,'" + Escapar(Usuario) + "','" + Escapar(Nombre) + "','" + Escapar(Correo) + "','" + Escapar(Contrasena) + "','" + Escapar(Calle) + "','" + Escapar(NoExterior) + "','" + Escapar(NoInterior) + "','" + Escapar(Colonia) + "','" + Escapar(Localidad) + "','" +
                     Escapar(Referencia) + "','" + Escapar(Municipio) + "','" + Escapar(Estado) + "','" + Escapar(Pais) + "','" + Escapar(CodigoPostal) + "','" + Escapar(Telefono) + "'," + ConfiguracionesConsultar + "," + ConfiguracionesModificar + "," + ClientesCrear + "," +
                     ClientesConsultar + "," + ClientesModificar + "," + ClientesEliminar + "," + ProveedoresCrear + "," + ProveedoresConsultar + "," + ProveedoresModificar + "," + ProveedoresEliminar + "," + ArticulosCrear + "," +
                     ArticulosConsultar + "," +ArticulosModificar + "," + ArticulosEliminar + "," + PedidosCrear + "," + PedidosConsultar + "," + PedidosModificar + "," + PedidosCancelar + "," + CotizacionesCrear + "," +CotizacionesConsultar + "," +
@@ -398,7 +399,7 @@ namespace BririRen.galnorel.sistema.clases
                     DescuentosModificar + "," + CrearCaja + ")";
                 try
                 {
-                    AccesoDatosGeneral.RegistroModificado(out Error, Instruccion, "usuarios");
+                    AccesoDatosGeneral.RegistroModificado(out Error, Instruccion, "usuarios", new SqlParameter("@IdEmpresa", IdEmpresa));
 
                 }
                 catch (Exception ex)
@@ -414,11 +415,11 @@ namespace BririRen.galnorel.sistema.clases
         public void Eliminar(string Id)
         {
             clsAccesoDatosGeneral AccesoDatosGeneral = new clsAccesoDatosGeneral();
-            Instruccion = "DELETE FROM Usuarios WHERE Id = " + Id;
+            Instruccion = "DELETE FROM Usuarios WHERE Id = @Id";
             try
             {
                 String Error;
-                AccesoDatosGeneral.RegistroModificado(out Error, Instruccion, "usuarios");
+                AccesoDatosGeneral.RegistroModificado(out Error, Instruccion, "usuarios", new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
