@@ -50,7 +50,7 @@ namespace BririRen.galnorel
                 Response.Cookies.Add(ck);
 
                 string strReturnUrl = Request["ReturnUrl"];
-                if (strReturnUrl == null) strReturnUrl = "sistema/index.aspx";
+                if (strReturnUrl == null || !strReturnUrl.StartsWith("/") || strReturnUrl.StartsWith("//") || strReturnUrl.StartsWith("/\\")) strReturnUrl = "sistema/index.aspx";
                     clsAccesoDatos ObjAcceso;
                     try
                     {
@@ -104,8 +104,8 @@ namespace BririRen.galnorel
             if (null == strContrasena)
                 return false;
 
-            //Compara ignorando si es mayuscula o minuscula
-            return (0 == String.Compare(strContrasena, Contrasena, true));
+            //Compara distinguiendo mayusculas y minusculas
+            return (0 == String.CompareOrdinal(strContrasena, Contrasena));
         } //ValidarUsuario
 
         protected void LimpiarSesiones()

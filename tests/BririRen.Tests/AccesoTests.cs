@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
@@ -56,9 +57,23 @@ namespace BririRen.Tests
             var c = P.Cliente();
             var p = c.Post(c.Get("index.aspx"), "CmdIngresar", new Dictionary<string, string> { { "TxtUsuario", Usuario }, { "TxtContrasena", "otra" } });
             Assert.Contains("El nombre de usuario o contraseña son incorrectos.", p.Html);
+            p = c.Post(c.Get("index.aspx"), "CmdIngresar", new Dictionary<string, string> { { "TxtUsuario", Usuario }, { "TxtContrasena", "clave1" } });
+            Assert.Contains("El nombre de usuario o contraseña son incorrectos.", p.Html); // la contrasena distingue mayusculas
             p = c.Post(c.Get("index.aspx"), "CmdIngresar", new Dictionary<string, string> { { "TxtUsuario", "" }, { "TxtContrasena", "x" } });
             Assert.Contains("El nombre de usuario o contraseña son incorrectos.", p.Html); // el clic reemplaza el aviso de ValidarUsuario
             Assert.Contains("TxtUsuario", c.Get("sistema/index.aspx").Html); // sin sesion: de vuelta a la entrada
+        }
+
+        [Fact]
+        public void EntrarConUnaDireccionDeRegresoAbsolutaLlevaAlInicio()
+        {
+            string Rfc, Usuario;
+            P.Entrar(out Rfc, out Usuario);
+            var c = P.Cliente();
+            string Ajena = new Uri(new Uri(P.Base), "/About.aspx").ToString(); // fuera de la aplicacion
+            var p = c.Post(c.Get("index.aspx?ReturnUrl=" + Uri.EscapeDataString(Ajena)), "CmdIngresar",
+                new Dictionary<string, string> { { "TxtUsuario", Usuario }, { "TxtContrasena", "Clave1" } });
+            Assert.Contains("galnorel/sistema/index.aspx", p.Url);
         }
 
         [Fact]

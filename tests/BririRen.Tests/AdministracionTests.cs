@@ -224,10 +224,11 @@ namespace BririRen.Tests
             string Rfc, Usuario;
             var c = P.Entrar(out Rfc, out Usuario);
             string Segundo = CrearSegundo(c, Usuario);
-            var m = c.Post(c.Get("sistema/index.aspx"), "BtnAceptarPersonal", D("ctl00$TxtUsuario", Segundo, "ctl00$TxtContrasena", "Clave2"));
+            string Ajena = new Uri(new Uri(P.Base), "/About.aspx").ToString(); // una direccion de regreso fuera de la aplicacion
+            var m = c.Post(c.Get("sistema/index.aspx?ReturnUrl=" + Uri.EscapeDataString(Ajena)), "BtnAceptarPersonal", D("ctl00$TxtUsuario", Segundo, "ctl00$TxtContrasena", "Clave2"));
             Assert.Contains("sistema/index.aspx", m.Url);
             Assert.Equal(Segundo, m.Etiqueta("LblUsuario"));
-            m = c.Post(m, "BtnAceptarPersonal", D("ctl00$TxtUsuario", Usuario, "ctl00$TxtContrasena", "mala"));
+            m = c.Post(m, "BtnAceptarPersonal", D("ctl00$TxtUsuario", Usuario, "ctl00$TxtContrasena", "clave1")); // otra mayuscula
             Assert.Equal("El nombre de usuario o contraseña son incorrectos.", m.Etiqueta("ctl00_LblError"));
             Assert.Matches("ModalPopupExtender3\"[^;]*show:true", m.Html);
             Assert.Equal(Segundo, c.Get("sistema/index.aspx").Etiqueta("LblUsuario")); // el rechazo no cambia de usuario

@@ -76,7 +76,7 @@ public partial class l15 : System.Web.UI.MasterPage
                 // Redirect back to the originally requested URL
                 String strRedirect;
                 strRedirect = Request["ReturnUrl"];
-                if (strRedirect == null)
+                if (strRedirect == null || !strRedirect.StartsWith("/") || strRedirect.StartsWith("//") || strRedirect.StartsWith("/\\"))
                     strRedirect = "index.aspx";
                 Response.Redirect(strRedirect, true);
             }
@@ -122,7 +122,7 @@ public partial class l15 : System.Web.UI.MasterPage
             }
             else
             {
-                return 0 == string.Compare(CPassword, Contrasena, true);
+                return 0 == string.CompareOrdinal(CPassword, Contrasena);
             }
         }
     }
