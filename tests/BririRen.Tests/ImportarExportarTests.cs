@@ -113,6 +113,18 @@ namespace BririRen.Tests
         }
 
         [Fact]
+        public void LaActualizacionDeLaSucursalConservaLosDocumentosDeEntrada()
+        {
+            string Rfc, Usuario;
+            var c = P.Entrar(out Rfc, out Usuario);
+            Consola(c, "INSERT INTO Tabla.documentoentrada (Folio, RazonSocialReceptor) VALUES ('7', 'Bodega Sur') " +
+                "UPDATE Tabla.configuraciones SET Valor='57' WHERE Dato='Actualizacion'", "");
+            c.Get("sistema/index.aspx"); // el inicio aplica las actualizaciones pendientes
+            Assert.Contains("<td>58</td>", Consola(c, "", "SELECT Valor FROM Tabla.configuraciones WHERE Dato='Actualizacion'").Html);
+            Assert.Contains("Bodega Sur", Consola(c, "", "SELECT RazonSocialReceptor FROM Tabla.documentoentrada").Texto);
+        }
+
+        [Fact]
         public void ExportarTablasEImportarTablasRestauraLaTabla()
         {
             string Rfc, Usuario;
