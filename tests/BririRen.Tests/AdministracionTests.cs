@@ -194,6 +194,7 @@ namespace BririRen.Tests
             using (var Zip = Ionic.Zip.ZipFile.Read(new MemoryStream(z.Bytes)))
             {
                 var Entrada = Zip["respaldo.xml"];
+                Assert.Equal(Ionic.Zip.EncryptionAlgorithm.WinZipAes256, Entrada.Encryption);
                 Assert.ThrowsAny<Exception>(() => Entrada.ExtractWithPassword(new MemoryStream(), "otra"));
                 var ms = new MemoryStream();
                 Entrada.ExtractWithPassword(ms, "Secreto1");

@@ -124,6 +124,7 @@ namespace BririRen.galnorel.sistema.clases
             using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
             {
                 zip.Password = ObjGenerales.DatoTablas(out Error, "SELECT ContrasenaCertificado FROM Empresas WHERE Id=" + Session["IdEmpresa"]);
+                zip.Encryption = Ionic.Zip.EncryptionAlgorithm.WinZipAes256;
                 zip.AddEntry("respaldo.xml", bytes);
                 context.Response.Cache.SetCacheability(HttpCacheability.Private);
                 zip.Save(context.Response.OutputStream);
@@ -162,6 +163,7 @@ namespace BririRen.galnorel.sistema.clases
             using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
             {
                 zip.Password = ObjGenerales.DatoTablas(out Error, "SELECT ContrasenaCertificado FROM Empresas WHERE Id=" + Session["IdEmpresa"]);
+                zip.Encryption = Ionic.Zip.EncryptionAlgorithm.WinZipAes256;
                 if (Limite1 == "0" && Limite2 == "0")
                 { SQL = "SELECT * FROM " + NombreTabla; }
                 else
