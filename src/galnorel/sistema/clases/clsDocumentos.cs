@@ -1226,12 +1226,12 @@ namespace BririRen.galnorel.sistema.clases
                 Mail.Attachments.Add(archivo);
                 //Correo del que se envia
                 string cuenta = "cfdi@sender.example";
-                string contrasena = "<SMTP_PASSWORD>";
+                string contrasena = System.Configuration.ConfigurationManager.AppSettings["ContrasenaCorreo:" + cuenta];
                 string Servidor = "mail.sender.example";
                 smtp.Credentials = new System.Net.NetworkCredential(cuenta, contrasena);
                 smtp.Port = 587;
                 smtp.Host = Servidor;
-                smtp.EnableSsl = false;
+                smtp.EnableSsl = true;
                 //Envio del E-mail
                 smtp.Send(Mail);
             }

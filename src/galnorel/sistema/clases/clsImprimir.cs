@@ -164,7 +164,7 @@ namespace BririRen.galnorel.sistema.clases
 
                     string EmailReceptor = "mail.kelp.arvixe.com";
                     string EmailEmisor = "cfdi001@empresa.example";
-                    string EmailPassword = "<SMTP_PASSWORD>";
+                    string EmailPassword = System.Configuration.ConfigurationManager.AppSettings["ContrasenaCorreo:" + EmailEmisor];
                     Error = "Una direccion de correo electronico esta mal escrita, verifiquela.";
                     for (int c = 0; c <= emailPara.Length; c++)
                     {
@@ -200,7 +200,7 @@ namespace BririRen.galnorel.sistema.clases
                     ConexionMail.Credentials = new System.Net.NetworkCredential(EmailEmisor, EmailPassword);
                     ConexionMail.Port = 587;
                     ConexionMail.Host = EmailReceptor;
-                    ConexionMail.EnableSsl = false;
+                    ConexionMail.EnableSsl = true;
                     //Enviar email
                     Error = "Error al enviar el correo. El correo NO fue enviado.";
                     ConexionMail.Send(Mail);

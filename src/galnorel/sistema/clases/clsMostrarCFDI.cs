@@ -577,7 +577,7 @@ namespace BririRen.galnorel.sistema.clases
 
                 string stpuser = "mail.correo-facturas.example";
                 string stpmail = "cfdi@correo-facturas.example";
-                string stppswd = "SMTP_PASSWORD_PLACEHOLDER";
+                string stppswd = System.Configuration.ConfigurationManager.AppSettings["ContrasenaCorreo:" + stpmail];
 
                 if (NombreXml == "")
                 {
@@ -642,7 +642,7 @@ namespace BririRen.galnorel.sistema.clases
                 smtpclient.Credentials = new System.Net.NetworkCredential(stpmail, stppswd);
                 smtpclient.Port = 587;
                 smtpclient.Host = stpuser;
-                smtpclient.EnableSsl = false;
+                smtpclient.EnableSsl = true;
 
                 Error = "Envio";
                 smtpclient.Send(msg);

@@ -166,7 +166,7 @@ namespace BririRen.galnorel.sistema.clases
 
                 string servidor = "mail.correo.example";                        
                 string usuario = "facturacion@correo.example";
-                string contrasena = "SMTP_PASSWORD";
+                string contrasena = System.Configuration.ConfigurationManager.AppSettings["ContrasenaCorreo:" + usuario];
 
                 Error = "";
 
@@ -182,7 +182,7 @@ namespace BririRen.galnorel.sistema.clases
                 smtp.Credentials = new System.Net.NetworkCredential(usuario, contrasena);
                 smtp.Port = 587;
                 smtp.Host = servidor;
-                smtp.EnableSsl = false;
+                smtp.EnableSsl = true;
                 try
                 {
                     smtp.Send(email);
