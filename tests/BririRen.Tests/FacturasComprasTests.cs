@@ -53,6 +53,37 @@ namespace BririRen.Tests
         }
 
         [Fact]
+        public void FacturaParaUnClienteConApostrofoYAmpersandSeGuardaYSeMuestraTalCual()
+        {
+            string Rfc, Usuario;
+            var c = P.Entrar(out Rfc, out Usuario);
+            Nuevo(c, "Cliente", D("TxtCodigo", "C1", "TxtNombreEmpresa", "Panaderia O'Higgins & Hijos", "TxtRazonSocial", "Panaderia O'Higgins & Hijos SA",
+                "TxtRfc", "PAOH800101AB1", "TxtPais", "Mexico", "TxtCalle", "Reforma"));
+            Nuevo(c, "Articulo", D("TxtCodigoBarras", "7503", "TxtDescripcion", "Cafe d'Oro", "TxtPrecio1", "10", "TxtUltimoCosto", "5", "TxtTasaIva", "16", "TxtExistencias", "5"));
+            var f = c.Post(c.Post(Lista(c, "Factura"), "BtnNuevo"), "BtnAgregar", D("TxtCantidad", "2"));
+            var l = c.Post(f, "LnkGuardar");
+            Assert.True(l.Url.Contains("listado=Factura"), l.Etiqueta("LblError"));
+            var m = c.Get("sistema/mostrar.aspx?Listado=Factura&Id=1");
+            Assert.Contains("<td>Panaderia O&#39;Higgins &amp; Hijos SA</td>", m.Html);
+            Assert.Contains("Cafe d&#39;Oro", m.Html);
+        }
+
+        [Fact]
+        public void SinPermisoDeCrearFacturasNiSeAgreganConceptosNiSeGuarda()
+        {
+            string Rfc, Usuario;
+            var c = P.Entrar(out Rfc, out Usuario);
+            Catalogos(c);
+            var u = Lista(c, "Usuario");
+            c.Post(c.Post(u, EnFila(u, Usuario, "BtnSeleccionar")), "LnkGuardar", D("ChkFacturasCrear", null));
+            var f = c.Post(Lista(c, "Factura"), "BtnNuevo");
+            f = c.Post(f, "BtnAgregar", D("CmbArticulo", Opcion(f, "Shampoo"), "TxtCantidad", "1"));
+            Assert.Null(Fila(f, "<td>Shampoo</td>"));
+            c.Post(f, "LnkGuardar");
+            Assert.Null(Fila(Lista(c, "Factura"), "Tienda Lupita SA"));
+        }
+
+        [Fact]
         public void FacturaSinConceptosOConMasQueLasExistenciasSeRechaza()
         {
             string Rfc, Usuario;
@@ -115,7 +146,8 @@ namespace BririRen.Tests
             k = c.Post(k, "BtnAgregar", D("CmbArticulo", Opcion(k, "Shampoo"), "TxtCantidad", "6"));
             Assert.Contains("<td>Jabon de olivo</td><td>4.0000</td><td>5.0000</td><td>20.0000</td><td>0.0000</td><td>23.2000</td>", k.Html);
             Assert.Equal("92.8000", k.Etiqueta("LblTotal"));
-            var l = c.Post(k, "LnkCerrar");
+            Assert.DoesNotContain("VarId", k.Html); // el Id de la compra no viaja en un campo del formulario
+            var l = c.Post(k, "LnkCerrar", D("TxtObservaciones", "Entregar 'urgente'"));
             Assert.Contains("listados.aspx?listado=Compra", l.Url);
             Assert.Contains("<td>92.8000</td><td>0.0000</td><td>92.8000</td>", Fila(l, "Distribuidora Norte"));
             Assert.Contains("<td>92.8000</td>", Fila(Lista(c, "Pagar"), "Distribuidora Norte"));

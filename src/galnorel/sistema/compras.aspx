@@ -8,7 +8,6 @@
     <asp:Label ID="LblError" runat="server" ForeColor="Red" />
 </asp:Content>
 <asp:Content ID="Content3" ContentPlaceHolderID="contenido" runat="server">
-    <asp:HiddenField ID="VarId" runat="server" />
     <p>Proveedor: <asp:DropDownList ID="CmbProveedor" runat="server" /></p>
     <p>Artículo: <asp:DropDownList ID="CmbArticulo" runat="server" />
         Cantidad: <asp:TextBox ID="TxtCantidad" runat="server" Text="1" />

@@ -5,7 +5,6 @@ namespace BririRen.galnorel.sistema
         protected global::System.Web.UI.WebControls.LinkButton LnkCerrar;
         protected global::System.Web.UI.WebControls.LinkButton LnkCancelar;
         protected global::System.Web.UI.WebControls.Label LblError;
-        protected global::System.Web.UI.WebControls.HiddenField VarId;
         protected global::System.Web.UI.WebControls.DropDownList CmbProveedor;
         protected global::System.Web.UI.WebControls.DropDownList CmbArticulo;
         protected global::System.Web.UI.WebControls.TextBox TxtCantidad;

@@ -75,8 +75,22 @@ namespace BririRen.galnorel.sistema
             LblTotal.Text = Totales.Rows[0]["Total"].ToString();
         } //ListarConceptos
 
+        //El usuario tiene el permiso de crear, o lo autorizo otro usuario en la ventana emergente
+        private bool Autorizado()
+        {
+            clsAutorizacion ObjPermiso = new clsAutorizacion();
+            Permiso = ObjPermiso.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), Listado + "sCrear");
+            if ((Permiso == "0" || Permiso == "Error") && ViewState["Autorizado"] == null)
+            {
+                VarPermisosModalPopupExtender.Show();
+                return false;
+            }
+            return true;
+        } //Autorizado
+
         protected void BtnAgregar_Click(object sender, EventArgs e)
         {
+            if (!Autorizado()) return;
             clsFacturas ObjFacturas = new clsFacturas();
             clsClientes ObjClientes = new clsClientes();
             clsArticulos ObjArticulos = new clsArticulos();
@@ -110,6 +124,7 @@ namespace BririRen.galnorel.sistema
 
         protected void BtnGuardar_Click(object sender, EventArgs e)
         {
+            if (!Autorizado()) return;
             clsFacturas ObjFacturas = new clsFacturas();
             clsClientes ObjClientes = new clsClientes();
             clsAccesoDatos ObjAcceso = new clsAccesoDatos();
@@ -179,6 +194,7 @@ namespace BririRen.galnorel.sistema
             else
             if (Permiso == "Error")
             { LblUsuario.Text = "Nombre de usuario o contraseña incorrectos."; VarPermisosModalPopupExtender.Show(); }
+            else ViewState["Autorizado"] = Permiso;
         } //BtnAceptarPopup_Click
     } //facturas
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 
 namespace BririRen.galnorel.sistema.clases
 {
@@ -33,7 +34,7 @@ namespace BririRen.galnorel.sistema.clases
             if (aux != "Error") Saldo = Convert.ToDouble(aux);
             
             //Comprobar el Folio
-            string Datos = Acceso.DatoTablas("SELECT Folio FROM " + Session["Rfc"] + Session["Sucursal"] + Tabla + " WHERE Folio=" + Folio);
+            string Datos = Acceso.DatoTablas("SELECT Folio FROM " + Session["Rfc"] + Session["Sucursal"] + Tabla + " WHERE Folio=@Folio", new SqlParameter("@Folio", Folio));
             if (Datos != "Error") return "El Folio " + Datos + " ya fue utilizado, cierre esta ventana de cobro y vuelva a intentarlo ";
             return "";
         }
@@ -116,9 +117,9 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos Acceso = new clsAccesoDatos();
             if (Mensaje == "")
             {
-                Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + Tabla + " SET IdCuenta = '" + IdCuenta + "'" +
-                             ",Folio = '" + Folio + "'" +
-                             ",Usuario = '" + Usuario + "'" +
+                Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + Tabla + " SET IdCuenta = @IdCuenta" +
+                             ",Folio = @Folio" +
+                             ",Usuario = @Usuario" +
                              ",Cambio = " + Cambio +
                              ", AbonoTotal = " + AbonoTotal +
                              ",Efectivo = " + Efectivo +
@@ -127,11 +128,12 @@ namespace BririRen.galnorel.sistema.clases
                              ",Cheque = " + Cheque +
                              ",Deposito = " + Deposito +
                              ",Dolar = " + Dolar +
-                             ",Fecha = " + Acceso.FechaActual() +
-                             " WHERE Id = " + Id;
+                             ",Fecha = @Fecha" +
+                             " WHERE Id = @Id";
                 try
                 {
-                    Acceso.RegistroModificado(Instruccion,Tabla);
+                    Acceso.RegistroModificado(Instruccion,Tabla, new SqlParameter("@IdCuenta", IdCuenta), new SqlParameter("@Folio", Folio), new SqlParameter("@Usuario", Usuario),
+                        new SqlParameter("@Fecha", Acceso.FechaActual()), new SqlParameter("@Id", Id));
                 }
                 catch (Exception ex)
                 {
@@ -170,10 +172,9 @@ namespace BririRen.galnorel.sistema.clases
             //Si todo fue satisfactorio, se procede a guardar
             if (Mensaje == "")
             {
-                Instruccion = "INSERT INTO " + Session["Rfc"] + Session["Sucursal"] + Tabla + " (IdCuenta, Folio, Usuario, EfectivoRecibido, Cambio, AbonoTotal, Efectivo, Vale, Tarjeta, Cheque, Deposito, Dolar, TipoCambio, Fecha, AbonoTotalLetra, IdCredito, IdCaja, Observaciones) VALUES ('"
-                    + IdCuenta + "'" +
-                    ",'" + Folio + "'" +
-                    ",'" + Usuario + "'" +
+                Instruccion = "INSERT INTO " + Session["Rfc"] + Session["Sucursal"] + Tabla + " (IdCuenta, Folio, Usuario, EfectivoRecibido, Cambio, AbonoTotal, Efectivo, Vale, Tarjeta, Cheque, Deposito, Dolar, TipoCambio, Fecha, AbonoTotalLetra, IdCredito, IdCaja, Observaciones) VALUES (@IdCuenta" +
+                    ",@Folio" +
+                    ",@Usuario" +
                     "," + Convertido +
                     "," + Cambio +
                     "," + AbonoTotal +
@@ -193,7 +194,7 @@ namespace BririRen.galnorel.sistema.clases
                 try
                 {
                     //Agregar el registro a la base de datos
-                    IdDocumento = Acceso.RegistroModificado(Instruccion,Tabla);
+                    IdDocumento = Acceso.RegistroModificado(Instruccion,Tabla, new SqlParameter("@IdCuenta", IdCuenta), new SqlParameter("@Folio", Folio), new SqlParameter("@Usuario", Usuario));
                     RActividades.Agregar(IdDocumento, Tabla, "Agregar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
                 }
                 catch (Exception ex)

@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Data;
+using System.Data.SqlClient;
 
 namespace BririRen.galnorel.sistema.clases
 {
@@ -80,11 +81,11 @@ namespace BririRen.galnorel.sistema.clases
         public DataTable Seleccionar(string Id)
         {
             clsAccesoDatos accesoDatos = new clsAccesoDatos();
-            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "CorteCaja WHERE Id=" + Id;
+            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "CorteCaja WHERE Id=@Id";
 
             try
             {
-                return accesoDatos.RegistroConsultado(Instruccion);
+                return accesoDatos.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -99,11 +100,11 @@ namespace BririRen.galnorel.sistema.clases
         public DataTable SeleccionarValores(string Id)
         {
             clsAccesoDatos accesoDatos = new clsAccesoDatos();
-            Instruccion = "SELECT SUM(Efectivo) AS Efectivo, SUM(Vale) AS Vale, SUM(Tarjeta) AS Tarjeta,SUM(Cheque) AS Cheque, SUM(Deposito) AS Deposito, SUM(Dolar) AS CantidadDolar, SUM(Dolar*TipoCambio) AS Dolares,AVG(TipoCambio) AS TipoCambio FROM " + Session["Rfc"] + Session["Sucursal"] + "cobros WHERE IdCaja=" + Id;
+            Instruccion = "SELECT SUM(Efectivo) AS Efectivo, SUM(Vale) AS Vale, SUM(Tarjeta) AS Tarjeta,SUM(Cheque) AS Cheque, SUM(Deposito) AS Deposito, SUM(Dolar) AS CantidadDolar, SUM(Dolar*TipoCambio) AS Dolares,AVG(TipoCambio) AS TipoCambio FROM " + Session["Rfc"] + Session["Sucursal"] + "cobros WHERE IdCaja=@Id";
 
             try
             {
-                return accesoDatos.RegistroConsultado(Instruccion);
+                return accesoDatos.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -131,11 +132,11 @@ namespace BririRen.galnorel.sistema.clases
                     ",FechaCierre='" + accesoDatos.FechaActual() + "',UsuarioCierre='" + Session["Usuario"] + "',Moneda1000=" + Moneda1000 + ",Moneda500=" + Moneda500 +
                     ",Moneda200=" + Moneda200 + ",Moneda100=" + Moneda100 + ",Moneda50=" + Moneda50 + ",Moneda20=" + Moneda20 + ",Moneda10=" + Moneda10 +
                     ",Moneda5=" + Moneda5 + ",Moneda2=" + Moneda2 + ",Moneda1=" + Moneda1 + ",Moneda=" + Moneda + ",Moneda02=" + Moneda02 + ",Moneda01=" + Moneda01 +
-                    ",DejarCaja=" + DejarCaja + ",Observaciones='" + EscaparTexto(Observaciones) + "' WHERE Id=" + Id;
+                    ",DejarCaja=" + DejarCaja + ",Observaciones='" + EscaparTexto(Observaciones) + "' WHERE Id=@Id";
 
             try
             {
-                accesoDatos.RegistroModificado(Instruccion,"cortecaja");
+                accesoDatos.RegistroModificado(Instruccion,"cortecaja", new SqlParameter("@Id", Id));
                 actividades.Agregar(Id, "Corte", "Agregar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
             }
             catch (Exception ex)
@@ -176,11 +177,11 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos accesoDatos = new clsAccesoDatos();
 
 
-            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "cortecaja WHERE Id = " + Id;
+            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "cortecaja WHERE Id = @Id";
 
             try
             {
-                accesoDatos.RegistroModificado(Instruccion,"cortecaja");
+                accesoDatos.RegistroModificado(Instruccion,"cortecaja", new SqlParameter("@Id", Id));
 
             }
             catch (Exception ex)
@@ -197,11 +198,11 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos accesoDatos = new clsAccesoDatos();
             clsRegistroActividades actividades = new clsRegistroActividades();
-            Instruccion = "UPDATE [Tabla]Cortecaja SET Observaciones='" + EscaparTexto(Observaciones) + "' WHERE Id=" + Id;
+            Instruccion = "UPDATE [Tabla]Cortecaja SET Observaciones='" + EscaparTexto(Observaciones) + "' WHERE Id=@Id";
 
             try
             {
-                accesoDatos.RegistroModificado(Instruccion,"cortecaja");
+                accesoDatos.RegistroModificado(Instruccion,"cortecaja", new SqlParameter("@Id", Id));
                 actividades.Agregar(Id, "Corte", "Modificar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
 
             }

@@ -337,18 +337,6 @@ namespace BririRen.galnorel.sistema.clases
                 Car = dato.Substring(i, 1);
                 switch (Car)
                 {
-                    case "&":
-                        Car = "&amp;";
-                        break;
-                    case "<":
-                        Car = "&lt;";
-                        break;
-                    case ">":
-                        Car = "&gt;";
-                        break;
-                    case "'":
-                        Car = "&apos;";
-                        break;
                     default:
                         caracter = System.Convert.ToChar(Car);
                         caracter_int = caracter;

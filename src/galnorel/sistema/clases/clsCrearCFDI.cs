@@ -579,12 +579,6 @@ namespace BririRen.galnorel.sistema.clases
                 Cadena = dato.Substring(I, 1);
                 switch (Cadena)
                 {
-                    case "<":
-                        Cadena = "&lt;"; break;
-                    case ">":
-                        Cadena = "&gt;"; break;
-                    case "'":
-                        Cadena = "&apos;"; break;
                     default:
                         char c = Convert.ToChar(Cadena);
                         int decimalValue = c;

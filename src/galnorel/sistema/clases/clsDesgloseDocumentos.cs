@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlClient;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -17,10 +18,10 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos BaseDatos = new clsAccesoDatos();
             Error = "";
             Lista = null;
-            Instruccion = "SELECT * FROM [Tabla]desglose" + Documento + " ds INNER JOIN [Tabla]documento"+ Documento + " dv ON  dv.Id=ds.IdDocumento  WHERE dv.Id='" + IdDocumento + "' ORDER BY ds.Id DESC ";
+            Instruccion = "SELECT * FROM [[Tabla]desglose" + Documento.Replace("]", "]]") + "] ds INNER JOIN [[Tabla]documento"+ Documento.Replace("]", "]]") + "] dv ON  dv.Id=ds.IdDocumento  WHERE dv.Id=@IdDocumento ORDER BY ds.Id DESC ";
             try
             {
-                Lista = BaseDatos.RegistroConsultado(Instruccion);
+                Lista = BaseDatos.RegistroConsultado(Instruccion, new SqlParameter("@IdDocumento", IdDocumento));
             }
             catch (Exception Ex)
             {
@@ -260,10 +261,11 @@ namespace BririRen.galnorel.sistema.clases
                 Actualizados = 0;
             if (Error == "")
             {
-                Instruccion = "INSERT INTO " + Session["Rfc"] + Sucursal + Tabla + " (IdDocumento, IdArticulo, Cantidad, UnidadMedida, NoIdentificacion, Descripcion, ValorUnitario, Descuento, Ieps, Iva, Retencion, Isr, SubImporte, Descuentos, Importe, IepsTotal, IvaTotal, RetencionTotal, IsrTotal, Actualizados, Costo,  FechaReferencia) VALUES ('" + IdDocumento + "','" + IdArticulo + "'," + Cantidad + ",'" + UnidadMedida + "','" + NoIdentificacion + "','" + Descripcion + "'," + ValorUnitario + "," + Descuento + "," + Ieps + "," + Iva + "," + Retencion + "," + Isr + "," + SubImporte + "," + Descuentos + "," + Importe + "," + IepsTotal + "," + IvaTotal + "," + RetencionTotal + "," + IsrTotal + "," + Actualizados + "," + Costo + ",'" + BaseDatos.FechaActual() + "')";
+                Instruccion = "INSERT INTO " + Session["Rfc"] + Sucursal + Tabla + " (IdDocumento, IdArticulo, Cantidad, UnidadMedida, NoIdentificacion, Descripcion, ValorUnitario, Descuento, Ieps, Iva, Retencion, Isr, SubImporte, Descuentos, Importe, IepsTotal, IvaTotal, RetencionTotal, IsrTotal, Actualizados, Costo,  FechaReferencia) VALUES (@IdDocumento,@IdArticulo," + Cantidad + ",@UnidadMedida,@NoIdentificacion,@Descripcion," + ValorUnitario + "," + Descuento + "," + Ieps + "," + Iva + "," + Retencion + "," + Isr + "," + SubImporte + "," + Descuentos + "," + Importe + "," + IepsTotal + "," + IvaTotal + "," + RetencionTotal + "," + IsrTotal + "," + Actualizados + "," + Costo + ",'" + BaseDatos.FechaActual() + "')";
                 try
                 {
-                    BaseDatos.RegistroModificado(Instruccion, Tabla);
+                    BaseDatos.RegistroModificado(Instruccion, Tabla, new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo),
+                        new SqlParameter("@UnidadMedida", UnidadMedida), new SqlParameter("@NoIdentificacion", NoIdentificacion), new SqlParameter("@Descripcion", Descripcion));
                     RActividades.Agregar(IdDocumento, Tabla.Replace("desglose","desg"), "Modificar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
                     CalcularImportes(Tabla, TipoDescuento, Desglosar,IdDocumento);
                     CalcularTotalesVenta(Tabla, IdDocumento);
@@ -503,9 +505,9 @@ namespace BririRen.galnorel.sistema.clases
                 Tabla = "desgloseCompra";
             else if (Documento == "Devolucion")
                 Tabla = "desgloseVenta";
-            Cantidad2 = BaseDatos.DatoTablas("SELECT Cantidad FROM " + Session["Rfc"] + Session["Sucursal"]  + "desglose" + Documento + " WHERE Descripcion= '" + Descripcion + "'" + " AND IdDocumento=" + Id);
-            Datos = BaseDatos.DatoTablas("SELECT Descripcion FROM " + Session["Rfc"] +  Session["Sucursal"] + Tabla + " WHERE Descripcion= '" + Descripcion + "'" + " AND IdDocumento=" + IdDocumento);
-           Satisfactorio = BaseDatos.DatoTablas("SELECT Cantidad FROM " +Session["Rfc"] +  Session["Sucursal"] + Tabla + " WHERE Descripcion= '" + Descripcion + "'" + " AND IdDocumento=" + IdDocumento);
+            Cantidad2 = BaseDatos.DatoTablas("SELECT Cantidad FROM " + Session["Rfc"] + Session["Sucursal"]  + "desglose" + Documento + " WHERE Descripcion= @Descripcion AND IdDocumento=@Id", new SqlParameter("@Descripcion", Descripcion), new SqlParameter("@Id", Id));
+            Datos = BaseDatos.DatoTablas("SELECT Descripcion FROM " + Session["Rfc"] +  Session["Sucursal"] + Tabla + " WHERE Descripcion= @Descripcion AND IdDocumento=@IdDocumento", new SqlParameter("@Descripcion", Descripcion), new SqlParameter("@IdDocumento", IdDocumento));
+           Satisfactorio = BaseDatos.DatoTablas("SELECT Cantidad FROM " +Session["Rfc"] +  Session["Sucursal"] + Tabla + " WHERE Descripcion= @Descripcion AND IdDocumento=@IdDocumento", new SqlParameter("@Descripcion", Descripcion), new SqlParameter("@IdDocumento", IdDocumento));
             if (Satisfactorio == "Error")
                 CantidadOrigen = 0;
             else
@@ -681,12 +683,12 @@ namespace BririRen.galnorel.sistema.clases
             Error = "";
 
             if (Actualizado)
-                Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "desglosePedido SET Cantidad=" + Cantidad + ", Actualizados=" + Cantidad + " WHERE IdDocumento=" + IdDocumento + " AND Descripcion='" + Descripcion + "'";
+                Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "desglosePedido SET Cantidad=@Cantidad, Actualizados=@Cantidad WHERE IdDocumento=@IdDocumento AND Descripcion=@Descripcion";
             else
-                Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "desglosePedido SET Cantidad=" + Cantidad + " WHERE IdDocumento=" + IdDocumento + " AND Descripcion='" + Descripcion + "'";
+                Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "desglosePedido SET Cantidad=@Cantidad WHERE IdDocumento=@IdDocumento AND Descripcion=@Descripcion";
             try
             {
-                BaseDatos.RegistroModificado(Instruccion, "desglosePedido");
+                BaseDatos.RegistroModificado(Instruccion, "desglosePedido", new SqlParameter("@Cantidad", Cantidad), new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@Descripcion", Descripcion));
             }
             catch (Exception Ex)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -61,14 +62,25 @@ namespace BririRen.galnorel.sistema.clases
                 Instruccion = "INSERT INTO [Tabla]" + Tabla + " (Grupo, Folio, Documento, CondicionPago, PorcentajeIntereses, DiasCredito, TipoDescuento, PrecioPreferente, EstadoDocumento, DesglosarPrecio, Vendedor, Ruta, Usuario, " +
                     " Observaciones, IdReceptor, CodigoReceptor, RfcReceptor, RazonSocialReceptor, NombreEmpresaReceptor, CalleReceptor, NoExteriorReceptor, " +
                     " NoInteriorReceptor, ColoniaReceptor, LocalidadReceptor, ReferenciaReceptor, MunicipioReceptor, EstadoReceptor, PaisReceptor, CodigoPostalReceptor, TelefonoReceptor, SubImporte, Descuentos, Importe, IepsTotal, IvaTotal, RetencionTotal, IsrTotal, Total, Abonos, Devoluciones, Intereses, Saldo, Adicional1, Adicional2, Adicional3, Adicional4, Adicional5, FechaDocumento, FechaVencimiento, FechaIntereses,NumDocumento) " +
-                    " VALUES (" + Grupo + ",'" + Folio + "','" + Documento + "','" + CondicionPago + "'," + PorcentajeIntereses + ",'" + DiasCredito + "','" + TipoDescuento + "','" + PrecioPreferente + "','" + EstadoDocumento + "','" + DesglosarPrecio + "','" + Vendedor + "'," + "'" + Ruta + "','" + Usuario + "','" + Observaciones + "',"+IdReceptor+",'"+ CodigoReceptor + "','" + RfcReceptor + "','" + RazonSocialReceptor + "','" + NombreEmpresaReceptor + "','" + CalleReceptor + "','" + NoExteriorReceptor + "','" + NoInteriorReceptor + "'," + "'" + ColoniaReceptor + "','" + LocalidadReceptor + "','" + ReferenciaReceptor + "', " +
-                    " '" + MunicipioReceptor + "','" + EstadoReceptor + "','" + PaisReceptor + "', " +
-                    " '" + CodigoPostalReceptor + "','" + TelefonoReceptor + "'," + SubImporte + "," + Descuentos +
+                    " VALUES (@Grupo,@Folio,@Documento,@CondicionPago,@PorcentajeIntereses,'" + DiasCredito + "',@TipoDescuento,@PrecioPreferente,@EstadoDocumento,@DesglosarPrecio,@Vendedor," + "@Ruta,@Usuario,@Observaciones,@IdReceptor,@CodigoReceptor,@RfcReceptor,@RazonSocialReceptor,@NombreEmpresaReceptor,@CalleReceptor,@NoExteriorReceptor,@NoInteriorReceptor," + "@ColoniaReceptor,@LocalidadReceptor,@ReferenciaReceptor, " +
+                    " @MunicipioReceptor,@EstadoReceptor,@PaisReceptor, " +
+                    " @CodigoPostalReceptor,@TelefonoReceptor," + SubImporte + "," + Descuentos +
                     ", " + Importe + ", " + IepsTotal + ", " + IvaTotal + ", " + RetencionTotal + ", " + IsrTotal + ", "
-                    + Total + ", " + Abonos + ", " + Devoluciones + ", " + Intereses + ", " + Saldo + " ,'" + Adicional1 + "','" + Adicional2 + "','" + Adicional3 + "','" + Adicional4 + "','" + Adicional5 + "', '" + FechaDocumento + "', '" + FechaVencimiento + "', '" + FechaInteres + "','" + NumDocumento + "')";
+                    + Total + ", " + Abonos + ", " + Devoluciones + ", " + Intereses + ", " + Saldo + " ,@Adicional1,@Adicional2,@Adicional3,@Adicional4,@Adicional5, '" + FechaDocumento + "', '" + FechaVencimiento + "', '" + FechaInteres + "','" + NumDocumento + "')";
                 try
                 {
-                    IdAgregado = objeto.RegistroModificado(Instruccion, Tabla);
+                    IdAgregado = objeto.RegistroModificado(Instruccion, Tabla, new SqlParameter("@Grupo", Grupo), new SqlParameter("@Folio", Folio), new SqlParameter("@Documento", Documento),
+                        new SqlParameter("@CondicionPago", CondicionPago), new SqlParameter("@PorcentajeIntereses", PorcentajeIntereses), new SqlParameter("@TipoDescuento", TipoDescuento),
+                        new SqlParameter("@PrecioPreferente", PrecioPreferente), new SqlParameter("@EstadoDocumento", EstadoDocumento), new SqlParameter("@DesglosarPrecio", DesglosarPrecio),
+                        new SqlParameter("@Vendedor", Vendedor), new SqlParameter("@Ruta", Ruta), new SqlParameter("@Usuario", Usuario),
+                        new SqlParameter("@Observaciones", Observaciones), new SqlParameter("@IdReceptor", IdReceptor), new SqlParameter("@CodigoReceptor", CodigoReceptor),
+                        new SqlParameter("@RfcReceptor", RfcReceptor), new SqlParameter("@RazonSocialReceptor", RazonSocialReceptor), new SqlParameter("@NombreEmpresaReceptor", NombreEmpresaReceptor),
+                        new SqlParameter("@CalleReceptor", CalleReceptor), new SqlParameter("@NoExteriorReceptor", NoExteriorReceptor), new SqlParameter("@NoInteriorReceptor", NoInteriorReceptor),
+                        new SqlParameter("@ColoniaReceptor", ColoniaReceptor), new SqlParameter("@LocalidadReceptor", LocalidadReceptor), new SqlParameter("@ReferenciaReceptor", ReferenciaReceptor),
+                        new SqlParameter("@MunicipioReceptor", MunicipioReceptor), new SqlParameter("@EstadoReceptor", EstadoReceptor), new SqlParameter("@PaisReceptor", PaisReceptor),
+                        new SqlParameter("@CodigoPostalReceptor", CodigoPostalReceptor), new SqlParameter("@TelefonoReceptor", TelefonoReceptor), new SqlParameter("@Adicional1", Adicional1),
+                        new SqlParameter("@Adicional2", Adicional2), new SqlParameter("@Adicional3", Adicional3), new SqlParameter("@Adicional4", Adicional4),
+                        new SqlParameter("@Adicional5", Adicional5));
                     bitacora.Agregar(IdAgregado, Documento, "Agregar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
 
                 }
@@ -198,9 +210,9 @@ namespace BririRen.galnorel.sistema.clases
                 {
 
                     var folio = objetoFolio.FolioDocumento("documento" + Documento);
-                    Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Folio='" + folio + "', NumDocumento='0', Observaciones='" + Observaciones +
-                        "', FechaDocumento='" + objeto.FechaActual() + "' WHERE Id=" + IdDocumento;
-                    objeto.RegistroModificado(Instruccion, "documento" + Documento);
+                    Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Folio='" + folio + "', NumDocumento='0', Observaciones=@Observaciones" +
+                        ", FechaDocumento='" + objeto.FechaActual() + "' WHERE Id=@IdDocumento";
+                    objeto.RegistroModificado(Instruccion, "documento" + Documento, new SqlParameter("@Observaciones", Observaciones), new SqlParameter("@IdDocumento", IdDocumento));
                     Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Actualizados = Cantidad WHERE IdDocumento=" + IdDocumento;
                     objeto.RegistroModificado(Instruccion, "desglose" + Documento);
                     Bitacora.Agregar(IdDocumento, Documento, "Modificar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
@@ -288,17 +300,19 @@ namespace BririRen.galnorel.sistema.clases
 
             string tabla = "clientes";
             if (Documento == "compra") tabla = "proveedores";
-            string NombreEmpresa = objeto.DatoTablas("SELECT NombreEmpresa FROM [Tabla]" + tabla + " WHERE Id=" + IdReceptor);
+            string NombreEmpresa = objeto.DatoTablas("SELECT NombreEmpresa FROM [Tabla]" + tabla + " WHERE Id=@IdReceptor", new SqlParameter("@IdReceptor", IdReceptor));
             if (NombreEmpresa == "" || NombreEmpresa == "Error") NombreEmpresa = RazonSocialReceptor;
-            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET IdReceptor='" + IdReceptor +
-                "',RazonSocialReceptor='" + RazonSocialReceptor + "',RfcReceptor='" + RfcReceptor + "',CodigoReceptor='" + CodigoReceptor +
-                "', CalleReceptor='" + CalleReceptor + "',NoExteriorReceptor='" + NoExteriorReceptor + "',NoInteriorReceptor='" +
-                NoInteriorReceptor + "',ReferenciaReceptor='" + ReferenciaReceptor + "',ColoniaReceptor='" + ColoniaReceptor + "'," +
-                "MunicipioReceptor='" + MunicipioReceptor + "',LocalidadReceptor='" + LocalidadReceptor + "',EstadoReceptor='" + EstadoReceptor + "'," +
-                "PaisReceptor='" + PaisReceptor + "',Usuario='" + Session["Usuario"].ToString() +
-                "',CodigoPostalReceptor='" + CodigoPostalReceptor + "',TelefonoReceptor='" + TelefonoReceptor + "'," +
-                " NombreEmpresaReceptor='" + NombreEmpresa + "',Observaciones='" + Observaciones + "' WHERE Id=" + IdDocumento;
-            try { objeto.RegistroModificado(Instruccion, "documentoventa"); }
+            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET IdReceptor=@IdReceptor,RazonSocialReceptor=@RazonSocialReceptor,RfcReceptor=@RfcReceptor,CodigoReceptor=@CodigoReceptor, CalleReceptor=@CalleReceptor,NoExteriorReceptor=@NoExteriorReceptor,NoInteriorReceptor=@NoInteriorReceptor,ReferenciaReceptor=@ReferenciaReceptor,ColoniaReceptor=@ColoniaReceptor," +
+                "MunicipioReceptor=@MunicipioReceptor,LocalidadReceptor=@LocalidadReceptor,EstadoReceptor=@EstadoReceptor," +
+                "PaisReceptor=@PaisReceptor,Usuario='" + Session["Usuario"].ToString() +
+                "',CodigoPostalReceptor=@CodigoPostalReceptor,TelefonoReceptor=@TelefonoReceptor," +
+                " NombreEmpresaReceptor=@NombreEmpresa,Observaciones=@Observaciones WHERE Id=@IdDocumento";
+            try { objeto.RegistroModificado(Instruccion, "documentoventa", new SqlParameter("@IdReceptor", IdReceptor), new SqlParameter("@RazonSocialReceptor", RazonSocialReceptor), new SqlParameter("@RfcReceptor", RfcReceptor),
+                new SqlParameter("@CodigoReceptor", CodigoReceptor), new SqlParameter("@CalleReceptor", CalleReceptor), new SqlParameter("@NoExteriorReceptor", NoExteriorReceptor),
+                new SqlParameter("@NoInteriorReceptor", NoInteriorReceptor), new SqlParameter("@ReferenciaReceptor", ReferenciaReceptor), new SqlParameter("@ColoniaReceptor", ColoniaReceptor),
+                new SqlParameter("@MunicipioReceptor", MunicipioReceptor), new SqlParameter("@LocalidadReceptor", LocalidadReceptor), new SqlParameter("@EstadoReceptor", EstadoReceptor),
+                new SqlParameter("@PaisReceptor", PaisReceptor), new SqlParameter("@CodigoPostalReceptor", CodigoPostalReceptor), new SqlParameter("@TelefonoReceptor", TelefonoReceptor),
+                new SqlParameter("@NombreEmpresa", NombreEmpresa), new SqlParameter("@Observaciones", Observaciones), new SqlParameter("@IdDocumento", IdDocumento)); }
             catch (Exception ex) { Error = ex.Message; }
         }
 
@@ -1094,8 +1108,8 @@ namespace BririRen.galnorel.sistema.clases
             string Id = "";
             string IdPro = "";
             double Can = 0;
-            Id = objeto.DatoTablas("SELECT Id FROM " + Session["Rfc"] + Session["Sucursal"] + "desglosePedido WHERE IdDocumento=" +
-                   IdDocumento + " AND Descripcion='" + Descripcion+"'");
+            Id = objeto.DatoTablas("SELECT Id FROM " + Session["Rfc"] + Session["Sucursal"] + "desglosePedido WHERE IdDocumento=@IdDocumento" +
+                   " AND Descripcion=@Descripcion", new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@Descripcion", Descripcion));
             if (Id != "Error")
             {
                 Can = Convert.ToDouble(objeto.DatoTablas("SELECT Cantidad FROM " + Session["Rfc"] + Session["Sucursal"] + "desglosePedido WHERE Id=" + Id));
@@ -1244,10 +1258,12 @@ namespace BririRen.galnorel.sistema.clases
             Error = "";
             try
             {
-                Instruccion = "UPDATE [Tabla]documento" + Documento + " SET RaZonSocialReceptor='" + RazonSocial + "', RfcReceptor='" + Rfc + "', CodigoReceptor='" + Codigo + "',CalleReceptor='" + Calle + "',NoExteriorReceptor='" + NoExterior + "',NoInteriorReceptor='" + NoInterior +
-                    "',ReferenciaReceptor='" + Referencia + "',ColoniaReceptor='" + Colonia + "',MunicipioReceptor='" + Municipio + "',LocalidadReceptor='" + Localidad + "',EstadoReceptor='" + Estado + "',PaisReceptor='" + Pais + "',CodigoPostalReceptor='" + CodigoPostal +
-                    "',TelefonoReceptor='" + Telefono + "' WHERE Id=" + IdDocumento;
-                objeto.RegistroModificado(Instruccion, "");
+                Instruccion = "UPDATE [Tabla]documento" + Documento + " SET RaZonSocialReceptor=@RazonSocial, RfcReceptor=@Rfc, CodigoReceptor=@Codigo,CalleReceptor=@Calle,NoExteriorReceptor=@NoExterior,NoInteriorReceptor=@NoInterior,ReferenciaReceptor=@Referencia,ColoniaReceptor=@Colonia,MunicipioReceptor=@Municipio,LocalidadReceptor=@Localidad,EstadoReceptor=@Estado,PaisReceptor=@Pais,CodigoPostalReceptor=@CodigoPostal,TelefonoReceptor=@Telefono WHERE Id=@IdDocumento";
+                objeto.RegistroModificado(Instruccion, "", new SqlParameter("@RazonSocial", RazonSocial), new SqlParameter("@Rfc", Rfc), new SqlParameter("@Codigo", Codigo),
+                    new SqlParameter("@Calle", Calle), new SqlParameter("@NoExterior", NoExterior), new SqlParameter("@NoInterior", NoInterior),
+                    new SqlParameter("@Referencia", Referencia), new SqlParameter("@Colonia", Colonia), new SqlParameter("@Municipio", Municipio),
+                    new SqlParameter("@Localidad", Localidad), new SqlParameter("@Estado", Estado), new SqlParameter("@Pais", Pais),
+                    new SqlParameter("@CodigoPostal", CodigoPostal), new SqlParameter("@Telefono", Telefono), new SqlParameter("@IdDocumento", IdDocumento));
             }catch(Exception ex) { Error = ex.Message; }
         }
     }
