@@ -191,6 +191,7 @@ namespace BririRen.Tests
             l = c.Post(l, "CmbList", D("CmbList", "10"));
             l = c.Post(l, Grilla(l, "GrillaListado"), null, null, "Page$2");
             Assert.Equal(Enumerable.Range(1, 11).Except(Primera).ToArray(), Vistos(l));
+            Assert.DoesNotContain("VarCondicion", l.Html); // la busqueda queda en el servidor
         }
 
         [Fact]
@@ -240,6 +241,13 @@ namespace BririRen.Tests
             Assert.Contains("listados.aspx?listado=Articulo", l.Url);
             Assert.NotNull(Fila(l, "Tornillo de acero"));
             Assert.NotNull(Fila(l, "Clavo"));
+
+            // Sin ArticulosModificar no se listan sus campos
+            var u = EnFila(c, Lista(c, "Usuario"), Usuario, 1);
+            c.Post(u, "LnkGuardar", D("ChkArticulosModificar", null));
+            m = c.Get("sistema/editarregistros.aspx?Listado=Articulos");
+            Assert.True(Popup(m, "Permisos"));
+            Assert.DoesNotContain(">Descripcion<", m.Html);
         }
 
         [Fact]

@@ -110,6 +110,17 @@ namespace BririRen.Tests
                 "SELECT Rfc, Telefono FROM empresas WHERE Rfc='" + Rfc + "'", true);
             Assert.True(string.IsNullOrEmpty(r.Etiqueta("LblError")), r.Etiqueta("LblError"));
             Assert.Contains("2221234567", r.Texto);
+
+            // Sin EmpresasModificar la consola no ejecuta nada
+            Func<string, Pagina> Permiso = v => { var u = c.Get("sistema/listados.aspx?listado=Usuario");
+                return c.Post(c.Post(u, EnFila(u, Usuario, "BtnSeleccionar")), "LnkGuardar", D("ChkEmpresasModificar", v)); };
+            Permiso(null);
+            r = Consola(c, "UPDATE Tabla.configuraciones SET Valor='Basica' WHERE Dato='InterfazDocumento'",
+                "SELECT Dato, Valor FROM Tabla.configuraciones WHERE Dato='InterfazDocumento'");
+            Assert.Equal("No tiene permisos para realizar esta accion.", r.Etiqueta("LblError"));
+            Assert.DoesNotContain("Avanzada", r.Texto);
+            Permiso("on");
+            Assert.Contains("Avanzada", Consola(c, "", "SELECT Valor FROM Tabla.configuraciones WHERE Dato='InterfazDocumento'").Texto);
         }
 
         [Fact]

@@ -161,10 +161,31 @@ namespace BririRen.Tests
                 { "TxtUsuario", Lector }, { "TxtNombre", "Luis Lector" }, { "TxtCorreo", "luis@" + Lector + ".test" },
                 { "TxtContrasena", "Clave2" }, { "TxtConfirmarContrasena", "Clave2" } });
             Assert.Contains(Lector, u.Html);
+            var d = c.Post(c.Post(c.Get("sistema/listados.aspx?listado=Reportes"), "BtnNuevo"), "LnkGuardar", new Dictionary<string, string> {
+                { "TxtCategoria", "Clientes" }, { "TxtNombre", "Directorio" }, { "TxtArchivo", "general.rdlc" }, { "TxtTablas", "Tabla.clientes" } });
+            Assert.Contains("Directorio", d.Html);
+            var Admin = c;
             c = P.Cliente();
             Assert.Contains("sistema/index.aspx", c.Post(c.Get("index.aspx"), "CmdIngresar", new Dictionary<string, string> { { "TxtUsuario", Lector }, { "TxtContrasena", "Clave2" } }).Url);
-            Assert.True(Popup(c.Get("sistema/reportes.aspx?registro=IdNuevo&Id=0&origen=List")));
-            Assert.True(Popup(c.Get("sistema/reporteador.aspx")));
+            var n = c.Post(c.Get("sistema/reportes.aspx?registro=IdNuevo&Id=0&origen=List"), "LnkGuardar", new Dictionary<string, string> { { "TxtCategoria", "Ventas" }, { "TxtNombre", "Del mes" } });
+            Assert.True(Popup(n));
+            var a = Admin.Get("sistema/listados.aspx?listado=Reportes");
+            Assert.DoesNotContain("Del mes", a.Texto);
+            // un reporte del administrador: el lector no lo ve en el reporteador ni en su pagina, ni lo guarda hasta que el otro lo autoriza
+            string Url = Admin.Post(a, "BtnSeleccionar").Url;
+            var r = c.Get("sistema/reporteador.aspx");
+            Assert.True(Popup(r));
+            Assert.DoesNotContain("Directorio", r.Html);
+            r = c.Get(Url);
+            Assert.True(Popup(r));
+            Assert.Equal("", Valor(r, "TxtNombre"));
+            r = c.Post(r, "LnkGuardar", new Dictionary<string, string> { { "TxtNombre", "Cambiado" } });
+            Assert.True(Popup(r));
+            Assert.DoesNotContain("Cambiado", Admin.Get("sistema/listados.aspx?listado=Reportes").Texto);
+            r = c.Post(r, "AceptarPopup", new Dictionary<string, string> { { "TxtUsuarioPopup", Usuario }, { "TxtContrasenaPopup", "Clave1" } });
+            Assert.Equal("Directorio", Valor(r, "TxtNombre"));
+            c.Post(r, "LnkGuardar", new Dictionary<string, string> { { "TxtNombre", "Directorio de clientes" } });
+            Assert.Contains("Directorio de clientes", Admin.Get("sistema/listados.aspx?listado=Reportes").Texto);
         }
     }
 }

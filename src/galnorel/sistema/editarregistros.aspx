@@ -15,8 +15,6 @@
     <asp:Label ID="LblInfo" runat="server" />
 </asp:Content>
 <asp:Content ID="Content3" ContentPlaceHolderID="contenido" runat="server">
-    <asp:HiddenField ID="VarTabla" runat="server" />
-    <asp:HiddenField ID="VarCampo" runat="server" />
     <asp:HiddenField ID="VarFila" runat="server" />
     <p>Catálogo: <asp:DropDownList ID="CmbTablas" runat="server" AutoPostBack="true" OnSelectedIndexChanged="CmbTablas_OnTextChanged">
             <asp:ListItem Value="Selecciona un catalogo" /><asp:ListItem Value="Clientes" /><asp:ListItem Value="Articulos" /><asp:ListItem Value="Proveedores" />

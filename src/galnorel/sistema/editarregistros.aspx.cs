@@ -16,13 +16,25 @@ namespace BririRen.galnorel.sistema
         private string Instruccion;
         private string Permiso;
 
+        //La tabla y el campo a modificar quedan en el estado de la pagina, que el navegador no puede alterar
+        private string TablaModificar
+        {
+            get { return Convert.ToString(ViewState["TablaModificar"]); }
+            set { ViewState["TablaModificar"] = value; }
+        }
+        private string CampoModificar
+        {
+            get { return Convert.ToString(ViewState["CampoModificar"]); }
+            set { ViewState["CampoModificar"] = value; }
+        }
+
         protected void Page_Load(object sender, EventArgs e)
         {
             if (!IsPostBack)
             {
                 LblInfo.Text = "*Selecciona el catalogo y los campos que deseas modificar.<br /> En la ultima posición el campo para modificar.";
                 CmbTablas.SelectedValue = Request.QueryString["Listado"];
-                CargarCampos();
+                CmbTablas_OnTextChanged(sender, e);
 
                 for (int i = 0; i < 30; i++)
                     Campos[i] = null;
@@ -164,8 +176,8 @@ namespace BririRen.galnorel.sistema
             string Id = Server.HtmlDecode(Grilla.Rows[Indice].Cells[0].Text);
 
             Valor = ((TextBox)Grilla.Rows[Indice].Cells[Grilla.Columns.Count - 2].FindControl("Txt" + Grilla.Columns[Grilla.Columns.Count - 2].HeaderText)).Text;
-            Instruccion = "UPDATE [Tabla]" + VarTabla.Value + " SET " + VarCampo.Value + "='" + Valor.Replace("'", "''") + "' WHERE Id=" + Id;
-            Datos.RegistroModificado(Instruccion, VarTabla.Value);
+            Instruccion = "UPDATE [Tabla]" + TablaModificar + " SET " + CampoModificar + "='" + Valor.Replace("'", "''") + "' WHERE Id=" + Id;
+            Datos.RegistroModificado(Instruccion, TablaModificar);
             if (Indice + 1 < Grilla.Rows.Count)
             {
                 ((TextBox)Grilla.Rows[Indice+1].Cells[Grilla.Columns.Count - 2].FindControl("Txt" + Grilla.Columns[Grilla.Columns.Count - 2].HeaderText)).Focus();
@@ -211,8 +223,15 @@ namespace BririRen.galnorel.sistema
 
             if(GrillaCampos.Rows.Count > 0)
                 Ordenar = GrillaCampos.Rows[GrillaCampos.Rows.Count - 1].Cells[1].Text;
-            VarTabla.Value = CmbTablas.SelectedValue;
-            VarCampo.Value = Ordenar;
+            clsAutorizacion Autorizacion = new clsAutorizacion();
+            Permiso = Autorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), CmbTablas.SelectedValue + "Modificar");
+            if ((Permiso == "0" || Permiso == "Error") && Convert.ToString(ViewState["Autorizado"]) != CmbTablas.SelectedValue)
+            {
+                VarPermisosModalPopupExtender.Show();
+                return;
+            }
+            TablaModificar = CmbTablas.SelectedValue;
+            CampoModificar = Ordenar;
             
 
             ListarGrilla();
@@ -233,9 +252,9 @@ namespace BririRen.galnorel.sistema
                 string Instruccion = "";
 
                 if(CmbFiltro.SelectedValue != "Sin Filtro")
-                    Instruccion = "SELECT * FROM [Tabla]" + VarTabla.Value + " WHERE " + CmbFiltro.SelectedValue + " LIKE '%" + TxtFiltro.Text.Replace("'", "''") + "%' ORDER BY " + GrillaCampos.Rows[0].Cells[1].Text + " " + CmbOrden.SelectedValue;
+                    Instruccion = "SELECT * FROM [Tabla]" + TablaModificar + " WHERE " + CmbFiltro.SelectedValue + " LIKE '%" + TxtFiltro.Text.Replace("'", "''") + "%' ORDER BY " + GrillaCampos.Rows[0].Cells[1].Text + " " + CmbOrden.SelectedValue;
                 else
-                    Instruccion = "SELECT * FROM [Tabla]" + VarTabla.Value +  " ORDER BY " + GrillaCampos.Rows[0].Cells[1].Text + " " + CmbOrden.SelectedValue;
+                    Instruccion = "SELECT * FROM [Tabla]" + TablaModificar +  " ORDER BY " + GrillaCampos.Rows[0].Cells[1].Text + " " + CmbOrden.SelectedValue;
                 Tabla = Datos.RegistroConsultado(Instruccion);
 
                 Grilla.Columns.Clear();
@@ -353,7 +372,10 @@ namespace BririRen.galnorel.sistema
                 VarPermisosModalPopupExtender.Show();
             }
             else
+            {
+                ViewState["Autorizado"] = CmbTablas.SelectedValue;
                 CargarCampos();
+            }
         }
         protected void BtnRegresar_Click(object sender, EventArgs e)
         {

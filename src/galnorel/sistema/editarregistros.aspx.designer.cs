@@ -9,8 +9,6 @@ namespace BririRen.galnorel.sistema
         protected global::System.Web.UI.WebControls.LinkButton LnkListar;
         protected global::System.Web.UI.WebControls.LinkButton LnkCatalogos;
         protected global::System.Web.UI.WebControls.HiddenField VarCamposListar;
-        protected global::System.Web.UI.WebControls.HiddenField VarTabla;
-        protected global::System.Web.UI.WebControls.HiddenField VarCampo;
         protected global::System.Web.UI.WebControls.HiddenField VarFila;
         protected global::System.Web.UI.WebControls.Panel PnlControles;
         protected global::System.Web.UI.WebControls.Table Tabla1;

@@ -30,7 +30,6 @@
         </asp:DropDownList></asp:TableCell></asp:TableRow>
         <asp:TableRow runat="server"><asp:TableCell runat="server">Archivo (.rdlc):</asp:TableCell><asp:TableCell runat="server"><asp:TextBox ID="TxtArchivo" runat="server" /></asp:TableCell></asp:TableRow>
     </asp:Table>
-    <asp:HiddenField ID="VarCondicion" runat="server" />
     <asp:HiddenField ID="VarId" runat="server" />
     <asp:HiddenField ID="VarFormulario" runat="server" />
     <asp:HiddenField ID="VarForma" runat="server" />

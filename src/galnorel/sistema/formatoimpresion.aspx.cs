@@ -38,8 +38,14 @@ namespace BririRen.galnorel.sistema
         protected TableCell TableCell5;
         protected TableCell TableCell6;
         protected TextBox TxtArchivo;
-        protected HiddenField VarCondicion;
         protected HiddenField VarId;
+
+        //La condicion de busqueda queda en el estado de la pagina, que el navegador no puede alterar
+        private string Condicion
+        {
+            get { return Convert.ToString(ViewState["Condicion"]); }
+            set { ViewState["Condicion"] = value; }
+        }
         protected HiddenField VarFormulario;
         protected HiddenField VarForma;
         protected HiddenField VarSector;
@@ -108,7 +114,7 @@ namespace BririRen.galnorel.sistema
             IdRecibe = Request.QueryString["Id"];
             TipoFormato = Request.QueryString["Formato"];
             Nuevo = Request.QueryString["Nuevo"];
-            VarCondicion.Value = "Formulario='" + Escapar(Request.QueryString["Condicion"]) + "'";
+            Condicion = "Formulario='" + Escapar(Request.QueryString["Condicion"]) + "'";
             
 
             if (Nuevo != "nuevo")
@@ -119,7 +125,7 @@ namespace BririRen.galnorel.sistema
                     FormatoTicket.Visible = true;
                     LlenarFiltros();
                     clsFormatoImpresion FormatoImpresion = new clsFormatoImpresion();
-                    Grilla.DataSource = (DataTable)(FormatoImpresion.ListarTicket(VarCondicion.Value, 0));
+                    Grilla.DataSource = (DataTable)(FormatoImpresion.ListarTicket(Condicion, 0));
                     Grilla.DataBind();
                 }
                 else
@@ -170,7 +176,7 @@ namespace BririRen.galnorel.sistema
                 }
                 else
                 {
-                    Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(VarCondicion.Value, 0));
+                    Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(Condicion, 0));
                     Grilla.DataBind();
                     TxtFormulario.Text = "";
                     TxtForma.Text = "";
@@ -295,11 +301,11 @@ namespace BririRen.galnorel.sistema
         }
         protected void ListarPor()
         {
-            VarCondicion.Value = CmbBuscar.SelectedValue + " LIKE '%" + Escapar(TxtBuscar.Text) + "%' AND Formulario='" + Escapar(Request.QueryString["Condicion"]) + "'";
+            Condicion = CmbBuscar.SelectedValue + " LIKE '%" + Escapar(TxtBuscar.Text) + "%' AND Formulario='" + Escapar(Request.QueryString["Condicion"]) + "'";
             if (TxtBuscar.Text == "")
-                CrearLista(VarCondicion.Value, "");
+                CrearLista(Condicion, "");
             else
-                CrearLista(VarCondicion.Value, CmbBuscar.SelectedValue);
+                CrearLista(Condicion, CmbBuscar.SelectedValue);
         }
 
         //Metodo que crea la lista seleccionada.
@@ -316,7 +322,7 @@ namespace BririRen.galnorel.sistema
         {
             clsFormatoImpresion ImprimirDocumentos = new clsFormatoImpresion();
             ImprimirDocumentos.EliminarTicket(VarId.Value);
-            Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(VarCondicion.Value, 0));
+            Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(Condicion, 0));
             Grilla.DataBind();
         }
 
@@ -324,7 +330,7 @@ namespace BririRen.galnorel.sistema
         protected void LnkNuevo_Click(object sender, EventArgs e)
         {
             clsFormatoImpresion ImprimirDocumentos = new clsFormatoImpresion();
-            Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(VarCondicion.Value, 0));
+            Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(Condicion, 0));
             Grilla.DataBind();
             TxtFormulario.Text = Request.QueryString["Condicion"];
             TxtForma.Text = Request.QueryString["Formato"];

@@ -52,7 +52,7 @@ namespace BririRen.galnorel.sistema
                 VarIdAgregado.Value = Request.QueryString["id"];
                 TxtNombreHoja.Text = NomTabla;
                 TxtNombreTabla.Text = NomTabla;
-                LblInfo.Text = "Indique el archivo de excel o xml que contiene los datos para la tabla: " + TxtNombreTabla.Text;
+                LblInfo.Text = "Indique el archivo de excel o xml que contiene los datos para la tabla: " + HttpUtility.HtmlEncode(TxtNombreTabla.Text);
                 if (NomTabla == "importartodo")
                 {
                     CellNombreHoja.Visible = false;
@@ -83,17 +83,18 @@ namespace BririRen.galnorel.sistema
                 }
             }
 
-            if (SubirArchivo.HasFile)
+            //Solo se guardan los archivos que el importador lee: excel, xml o zip
+            if (SubirArchivo.HasFile && Array.IndexOf(new string[] { ".xls", ".xlsx", ".xml", ".zip" }, System.IO.Path.GetExtension(SubirArchivo.FileName).ToLower()) >= 0)
             {
                 //Obtiene el nombre y la ruta del archivo a copiar
-                string CopiarArchivo = System.Web.HttpContext.Current.Server.MapPath("arc\\" + SubirArchivo.FileName);
+                string CopiarArchivo = System.Web.HttpContext.Current.Server.MapPath("arc\\" + System.IO.Path.GetFileName(SubirArchivo.FileName.Replace('\\', '/')));
                 //Guarda la extencion del archivo
                 VarExtension.Value = System.IO.Path.GetExtension(SubirArchivo.FileName);
 
                 //Aqui se guarda el archivo con la ruta que anteriormente se asigno 
                 SubirArchivo.SaveAs(CopiarArchivo);
                 //Muestra el el textbox el nombre del archivo
-                TxtNombreArchivo.Text = SubirArchivo.FileName;
+                TxtNombreArchivo.Text = System.IO.Path.GetFileName(SubirArchivo.FileName.Replace('\\', '/'));
                 LblError.Text = "";
             }
         }
@@ -166,6 +167,9 @@ namespace BririRen.galnorel.sistema
         protected void BtnEjecutarInstruccion_Click(object sender, EventArgs e)
         {
             clsAccesoDatos AccDatos = new clsAccesoDatos();
+            clsAutorizacion Autorizacion = new clsAutorizacion();
+            string ValidaPermiso = Autorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), "EmpresasModificar");
+            if (ValidaPermiso != "1" && ValidaPermiso != "2") { LblError.Text = "No tiene permisos para realizar esta accion."; return; }
             string Actualizar = TxtActualizacion.Text;
             string Mostrar = TxtSeleccion.Text;
             Actualizar = Actualizar.Replace("Tabla.", Session["Rfc"].ToString() + Session["Sucursal"].ToString());

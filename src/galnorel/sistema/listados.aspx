@@ -66,12 +66,10 @@
 </asp:Content>
 <asp:Content ID="Content4" ContentPlaceHolderID="contenido" runat="server">
     <asp:HiddenField ID="VarAccion" runat="server" />
-    <asp:HiddenField ID="VarIdEliminar" runat="server" />
     <asp:HiddenField ID="VarImpresora" runat="server" />
     <asp:HiddenField ID="VarDatosSerializado" runat="server" />
     <asp:HiddenField ID="VarListaImpresoras" runat="server" />
     <asp:HiddenField ID="VarCopias" runat="server" />
-    <asp:HiddenField ID="VarCondicion" runat="server" />
     <asp:HiddenField ID="VarIdDocumento" runat="server" />
 
     <asp:GridView ID="GrillaListado" runat="server" AutoGenerateColumns="true" AllowPaging="true" ShowHeader="true"

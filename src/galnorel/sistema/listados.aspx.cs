@@ -33,6 +33,18 @@ namespace BririRen.galnorel.sistema
         private String Contrasena;
         private String Busqueda;
 
+        //La condicion de busqueda y el Id a eliminar quedan en el estado de la pagina, que el navegador no puede alterar
+        private String Condicion
+        {
+            get { return Convert.ToString(ViewState["Condicion"]); }
+            set { ViewState["Condicion"] = value; }
+        }
+        private String IdEliminar
+        {
+            get { return Convert.ToString(ViewState["IdEliminar"]); }
+            set { ViewState["IdEliminar"] = value; }
+        }
+
         decimal Total = 0;
         decimal Abonos = 0;
         decimal Saldo = 0;
@@ -759,7 +771,7 @@ namespace BririRen.galnorel.sistema
         protected void GrillaListado_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             Listado = Request.QueryString["listado"];
-            VarIdEliminar.Value = GrillaListado.Rows[e.RowIndex].Cells[3].Text;
+            IdEliminar = GrillaListado.Rows[e.RowIndex].Cells[3].Text;
 
             if (Listado == "Pedido" || Listado == "Venta" || Listado == "Factura" || Listado == "Credito" || Listado == "Devolucion" || Listado == "Compra" || Listado == "Rechazo" || Listado == "Cotizacion")
             {
@@ -772,7 +784,7 @@ namespace BririRen.galnorel.sistema
 
                 Tabla = "documento" + Listado;
 
-                Estado = Documentos.EstadoDocumento(VarIdEliminar.Value, Tabla);
+                Estado = Documentos.EstadoDocumento(IdEliminar, Tabla);
                 
                 Permiso = PedirPermiso(Listado, "Cancelar");
 
@@ -837,11 +849,11 @@ namespace BririRen.galnorel.sistema
                 if (Listado == "Pedido" || Listado == "Venta" || Listado == "Factura")
                 {
                     if (Listado == "Pedido")
-                        Documentos.CancelarPedido(VarIdEliminar.Value, "");
+                        Documentos.CancelarPedido(IdEliminar, "");
                     else if (Listado == "Venta")
-                        Documentos.CancelarVenta(VarIdEliminar.Value);
+                        Documentos.CancelarVenta(IdEliminar);
                     else if (Listado == "Factura")
-                        Documentos.CancelarFactura(VarIdEliminar.Value);
+                        Documentos.CancelarFactura(IdEliminar);
                 }
             }
           else
@@ -862,9 +874,9 @@ namespace BririRen.galnorel.sistema
                         Documento = "DocumentoCompra";
                     }
 
-                    String GrupoDevolucion = Acceso.DatoTablas("SELECT Grupo FROM [Tabla]documento" + Listado + " WHERE Id=" + VarIdEliminar.Value);
+                    String GrupoDevolucion = Acceso.DatoTablas("SELECT Grupo FROM [Tabla]documento" + Listado + " WHERE Id=" + IdEliminar);
 
-                    String Consultar = "SELECT * FROM [Tabla]" + Ordenes + " WHERE IdCredito=" + VarIdEliminar.Value;
+                    String Consultar = "SELECT * FROM [Tabla]" + Ordenes + " WHERE IdCredito=" + IdEliminar;
                     DataTable Consulta = new DataTable();
 
                     Consulta = Acceso.RegistroConsultado(Consultar);
@@ -880,26 +892,26 @@ namespace BririRen.galnorel.sistema
                                 Consultar = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + Documento +
                                 " SET Abonos = CASE WHEN Abonos < Vale THEN 0 ELSE Abonos-Vale END, Saldo = CASE WHEN Abonos < Vale THEN Saldo+Abonos ELSE Saldo+Vale END" +
                                 " FROM " + Session["Rfc"] + Session["Sucursal"] + Documento + " d JOIN " + Session["Rfc"] + Session["Sucursal"] + Ordenes + " c" +
-                                " ON d.Id = c.IdCuenta WHERE IdCredito=" + VarIdEliminar.Value + " AND c.Id=" + Consulta.Rows[i]["Id"].ToString()
+                                " ON d.Id = c.IdCuenta WHERE IdCredito=" + IdEliminar + " AND c.Id=" + Consulta.Rows[i]["Id"].ToString()
                                 ;
 
                                 Acceso.RegistroModificado(Consultar, "");
 
                                 Consultar = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + Ordenes +
-                            " SET AbonoTotal=AbonoTotal-Vale,Vale=0 WHERE IdCredito=" + VarIdEliminar.Value + " AND Id=" + Consulta.Rows[i]["Id"].ToString();
+                            " SET AbonoTotal=AbonoTotal-Vale,Vale=0 WHERE IdCredito=" + IdEliminar + " AND Id=" + Consulta.Rows[i]["Id"].ToString();
 
                                 Acceso.RegistroModificado(Consultar, "");
 
 
                                 Consultar = "SELECT AbonoTotal FROM " + Session["Rfc"] + Session["Sucursal"] + Ordenes +
-                                " WHERE IdCredito=" + VarIdEliminar.Value;
+                                " WHERE IdCredito=" + IdEliminar;
                                 AbonoTotalString = Acceso.DatoTablas(Consultar);
 
                                 if (AbonoTotalString != "Error")
                                 {
                                     Consultar = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + Ordenes +
                                     " SET AbonoTotalLetra='" + Acceso.CantidadEnLetra(Convert.ToDouble(AbonoTotalString), "") +
-                                    "' WHERE IdCredito=" + VarIdEliminar.Value;
+                                    "' WHERE IdCredito=" + IdEliminar;
 
                                     Acceso.RegistroModificado(Consultar, "");
                                 }
@@ -911,12 +923,12 @@ namespace BririRen.galnorel.sistema
 
 
                     Consultar = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + Ordenes +
-                        " WHERE AbonoTotal<=0 AND IdCredito=" + VarIdEliminar.Value;
+                        " WHERE AbonoTotal<=0 AND IdCredito=" + IdEliminar;
 
                     Acceso.RegistroModificado(Consultar, "");
                     
                     Consultar = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + Documento +
-                        " SET EstadoDocumento='Cancelado' WHERE Grupo=" + VarIdEliminar.Value;
+                        " SET EstadoDocumento='Cancelado' WHERE Grupo=" + IdEliminar;
 
                     Acceso.RegistroModificado(Consultar, "");
                 }
@@ -924,7 +936,7 @@ namespace BririRen.galnorel.sistema
                 {
                     Mensaje = "";
 
-                    Facturas.Eliminar(VarIdEliminar.Value, Listado, out Mensaje);
+                    Facturas.Eliminar(IdEliminar, Listado, out Mensaje);
 
                     if (Mensaje != "")
                         LblError.Text = Mensaje.Replace("<", "").Replace(">", "");
@@ -933,8 +945,8 @@ namespace BririRen.galnorel.sistema
                 {
                     if (Mensaje == "")
                     {
-                        Documentos.Eliminar(VarIdEliminar.Value, "documento" + Listado);
-                        RActividades.Agregar(VarIdEliminar.Value, Listado, "Cancelar", Session["Usuario"].ToString(), Documentos.ConsultaSQL());
+                        Documentos.Eliminar(IdEliminar, "documento" + Listado);
+                        RActividades.Agregar(IdEliminar, Listado, "Cancelar", Session["Usuario"].ToString(), Documentos.ConsultaSQL());
                     }
                     else
                         LblError.Text = Mensaje;
@@ -1099,7 +1111,7 @@ namespace BririRen.galnorel.sistema
                         VarPermisosModalPopupExtender.Show();
                     }
                     else
-                        EliminarRegistro(VarIdEliminar.Value);
+                        EliminarRegistro(IdEliminar);
                 }
             }
         }
@@ -1333,22 +1345,22 @@ namespace BririRen.galnorel.sistema
             {
                 String Dato = "";
                 String Cat = TxtBuscar.Text + " ";
-                VarCondicion.Value = "";
+                Condicion = "";
                 Busqueda = "Activo";
 
                 for (int i = 0; i < Cat.Length; i++)
                 {
                     if (Cat.Substring(i, 1) == " " && Dato != "")
                     {
-                        if (VarCondicion.Value != "")
-                            VarCondicion.Value = VarCondicion.Value + " AND ";
-                        VarCondicion.Value = VarCondicion.Value + CmbBuscar.SelectedValue + " LIKE '%" + Dato.Replace("'", "''") + "%'";
+                        if (Condicion != "")
+                            Condicion = Condicion + " AND ";
+                        Condicion = Condicion + CmbBuscar.SelectedValue + " LIKE '%" + Dato.Replace("'", "''") + "%'";
                         Dato = "";
                     }
                     else
                         Dato += Cat.Substring(i, 1);
                 }                
-                ListadoLlenar(VarCondicion.Value);
+                ListadoLlenar(Condicion);
             }
         }
 
@@ -1358,70 +1370,70 @@ namespace BririRen.galnorel.sistema
 
             if (Listado == "Articulo")
             {
-                GrillaListado.DataSource = Articulos.Listar(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Articulos.Listar(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Cliente")
             {
-                GrillaListado.DataSource = Clientes.Listar(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Clientes.Listar(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Proveedor")
             {
-                GrillaListado.DataSource = Proveedores.Listar(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Proveedores.Listar(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Usuario")
             {
-                GrillaListado.DataSource = Usuarios.Listar(VarCondicion.Value + (Permiso == "2" ? "" : (VarCondicion.Value != "" ? " AND " : "") + "IdEmpresa = " + Session["IdEmpresa"].ToString()), 0);
+                GrillaListado.DataSource = Usuarios.Listar(Condicion + (Permiso == "2" ? "" : (Condicion != "" ? " AND " : "") + "IdEmpresa = " + Session["IdEmpresa"].ToString()), 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Empresa")
             {
-                GrillaListado.DataSource = Empresas.Listar(VarCondicion.Value + (Permiso == "2" ? "" : (VarCondicion.Value != "" ? " AND " : "") + "Id = " + Session["IdEmpresa"].ToString()), 0);
+                GrillaListado.DataSource = Empresas.Listar(Condicion + (Permiso == "2" ? "" : (Condicion != "" ? " AND " : "") + "Id = " + Session["IdEmpresa"].ToString()), 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Configuracion")
             {
-                GrillaListado.DataSource = Configuraciones.Listar(VarCondicion.Value);
+                GrillaListado.DataSource = Configuraciones.Listar(Condicion);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Registroactividades")
             {
-                GrillaListado.DataSource = RActividades.Listar(VarCondicion.Value, 0);
+                GrillaListado.DataSource = RActividades.Listar(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Pedido" || Listado == "Venta" || Listado == "Devolucion" || Listado == "Compra" || Listado == "Rechazo" || Listado == "Cotizacion" || Listado == "Entrada" || Listado == "Salida")
             {
-                GrillaListado.DataSource = Documentos.Listar(VarCondicion.Value, 0, "documento" + Listado, "Id");
+                GrillaListado.DataSource = Documentos.Listar(Condicion, 0, "documento" + Listado, "Id");
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Factura" || Listado == "Credito")
             {
-                GrillaListado.DataSource = Facturas.Listar(VarCondicion.Value, 0, "documento" + Listado);
+                GrillaListado.DataSource = Facturas.Listar(Condicion, 0, "documento" + Listado);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Cobro" || Listado == "Pago")
             {
-                GrillaListado.DataSource = Cobros.Listar(VarCondicion.Value, 0, Listado);
+                GrillaListado.DataSource = Cobros.Listar(Condicion, 0, Listado);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Cobrar")
             {
-                if (VarCondicion.Value != "")
-                    VarCondicion.Value = VarCondicion.Value + " AND ";
+                if (Condicion != "")
+                    Condicion = Condicion + " AND ";
                 GrillaListado.ShowFooter = true;
-                GrillaListado.DataSource = Documentos.Listar(VarCondicion.Value + "Estadodocumento <> 'Cancelado' AND Saldo > 0", 0, "documentoVenta", "Id");
+                GrillaListado.DataSource = Documentos.Listar(Condicion + "Estadodocumento <> 'Cancelado' AND Saldo > 0", 0, "documentoVenta", "Id");
                 GrillaListado.Columns[0].HeaderText = "Adicional";
                 GrillaListado.Columns[1].HeaderText = "Cobrar";
                 GrillaListado.PageIndex = e.NewPageIndex;
@@ -1429,10 +1441,10 @@ namespace BririRen.galnorel.sistema
             }
             else if (Listado == "Pagar")
             {
-                if (VarCondicion.Value != "")
-                    VarCondicion.Value = VarCondicion.Value + " AND ";
+                if (Condicion != "")
+                    Condicion = Condicion + " AND ";
                 GrillaListado.ShowFooter = true;
-                GrillaListado.DataSource = Documentos.Listar(VarCondicion.Value + "Estadodocumento <> 'Cancelado' AND Saldo > 0", 0, "documentoCompra", "Id");
+                GrillaListado.DataSource = Documentos.Listar(Condicion + "Estadodocumento <> 'Cancelado' AND Saldo > 0", 0, "documentoCompra", "Id");
                 GrillaListado.Columns[0].HeaderText = "Adicional";
                 GrillaListado.Columns[1].HeaderText = "Pagar";
                 GrillaListado.PageIndex = e.NewPageIndex;
@@ -1440,43 +1452,43 @@ namespace BririRen.galnorel.sistema
             }
             else if (Listado == "Reportes")
             {
-                GrillaListado.DataSource = Reportes.Listar(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Reportes.Listar(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }            
             else if (Listado == "Reportescampos")
             {
-                GrillaListado.DataSource = Reportes.ListarCampos(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Reportes.ListarCampos(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }            
             else if (Listado == "Reportesfiltros")
             {
-                GrillaListado.DataSource = Reportes.ListarFiltros(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Reportes.ListarFiltros(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Corte")
             {
-                GrillaListado.DataSource = Corte.ListarTodo(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Corte.ListarTodo(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Formatoimpresion")
             {
-                GrillaListado.DataSource = Documentos.ListarFormatosImpresion(VarCondicion.Value, 0, "formatoimpresion");
+                GrillaListado.DataSource = Documentos.ListarFormatosImpresion(Condicion, 0, "formatoimpresion");
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Descuentos")
             {
-                GrillaListado.DataSource = Descuentos.Listar(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Descuentos.Listar(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
             else if (Listado == "Grupos")
             {
-                GrillaListado.DataSource = Grupos.Listar(VarCondicion.Value, 0);
+                GrillaListado.DataSource = Grupos.Listar(Condicion, 0);
                 GrillaListado.PageIndex = e.NewPageIndex;
                 GrillaListado.DataBind();
             }
@@ -1485,7 +1497,7 @@ namespace BririRen.galnorel.sistema
         protected void CmbList_SelectedIndexChanged(object sender, EventArgs e)
         {
             GrillaListado.PageSize = Convert.ToInt16(CmbList.SelectedValue);
-            ListadoLlenar(VarCondicion.Value);
+            ListadoLlenar(Condicion);
         }
 
         protected void AceptarCobros(String EfectivoRecibido, String TipoCambio, String FormaPago, String Observaciones)
@@ -1761,7 +1773,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 else
                 {
-                    EliminarRegistro(VarIdEliminar.Value);
+                    EliminarRegistro(IdEliminar);
                 }
             }
             else if (Listado == "Cliente")
@@ -1771,7 +1783,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 else
                 { 
-                    EliminarRegistro(VarIdEliminar.Value);
+                    EliminarRegistro(IdEliminar);
                 }
             }
             else if (Listado == "Proveedor")
@@ -1781,7 +1793,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 else
                 {
-                    EliminarRegistro(VarIdEliminar.Value);
+                    EliminarRegistro(IdEliminar);
                 }
             }
             else if (Listado == "Usuario")
@@ -1791,7 +1803,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 else
                 {
-                    EliminarRegistro(VarIdEliminar.Value);
+                    EliminarRegistro(IdEliminar);
                 }
             }
             else if (Listado == "Reportes" || Listado == "Reportescampos" || Listado == "Reportesfiltros")
@@ -1801,7 +1813,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 else
                 {
-                    EliminarRegistro(VarIdEliminar.Value);
+                    EliminarRegistro(IdEliminar);
                 }
             }
             else if (Listado == "Cobro")
@@ -1811,7 +1823,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 else
                 {
-                    EliminarRegistro(VarIdEliminar.Value);
+                    EliminarRegistro(IdEliminar);
                 }
             }
             else if (Listado == "Cobrar")
@@ -1825,7 +1837,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 else
                 {
-                    EliminarRegistro(VarIdEliminar.Value);
+                    EliminarRegistro(IdEliminar);
                 }
             }
             else if (Listado == "Pagar")
@@ -1834,11 +1846,11 @@ namespace BririRen.galnorel.sistema
             }
             else if (Listado == "Descuentos")
             {                
-                Descuentos.Eliminar(VarIdEliminar.Value);
+                Descuentos.Eliminar(IdEliminar);
             }
             else if (Listado == "Formatoticket")
             {
-                FormatoImp.EliminarFormato(VarIdEliminar.Value);
+                FormatoImp.EliminarFormato(IdEliminar);
                 RActividades.Agregar("0", "FormatoImp", "Eliminar", Session["Usuario"].ToString(), FormatoImp.ConsultaSQL());
             }
         }
@@ -1850,7 +1862,7 @@ namespace BririRen.galnorel.sistema
 
         protected void BtnNoCancelarDocumentos_CLick(object sender, EventArgs e)
         {
-            ListadoLlenar( VarCondicion.Value);
+            ListadoLlenar( Condicion);
         }
 
         protected void CerrarEfectivo_Click(object sender, EventArgs e)

@@ -30,13 +30,11 @@ namespace BririRen.galnorel.sistema
         protected global::System.Web.UI.WebControls.Label LblExito;
         protected global::System.Web.UI.WebControls.Label LblAlerta;
         protected global::System.Web.UI.WebControls.HiddenField VarAccion;
-        protected global::System.Web.UI.WebControls.HiddenField VarIdEliminar;
         protected global::System.Web.UI.WebControls.GridView GrillaListado;
         protected global::System.Web.UI.WebControls.HiddenField VarImpresora;
         protected global::System.Web.UI.WebControls.HiddenField VarDatosSerializado;
         protected global::System.Web.UI.WebControls.HiddenField VarListaImpresoras;
         protected global::System.Web.UI.WebControls.HiddenField VarCopias;
-        protected global::System.Web.UI.WebControls.HiddenField VarCondicion;
         protected global::System.Web.UI.WebControls.HiddenField VarPermisos;
         protected global::AjaxControlToolkit.ModalPopupExtender VarPermisosModalPopupExtender;
         protected global::System.Web.UI.WebControls.Panel PermisosListar;

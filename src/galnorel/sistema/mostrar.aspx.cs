@@ -197,14 +197,14 @@ namespace BririRen.galnorel.sistema
             {
                 if (Listado == "Corte")
                 {
-                    Response.Write("<script type='text/javascript'>window.open('imprimirpantalla.aspx?Documento=" + Listado 
-                                                            + "Caja&Id=" + Id + "&TipoDts=" + Listado + "&Formato=" + CmbTipoImpresion.SelectedValue +
+                    Response.Write("<script type='text/javascript'>window.open('imprimirpantalla.aspx?Documento=" + HttpUtility.UrlEncode(Listado) 
+                                                            + "Caja&Id=" + HttpUtility.UrlEncode(Id) + "&TipoDts=" + HttpUtility.UrlEncode(Listado) + "&Formato=" + CmbTipoImpresion.SelectedValue +
                                     "&Mostrar=true');</script>");
                 }
                 else
                 {
-                     Response.Write("<script type='text/javascript'>window.open('imprimirpantalla.aspx?Documento=" + Listado 
-                                                            + "&Id=" + Id + "&Formato=" + CmbTipoImpresion.SelectedValue +
+                     Response.Write("<script type='text/javascript'>window.open('imprimirpantalla.aspx?Documento=" + HttpUtility.UrlEncode(Listado) 
+                                                            + "&Id=" + HttpUtility.UrlEncode(Id) + "&Formato=" + CmbTipoImpresion.SelectedValue +
                                     "&Mostrar=true');</script>");
                 }
             }

@@ -53,6 +53,11 @@ namespace BririRen.galnorel.sistema
         /// </summary>        
         private void EjecutarReporte() 
         {  
+            if (ViewState["Autorizado"] == null)
+            {
+                VarPermisosModalPopupExtender.Show();
+                return;
+            }
             Session["ReporteFechaInicio"] = TxtFechaInicio.Text;
             Session["ReporteFechaFin"] = TxtFechaFin.Text;
             Session["ReporteCampo1"] = CmbCampo1.SelectedValue;
@@ -85,6 +90,8 @@ namespace BririRen.galnorel.sistema
             //Si éste no tiene permisos el panel Permiso se hace emergente y se le muestran las opciones de acceso.
             if (Permiso == "0" || Permiso == "Error")
                 VarPermisosModalPopupExtender.Show();
+            else
+                ViewState["Autorizado"] = Permiso;
         }
         
 
@@ -93,6 +100,7 @@ namespace BririRen.galnorel.sistema
         /// </summary>
         private void ListarReportes() 
         {
+            if (ViewState["Autorizado"] == null) return;
             clsAccesoDatos Acceso = new clsAccesoDatos();
             CalendarioFechaInicio.Format = Acceso.DatoConfiguracion("FormatoFecha").Replace(" HH:mm:ss", "");
             CalendarioFechaFin.Format = CalendarioFechaInicio.Format;
@@ -321,6 +329,11 @@ namespace BririRen.galnorel.sistema
             {
                 LblUsuario.Text = "Nombre de usuario o contraseña incorrectos.";
                 VarPermisosModalPopupExtender.Show();
+            }
+            else
+            {
+                ViewState["Autorizado"] = Permiso;
+                ListarReportes();
             }
         }
     }

@@ -23,8 +23,11 @@ namespace BririRen.galnorel.sistema
         {
             clases.clsAutorizacion autorizacion = new clases.clsAutorizacion();
             Permiso = autorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), "ReportesConsultar");
-            if (Permiso == "0" || Permiso == "Error")
+            if ((Permiso == "0" || Permiso == "Error") && ViewState["Autorizado"] == null)
+            {
                 VarPermisosModalPopupExtender.Show();
+                return;
+            }
 
             if (Request.QueryString.Get("registro") != "IdNuevo")
             {
@@ -81,6 +84,13 @@ namespace BririRen.galnorel.sistema
         protected bool RegistroValidar()
         {
             LblError.Text = "";
+            clases.clsAutorizacion autorizacion = new clases.clsAutorizacion();
+            Permiso = autorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), "ReportesConsultar");
+            if ((Permiso == "0" || Permiso == "Error") && ViewState["Autorizado"] == null)
+            {
+                VarPermisosModalPopupExtender.Show();
+                return false;
+            }
             return true;
         }
 
@@ -100,6 +110,11 @@ namespace BririRen.galnorel.sistema
             {
                 LblUsuario.Text = "Nombre de usuario o contraseña incorrectos.";
                 VarPermisosModalPopupExtender.Show();
+            }
+            else
+            {
+                ViewState["Autorizado"] = Permiso;
+                RegistroLlenar();
             }
 
         }

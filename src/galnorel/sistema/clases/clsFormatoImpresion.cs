@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI;
 using System.Data;
+using System.Data.SqlClient;
 namespace BririRen.galnorel.sistema.clases
 {
     public class clsFormatoImpresion : System.Web.UI.Page
@@ -43,10 +44,10 @@ namespace BririRen.galnorel.sistema.clases
         public DataTable Seleccionar(string Id)
         {
             clsAccesoDatos AccesoDatos = new clsAccesoDatos();
-            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "formatoimpresion WHERE Id = " + Id;
+            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "formatoimpresion WHERE Id = @Id";
             try
             {
-                return AccesoDatos.RegistroConsultado(Instruccion);
+                return AccesoDatos.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -96,10 +97,10 @@ namespace BririRen.galnorel.sistema.clases
         public void Eliminar(string Id)
         {
             clsAccesoDatos AccesoDatos = new clsAccesoDatos();
-            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "formatoimpresion WHERE Id = " + Id;
+            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "formatoimpresion WHERE Id = @Id";
             try
             {
-                AccesoDatos.RegistroModificado(Instruccion, "formatoimpresion");
+                AccesoDatos.RegistroModificado(Instruccion, "formatoimpresion", new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -140,10 +141,10 @@ namespace BririRen.galnorel.sistema.clases
         public DataTable SeleccionarTicket(string Id)
         {
             clsAccesoDatos AccesoDatos = new clsAccesoDatos();
-            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "formatoTicket WHERE Id = " + Id;
+            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "formatoTicket WHERE Id = @Id";
             try
             {
-                return AccesoDatos.RegistroConsultado(Instruccion);
+                return AccesoDatos.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -155,10 +156,10 @@ namespace BririRen.galnorel.sistema.clases
         public void ModificarTicket(string Id, string Formulario, string Forma, string Sector, string Tipo, string Activado, string Campo, string Alineacion, string Tamano, string Remarcado, string Columna, string Fila, string Ancho, string Alto, string Rotacion, string Comentarios)
         {
             clsAccesoDatos AccesoDatos = new clsAccesoDatos();
-            Instruccion = "UPDATE [Tabla]formatoticket SET Formulario='" + Escapar(Formulario) + "',Forma='" + Escapar(Forma) + "',Sector='" + Escapar(Sector) + "',Tipo= '" + Escapar(Tipo) + "',Activado='" + Escapar(Activado) + "',Campo='" + Escapar(Campo) + "',Alineacion='" + Escapar(Alineacion) + "',Tamano='" + Escapar(Tamano) + "',Remarcado='" + Escapar(Remarcado) + "',Columna='" + Escapar(Columna) + "',Fila='" + Escapar(Fila) + "',Ancho='" + Escapar(Ancho) + "',Alto='" + Escapar(Alto) + "',Rotacion='" + Escapar(Rotacion) + "',Comentarios='" + Escapar(Comentarios) + "' WHERE Id=" + Id;
+            Instruccion = "UPDATE [Tabla]formatoticket SET Formulario='" + Escapar(Formulario) + "',Forma='" + Escapar(Forma) + "',Sector='" + Escapar(Sector) + "',Tipo= '" + Escapar(Tipo) + "',Activado='" + Escapar(Activado) + "',Campo='" + Escapar(Campo) + "',Alineacion='" + Escapar(Alineacion) + "',Tamano='" + Escapar(Tamano) + "',Remarcado='" + Escapar(Remarcado) + "',Columna='" + Escapar(Columna) + "',Fila='" + Escapar(Fila) + "',Ancho='" + Escapar(Ancho) + "',Alto='" + Escapar(Alto) + "',Rotacion='" + Escapar(Rotacion) + "',Comentarios='" + Escapar(Comentarios) + "' WHERE Id=@Id";
             try
             {
-                AccesoDatos.RegistroModificado(Instruccion, "formatoTicket");
+                AccesoDatos.RegistroModificado(Instruccion, "formatoTicket", new SqlParameter("@Id", Id));
 
             }
             catch (Exception ex)
@@ -188,10 +189,10 @@ namespace BririRen.galnorel.sistema.clases
         public void EliminarTicket(string Id)
         {
             clsAccesoDatos AccesoDatos = new clsAccesoDatos();
-            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "formatoTicket WHERE Id = " + Id;
+            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "formatoTicket WHERE Id = @Id";
             try
             {
-                AccesoDatos.RegistroModificado(Instruccion, "formatoTicket");
+                AccesoDatos.RegistroModificado(Instruccion, "formatoTicket", new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {

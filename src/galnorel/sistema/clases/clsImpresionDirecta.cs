@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Text;
 
@@ -34,15 +35,15 @@ namespace BririRen.galnorel.sistema.clases
 
             if (Documento == "venta")
             {
-                Instruccion = "SELECT * FROM [Tabla]documentoventa WHERE Id=" + Id;
-                InstruccionDesglose = "SELECT * FROM [Tabla]desgloseventa WHERE IdDocumento=" + Id + " ORDER BY Id";
+                Instruccion = "SELECT * FROM [Tabla]documentoventa WHERE Id=@Id";
+                InstruccionDesglose = "SELECT * FROM [Tabla]desgloseventa WHERE IdDocumento=@Id ORDER BY Id";
             }
             else if (Documento == "cobro")
-                Instruccion = "SELECT c.*, d.Folio AS FolioDocumento, d.RazonSocialReceptor, d.Total, d.Saldo FROM [Tabla]cobros c LEFT JOIN [Tabla]documentoventa d ON d.Id=c.IdCuenta WHERE c.Id=" + Id;
+                Instruccion = "SELECT c.*, d.Folio AS FolioDocumento, d.RazonSocialReceptor, d.Total, d.Saldo FROM [Tabla]cobros c LEFT JOIN [Tabla]documentoventa d ON d.Id=c.IdCuenta WHERE c.Id=@Id";
             else if (Documento == "pago")
-                Instruccion = "SELECT c.*, d.Folio AS FolioDocumento, d.RazonSocialReceptor, d.Total, d.Saldo FROM [Tabla]pagos c LEFT JOIN [Tabla]documentocompra d ON d.Id=c.IdCuenta WHERE c.Id=" + Id;
+                Instruccion = "SELECT c.*, d.Folio AS FolioDocumento, d.RazonSocialReceptor, d.Total, d.Saldo FROM [Tabla]pagos c LEFT JOIN [Tabla]documentocompra d ON d.Id=c.IdCuenta WHERE c.Id=@Id";
             else if (Documento == "corte")
-                InstruccionDesglose = "SELECT * FROM [Tabla]cobros WHERE IdCaja=" + Id + " ORDER BY Id";
+                InstruccionDesglose = "SELECT * FROM [Tabla]cobros WHERE IdCaja=@Id ORDER BY Id";
             else
                 return "El documento " + Documento + " no se puede imprimir en ticket.";
 
@@ -62,10 +63,10 @@ namespace BririRen.galnorel.sistema.clases
                     Encabezado = Datos.Tables["CorteCaja"];
                 }
                 else
-                    Encabezado = Acceso.RegistroConsultado(Instruccion);
+                    Encabezado = Acceso.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
                 if (Encabezado.Rows.Count == 0)
                     return "No existe el documento " + Documento + " " + Id + ".";
-                Desglose = InstruccionDesglose == "" ? new DataTable() : Acceso.RegistroConsultado(InstruccionDesglose);
+                Desglose = InstruccionDesglose == "" ? new DataTable() : Acceso.RegistroConsultado(InstruccionDesglose, new SqlParameter("@Id", Id));
                 Empresa = Acceso.DatosEmpresa(Session["Usuario"].ToString());
 
                 string Ticket = ArmarTicket(out Error, Formatos, Encabezado.Rows[0], Desglose, Empresa.Rows.Count > 0 ? Empresa.Rows[0] : null);

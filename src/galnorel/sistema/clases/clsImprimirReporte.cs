@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Text;
 using System.Web;
@@ -72,13 +73,13 @@ namespace BririRen.galnorel.sistema.clases
                         return Datos;
                     }
                     AgregarSumas(Tabla, Caja.SeleccionarValores(Id), "Cobros");
-                    AgregarSumas(Tabla, Acceso.RegistroConsultado("SELECT SUM(Efectivo) AS Efectivo, SUM(Vale) AS Vale, SUM(Tarjeta) AS Tarjeta,SUM(Cheque) AS Cheque, SUM(Deposito) AS Deposito, SUM(Dolar) AS CantidadDolar, SUM(Dolar*TipoCambio) AS Dolares,AVG(TipoCambio) AS TipoCambio FROM [Tabla]pagos WHERE IdCaja=" + Id), "Pagos");
+                    AgregarSumas(Tabla, Acceso.RegistroConsultado("SELECT SUM(Efectivo) AS Efectivo, SUM(Vale) AS Vale, SUM(Tarjeta) AS Tarjeta,SUM(Cheque) AS Cheque, SUM(Deposito) AS Deposito, SUM(Dolar) AS CantidadDolar, SUM(Dolar*TipoCambio) AS Dolares,AVG(TipoCambio) AS TipoCambio FROM [Tabla]pagos WHERE IdCaja=@Id", new SqlParameter("@Id", Id)), "Pagos");
                     Tabla.TableName = "CorteCaja";
                     Datos.Tables.Add(Tabla);
                 }
                 else
                 {
-                    Tabla = Acceso.RegistroConsultado("SELECT * FROM [Tabla]documento" + Documento + " WHERE Id=" + Id);
+                    Tabla = Acceso.RegistroConsultado("SELECT * FROM \"[Tabla]documento" + Documento.Replace("\"", "\"\"") + "\" WHERE Id=@Id", new SqlParameter("@Id", Id));
                     if (Tabla.Rows.Count == 0)
                     {
                         Error = "No existe el documento " + Documento + " " + Id + ".";
@@ -87,7 +88,7 @@ namespace BririRen.galnorel.sistema.clases
                     Tabla.TableName = "Documento";
                     Datos.Tables.Add(Tabla);
 
-                    Tabla = Acceso.RegistroConsultado("SELECT * FROM [Tabla]desglose" + Documento + " WHERE IdDocumento=" + Id + " ORDER BY Id");
+                    Tabla = Acceso.RegistroConsultado("SELECT * FROM \"[Tabla]desglose" + Documento.Replace("\"", "\"\"") + "\" WHERE IdDocumento=@Id ORDER BY Id", new SqlParameter("@Id", Id));
                     Tabla.TableName = "Desglose";
                     Datos.Tables.Add(Tabla);
                 }

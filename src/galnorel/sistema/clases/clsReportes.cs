@@ -193,11 +193,11 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos clsAcceso = new clsAccesoDatos();
 
-            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Id=" + Id;
+            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Id=@Id";
 
             try
             {
-                return clsAcceso.RegistroConsultado(Instruccion);
+                return clsAcceso.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -212,11 +212,11 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos clsAcceso = new clsAccesoDatos();
 
-            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportescampos WHERE Id=" + Id;
+            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportescampos WHERE Id=@Id";
 
             try
             {
-                return clsAcceso.RegistroConsultado(Instruccion);
+                return clsAcceso.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -231,11 +231,11 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos clsAcceso = new clsAccesoDatos();
 
-            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportesfiltros WHERE Id=" + Id;
+            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportesfiltros WHERE Id=@Id";
 
             try
             {
-                return clsAcceso.RegistroConsultado(Instruccion);
+                return clsAcceso.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -294,14 +294,14 @@ namespace BririRen.galnorel.sistema.clases
 
             try
             {
-                Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportescampos WHERE IdReporte=" + Id;
-                clsAcceso.RegistroModificado(Instruccion, "");
+                Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportescampos WHERE IdReporte=@Id";
+                clsAcceso.RegistroModificado(Instruccion, "", new SqlParameter("@Id", Id));
 
-                Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportesfiltros WHERE IdReporte=" + Id;
-                clsAcceso.RegistroModificado(Instruccion, "");
+                Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportesfiltros WHERE IdReporte=@Id";
+                clsAcceso.RegistroModificado(Instruccion, "", new SqlParameter("@Id", Id));
 
-                Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Id=" + Id;
-                return clsAcceso.RegistroModificado(Instruccion, "");
+                Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Id=@Id";
+                return clsAcceso.RegistroModificado(Instruccion, "", new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -315,11 +315,11 @@ namespace BririRen.galnorel.sistema.clases
         public string ELiminarCampos(string Id)
         {
             clsAccesoDatos clsAcceso = new clsAccesoDatos();
-            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportescampos WHERE Id=" + Id;
+            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportescampos WHERE Id=@Id";
 
             try
             {
-                return clsAcceso.RegistroModificado(Instruccion, "");
+                return clsAcceso.RegistroModificado(Instruccion, "", new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -333,11 +333,11 @@ namespace BririRen.galnorel.sistema.clases
         public string EliminarFiltros(string Id)
         {
             clsAccesoDatos clsAcceso = new clsAccesoDatos();
-            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportesfiltros WHERE Id=" + Id;
+            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "reportesfiltros WHERE Id=@Id";
 
             try
             {
-                return clsAcceso.RegistroModificado(Instruccion, "");
+                return clsAcceso.RegistroModificado(Instruccion, "", new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -384,14 +384,14 @@ namespace BririRen.galnorel.sistema.clases
             
             try
             {
-                Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Id=" + IdReporte;
-                dtConsulta = clsAcceso.RegistroConsultado(Instruccion);
+                Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Id=@IdReporte";
+                dtConsulta = clsAcceso.RegistroConsultado(Instruccion, new SqlParameter("@IdReporte", IdReporte));
 
-                Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Nombre='" + dtConsulta.Rows[0]["SubReporte"].ToString() + "'";
-                dtSubReporte = clsAcceso.RegistroConsultado(Instruccion);
+                Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Nombre=@Nombre";
+                dtSubReporte = clsAcceso.RegistroConsultado(Instruccion, new SqlParameter("@Nombre", dtConsulta.Rows[0]["SubReporte"].ToString()));
 
-                Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Nombre='" + dtConsulta.Rows[0]["UnionReporte"].ToString() + "'";
-                dtUnionReporte = clsAcceso.RegistroConsultado(Instruccion);
+                Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "reportes WHERE Nombre=@Nombre";
+                dtUnionReporte = clsAcceso.RegistroConsultado(Instruccion, new SqlParameter("@Nombre", dtConsulta.Rows[0]["UnionReporte"].ToString()));
 
                 SubReporte = dtConsulta.Rows[0]["SubReporte"].ToString();
 
@@ -406,18 +406,18 @@ namespace BririRen.galnorel.sistema.clases
                     TablaPrin = NombreTablas(dtConsulta.Rows[0]["Tablas"].ToString());
                     TablaPrin = TablaPrin.Replace("[FechaInicio]", ValorTexto("=", FechaInicio));
                     TablaPrin = TablaPrin.Replace("[FechaFin]", ValorTexto("=", FechaFin));
-                    TablaPrin = TablaPrin.Replace("[Valor1a]", Valor1a);
-                    TablaPrin = TablaPrin.Replace("[Valor1b]", Valor1b);
-                    TablaPrin = TablaPrin.Replace("[Valor2a]", Valor2a);
-                    TablaPrin = TablaPrin.Replace("[Valor2b]", Valor2b);
+                    TablaPrin = TablaPrin.Replace("[Valor1a]", ValorTexto("=", Valor1a));
+                    TablaPrin = TablaPrin.Replace("[Valor1b]", ValorTexto("=", Valor1b));
+                    TablaPrin = TablaPrin.Replace("[Valor2a]", ValorTexto("=", Valor2a));
+                    TablaPrin = TablaPrin.Replace("[Valor2b]", ValorTexto("=", Valor2b));
 
                     CampoPrin = NombreCampos(IdReporte);
                     CampoPrin = CampoPrin.Replace("[FechaInicio]", ValorTexto("=", FechaInicio));
                     CampoPrin = CampoPrin.Replace("[FechaFin]", ValorTexto("=", FechaFin));
-                    CampoPrin = CampoPrin.Replace("[Valor1a]", Valor1a);
-                    CampoPrin = CampoPrin.Replace("[Valor1b]", Valor1b);
-                    CampoPrin = CampoPrin.Replace("[Valor2a]", Valor2a);
-                    CampoPrin = CampoPrin.Replace("[Valor2b]", Valor2b);
+                    CampoPrin = CampoPrin.Replace("[Valor1a]", ValorTexto("=", Valor1a));
+                    CampoPrin = CampoPrin.Replace("[Valor1b]", ValorTexto("=", Valor1b));
+                    CampoPrin = CampoPrin.Replace("[Valor2a]", ValorTexto("=", Valor2a));
+                    CampoPrin = CampoPrin.Replace("[Valor2b]", ValorTexto("=", Valor2b));
 
                     CondicionesPrin = dtConsulta.Rows[0]["Condiciones"].ToString();
                     Agrupado = dtConsulta.Rows[0]["Agrupado"].ToString();
@@ -428,18 +428,18 @@ namespace BririRen.galnorel.sistema.clases
                     TablaSub = NombreTablas(dtSubReporte.Rows[0]["Tablas"].ToString());
                     TablaSub = TablaSub.Replace("[FechaInicio]", ValorTexto("=", FechaInicio));
                     TablaSub = TablaSub.Replace("[FechaFin]", ValorTexto("=", FechaFin));
-                    TablaSub = TablaSub.Replace("[Valor1a]", Valor1a);
-                    TablaSub = TablaSub.Replace("[Valor1b]", Valor1b);
-                    TablaSub = TablaSub.Replace("[Valor2a]", Valor2a);
-                    TablaSub = TablaSub.Replace("[Valor2b]", Valor2b);
+                    TablaSub = TablaSub.Replace("[Valor1a]", ValorTexto("=", Valor1a));
+                    TablaSub = TablaSub.Replace("[Valor1b]", ValorTexto("=", Valor1b));
+                    TablaSub = TablaSub.Replace("[Valor2a]", ValorTexto("=", Valor2a));
+                    TablaSub = TablaSub.Replace("[Valor2b]", ValorTexto("=", Valor2b));
 
                     CampoSub = NombreCampos(ConsultaSubReporte);
                     CampoSub = CampoSub.Replace("[FechaInicio]", ValorTexto("=", FechaInicio));
                     CampoSub = CampoSub.Replace("[FechaFin]", ValorTexto("=", FechaFin));
-                    CampoSub = CampoSub.Replace("[Valor1a]", Valor1a);
-                    CampoSub = CampoSub.Replace("[Valor1b]", Valor1b);
-                    CampoSub = CampoSub.Replace("[Valor2a]", Valor2a);
-                    CampoSub = CampoSub.Replace("[Valor2b]", Valor2b);
+                    CampoSub = CampoSub.Replace("[Valor1a]", ValorTexto("=", Valor1a));
+                    CampoSub = CampoSub.Replace("[Valor1b]", ValorTexto("=", Valor1b));
+                    CampoSub = CampoSub.Replace("[Valor2a]", ValorTexto("=", Valor2a));
+                    CampoSub = CampoSub.Replace("[Valor2b]", ValorTexto("=", Valor2b));
 
                     CondicionesSub = dtSubReporte.Rows[0]["Condiciones"].ToString();
                     AgrupadoSub = dtSubReporte.Rows[0]["Agrupado"].ToString();
@@ -450,18 +450,18 @@ namespace BririRen.galnorel.sistema.clases
                     TablaUnion = NombreTablas(dtUnionReporte.Rows[0]["Tablas"].ToString());
                     TablaUnion = TablaUnion.Replace("[FechaInicio]", ValorTexto("=", FechaInicio));
                     TablaUnion = TablaUnion.Replace("[FechaFin]", ValorTexto("=", FechaFin));
-                    TablaUnion = TablaUnion.Replace("[Valor1a]", Valor1a);
-                    TablaUnion = TablaUnion.Replace("[Valor1b]", Valor1b);
-                    TablaUnion = TablaUnion.Replace("[Valor2a]", Valor2a);
-                    TablaUnion = TablaUnion.Replace("[Valor2b]", Valor2b);
+                    TablaUnion = TablaUnion.Replace("[Valor1a]", ValorTexto("=", Valor1a));
+                    TablaUnion = TablaUnion.Replace("[Valor1b]", ValorTexto("=", Valor1b));
+                    TablaUnion = TablaUnion.Replace("[Valor2a]", ValorTexto("=", Valor2a));
+                    TablaUnion = TablaUnion.Replace("[Valor2b]", ValorTexto("=", Valor2b));
 
                     CampoUnion = NombreCampos(ConsultaUnionReporte);
                     CampoUnion = CampoUnion.Replace("[FechaInicio]", ValorTexto("=", FechaInicio));
                     CampoUnion = CampoUnion.Replace("[FechaFin]", ValorTexto("=", FechaFin));
-                    CampoUnion = CampoUnion.Replace("[Valor1a]", Valor1a);
-                    CampoUnion = CampoUnion.Replace("[Valor1b]", Valor1b);
-                    CampoUnion = CampoUnion.Replace("[Valor2a]", Valor2a);
-                    CampoUnion = CampoUnion.Replace("[Valor2b]", Valor2b);
+                    CampoUnion = CampoUnion.Replace("[Valor1a]", ValorTexto("=", Valor1a));
+                    CampoUnion = CampoUnion.Replace("[Valor1b]", ValorTexto("=", Valor1b));
+                    CampoUnion = CampoUnion.Replace("[Valor2a]", ValorTexto("=", Valor2a));
+                    CampoUnion = CampoUnion.Replace("[Valor2b]", ValorTexto("=", Valor2b));
 
                     CondicionesUnion = dtUnionReporte.Rows[0]["Condiciones"].ToString();
                     AgrupadoUnion = dtUnionReporte.Rows[0]["Agrupado"].ToString();
@@ -498,11 +498,8 @@ namespace BririRen.galnorel.sistema.clases
                 {
                     if (CondicionesPrin.Contains("[Valor1a]") || CondicionesSub.Contains("[Valor1a]") || CondicionesUnion.Contains("[Valor1a]"))
                     {
-                        if(TipoCampo1=="Texto")
-                        {
-                            Valor1a = ValorTexto(Criterio1, Valor1a);
-                            Valor1b = ValorTexto(Criterio1, Valor1b);
-                        }
+                        Valor1a = ValorTexto(Criterio1, Valor1a);
+                        Valor1b = ValorTexto(Criterio1, Valor1b);
 
                         CondicionesPrin = CondicionesPrin.Replace("[Valor1a]", Valor1a);
                         CondicionesSub = CondicionesSub.Replace("[Valor1a]", Valor1a);
@@ -531,11 +528,8 @@ namespace BririRen.galnorel.sistema.clases
                 {
                     if (CondicionesPrin.Contains("[Valor2a]") || CondicionesSub.Contains("[Valor2a]") || CondicionesUnion.Contains("[Valor2a]"))
                     {
-                        if (TipoCampo2 == "Texto")
-                        {
-                            Valor2a = ValorTexto(Criterio2, Valor2a);
-                            Valor2b = ValorTexto(Criterio2, Valor2b);
-                        }
+                        Valor2a = ValorTexto(Criterio2, Valor2a);
+                        Valor2b = ValorTexto(Criterio2, Valor2b);
 
                         CondicionesPrin = CondicionesPrin.Replace("[Valor2a]", Valor2a);
                         CondicionesSub = CondicionesSub.Replace("[Valor2a]", Valor2a);
@@ -665,8 +659,8 @@ namespace BririRen.galnorel.sistema.clases
             DataTable dtConsulta = new DataTable();
             string Campos = "";
 
-            Instruccion = "SELECT Campo,Alias FROM " + Session["Rfc"] + Session["Sucursal"] + "reportescampos WHERE IdReporte=" + IdReporte;
-            dtConsulta = clsAcceso.RegistroConsultado(Instruccion);
+            Instruccion = "SELECT Campo,Alias FROM " + Session["Rfc"] + Session["Sucursal"] + "reportescampos WHERE IdReporte=@IdReporte";
+            dtConsulta = clsAcceso.RegistroConsultado(Instruccion, new SqlParameter("@IdReporte", IdReporte));
 
             foreach (DataRow row in dtConsulta.Rows)
             {
@@ -686,8 +680,8 @@ namespace BririRen.galnorel.sistema.clases
             string Consulta; 
             string Verificar;
 
-            Consulta = "SELECT Campo FROM " + Session["Rfc"] +  Session["Sucursal"]  + "reportesfiltros WHERE Campo='" + (Condicion ?? "").Replace("'", "''") + "' AND IdReporte=" + IdReporte; 
-            Verificar = clsAcceso.DatoTablas(Consulta);
+            Consulta = "SELECT Campo FROM " + Session["Rfc"] +  Session["Sucursal"]  + "reportesfiltros WHERE Campo=@Campo AND IdReporte=@IdReporte"; 
+            Verificar = clsAcceso.DatoTablas(Consulta, new SqlParameter("@Campo", Condicion ?? ""), new SqlParameter("@IdReporte", IdReporte));
             if (Verificar == "Error") return CondicionesUsuario;
  
 
@@ -716,11 +710,11 @@ namespace BririRen.galnorel.sistema.clases
              {
                  if(Criterio=="BETWEEN")
                  {
-                     CondicionesUsuario = CondicionesUsuario + Condicion + " " + Criterio + " " + Valora + " AND " + Valorb;
+                     CondicionesUsuario = CondicionesUsuario + Condicion + " " + Criterio + " " + ValorTexto(Criterio, Valora) + " AND " + ValorTexto(Criterio, Valorb);
                  }
                  else
                  {
-                      CondicionesUsuario = CondicionesUsuario + Condicion + " " + Criterio + " " + Valora;
+                      CondicionesUsuario = CondicionesUsuario + Condicion + " " + Criterio + " " + ValorTexto(Criterio, Valora);
                  }
              }
 
