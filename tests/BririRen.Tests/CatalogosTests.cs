@@ -115,6 +115,11 @@ namespace BririRen.Tests
             Assert.Equal("image/png", i.Tipo);
             Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, i.Bytes.Take(4).ToArray());
             Assert.Equal(new byte[] { 0, 0, 0, 60, 0, 0, 0, 60 }, i.Bytes.Skip(16).Take(8).ToArray()); // ancho y alto del IHDR
+            // Sin ArticulosCrear el articulo no se guarda
+            c.Post(EnFila(c, Lista(c, "Usuario"), Usuario, 1), "LnkGuardar", D("ChkArticulosCrear", null));
+            var n = c.Post(c.Get("sistema/articulos.aspx?registro=IdNuevo&Id=0&origen=List"), "LnkGuardar", D("TxtDescripcion", "Jabon de coco"));
+            Assert.True(Popup(n, "Permisos"));
+            Assert.DoesNotContain("Jabon de coco", Lista(c, "Articulo").Texto);
         }
 
         [Fact]
@@ -122,14 +127,16 @@ namespace BririRen.Tests
         {
             string Rfc, Usuario;
             var c = P.Entrar(out Rfc, out Usuario);
-            Permitir(c, Usuario, "ChkProveedoresCrear", "ChkProveedoresConsultar");
-            var Datos = Cliente("P1", "Distribuidora Norte");
+            Permitir(c, Usuario, "ChkProveedoresCrear", "ChkProveedoresConsultar", "ChkProveedoresModificar");
+            var Datos = Cliente("P1", "Distribuidora D'Angelo");
             Datos["TxtDiasCredito"] = ""; Datos["TxtLimiteCredito"] = "";
             var l = Nuevo(c, "Proveedor", Datos);
             Assert.Contains("listados.aspx?listado=Proveedor", l.Url);
-            var e = EnFila(c, l, "Distribuidora Norte", 1);
+            var e = EnFila(c, l, "Distribuidora D'Angelo", 1);
             Assert.Equal("0", Valor(e, "TxtDiasCredito"));
             Assert.Equal("0.00", Valor(e, "TxtLimiteCredito"));
+            l = c.Post(e, "LnkGuardar", D("TxtCalle", "Paseo O'Higgins"));
+            Assert.Contains("Paseo O'Higgins 12", WebUtility.HtmlDecode(Fila(l, "Distribuidora D'Angelo")));
         }
 
         [Fact]
@@ -220,6 +227,16 @@ namespace BririRen.Tests
             l = d.Post(l, "AceptarPopup", D("TxtUsuarioListar", Usuario, "TxtContrasenaListar", "Clave1"));
             Assert.False(Popup(l, "PermisosListar"));
             Assert.DoesNotContain("Cremeria Luna", Lista(d, "Cliente").Texto);
+
+            // Tampoco crea clientes, y quien solo los crea no le autoriza a modificarlos
+            var n = d.Post(d.Get("sistema/clientes.aspx?registro=IdNuevo&Id=0&origen=List"), "LnkGuardar", Cliente("C3", "Cremeria Estrella"));
+            Assert.True(Popup(n, "Permisos"));
+            Assert.DoesNotContain("Cremeria Estrella", Lista(c, "Cliente").Texto);
+            Nuevo(c, "Cliente", Cliente("C4", "Cremeria Mar", "Reforma"));
+            c.Post(EnFila(c, Lista(c, "Usuario"), ">" + Usuario + "<", 1), "LnkGuardar", D("ChkClientesModificar", null));
+            var e = d.Post(EnFila(d, Lista(d, "Cliente"), "Cremeria Mar", 1), "AceptarPopup", D("TxtUsuarioPopup", Usuario, "TxtContrasenaPopup", "Clave1"));
+            Assert.True(Popup(d.Post(e, "LnkGuardar", D("TxtCalle", "Hidalgo")), "Permisos"));
+            Assert.Contains("Reforma 12", Fila(Lista(c, "Cliente"), "Cremeria Mar"));
         }
 
         [Fact]

@@ -111,6 +111,13 @@ namespace BririRen.galnorel.sistema
             clsAccesoDatos sql = new clsAccesoDatos();
             string Registro = Page.Request.QueryString["Registro"];
             string Id = Page.Request.QueryString["Id"];
+            clsAutorizacion autorizacion = new clsAutorizacion();
+            Permiso = autorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), Registro == "IdNuevo" ? "ArticulosCrear" : "ArticulosModificar");
+            if ((Permiso == "0" || Permiso == "Error") && ViewState["Autorizado"] == null)
+            {
+                VarPermisosModalPopupExtender.Show();
+                return;
+            }
             if (TxtUltimoCosto.Text == "") { TxtUltimoCosto.Text = "0"; }
             if (TxtCostoPromedio.Text == "") { TxtCostoPromedio.Text = "0"; }
             if (TxtPrecio1.Text == "") { TxtPrecio1.Text = "0"; }
@@ -149,7 +156,7 @@ namespace BririRen.galnorel.sistema
             clsAutorizacion autorizacion = new clsAutorizacion();
             string Usuario = TxtUsuarioPopup.Text;
             string Contraseña = TxtContrasenaPopup.Text;
-            Permiso = autorizacion.Confirmar(Usuario, Contraseña, Session["IdEmpresa"].ToString(), "ArticulosCrear");
+            Permiso = autorizacion.Confirmar(Usuario, Contraseña, Session["IdEmpresa"].ToString(), Page.Request.QueryString["Registro"] == "IdModificar" ? "ArticulosModificar" : "ArticulosCrear");
             if (Permiso == "0")
             {
                 LblUsuario.Text = "Ingresa un nombre de usuario y contraseña válidos";
@@ -162,6 +169,7 @@ namespace BririRen.galnorel.sistema
                     LblUsuario.Text = "Nombre de usuario o contraseña incorrectos.";
                     VarPermisosModalPopupExtender.Show();
                 }
+                else ViewState["Autorizado"] = Permiso;
             }
         }
 

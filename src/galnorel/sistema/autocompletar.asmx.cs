@@ -56,7 +56,7 @@ namespace BririRen.galnorel.sistema
             DataTable Registros = new DataTable();
             String Datos = nAccesoDatos.DatoConfiguracion("BusquedaListaNombreArticulo");
             String wTexto = this.EscaparTexto(prefixText);
-            String wCampos = "REPLACE((CAST(Id AS VARCHAR(10)) + '.' " + Datos + " + ' [$' + CAST(" + contextKey + " AS VARCHAR(10)) + ']'),',',' ') AS Descripcion";
+            String wCampos = "REPLACE((CAST(Id AS VARCHAR(10)) + '.' " + Datos + " + ' [$' + CAST(\"" + contextKey.Replace("\"", "\"\"") + "\" AS VARCHAR(10)) + ']'),',',' ') AS Descripcion";
             string wCondicion = "CodigoBarras LIKE '%" + wTexto + "%' " + " OR Descripcion LIKE '%" + wTexto + "%'";
             Registros = articulos.ListadoAutocompletar(wCampos, wCondicion, 20, "");
             String[] Articulos = this.TraspasoDatos(Registros, "Descripcion");

@@ -109,6 +109,10 @@ namespace BririRen.galnorel.sistema
 
             Registro = Request.QueryString["registro"];
             IdRecibe = Request.QueryString["Id"];
+            clsAutorizacion ObjPermiso = new clsAutorizacion();
+            Permiso = ObjPermiso.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), Registro == "IdNuevo" ? "ClientesCrear" : "ClientesModificar");
+            if ((Permiso == "0" || Permiso == "Error") && ViewState["Autorizado"] == null)
+            { VarPermisosModalPopupExtender.Show(); return; }
             if (TxtDiasCredito.Text == "") { TxtDiasCredito.Text = "0"; }
             if (TxtLimiteCredito.Text == "") { TxtLimiteCredito.Text = "0"; }
 
@@ -170,13 +174,14 @@ namespace BririRen.galnorel.sistema
             string Usuario = TxtUsuarioPopup.Text;
             string Contrasena = TxtContrasenaPopup.Text;
 
-            Permiso = ObjPermiso.Confirmar(Usuario, Contrasena, Session["IdEmpresa"].ToString(), "ClientesCrear");
+            Permiso = ObjPermiso.Confirmar(Usuario, Contrasena, Session["IdEmpresa"].ToString(), Request.QueryString["registro"] == "IdModificar" ? "ClientesModificar" : "ClientesCrear");
 
             if (Permiso == "0")
             { LblUsuario.Text = "Ingresa un nombre de usuario y contraseña válidos"; VarPermisosModalPopupExtender.Show(); }
             else
             if (Permiso == "Error")
             { LblUsuario.Text = "Nombre de usuario o contraseña incorrectos."; VarPermisosModalPopupExtender.Show(); }
+            else ViewState["Autorizado"] = Permiso;
         }
 
         protected void BtnCancelarPopup_Click(object sender, EventArgs e)

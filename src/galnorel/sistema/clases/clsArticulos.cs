@@ -6,6 +6,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Data;
+using System.Data.SqlClient;
 
 namespace BririRen.galnorel.sistema.clases
 {
@@ -70,9 +71,9 @@ namespace BririRen.galnorel.sistema.clases
 			if (Sucursal == "")
 				Sucursal = Session["Sucursal"].ToString();
 
-			Instruccion = "SELECT a.*, ca.* FROM [Tabla]Articulos a INNER JOIN [Tabla]complementoarticulo ca ON a.Id = ca.IdArticulo WHERE a.Id = " + Id;
+			Instruccion = "SELECT a.*, ca.* FROM [Tabla]Articulos a INNER JOIN [Tabla]complementoarticulo ca ON a.Id = ca.IdArticulo WHERE a.Id = @Id";
 			try {
-				return Consulta.RegistroConsultado(Instruccion);
+				return Consulta.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
 			}
 			catch (Exception Ex) {
 				throw new Exception(Ex.Message);
@@ -84,9 +85,9 @@ namespace BririRen.galnorel.sistema.clases
 		public DataTable SeleccionarArticulo(string Id)
 		{
 			clsAccesoDatos Consulta = new clsAccesoDatos();
-			Instruccion = "SELECT * FROM [Tabla]articulos WHERE Id=" + Id;
+			Instruccion = "SELECT * FROM [Tabla]articulos WHERE Id=@Id";
 			try {
-				return Consulta.RegistroConsultado(Instruccion);
+				return Consulta.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
 			}
 			catch (Exception Ex) {
 				throw new Exception(Ex.Message);
@@ -106,11 +107,11 @@ namespace BririRen.galnorel.sistema.clases
 
             if (Error == "")
             {
-            Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "Articulos SET CodigoBarras = '" + Texto(CodigoBarras) + "', Descripcion = '" + Texto(Descripcion) + "', UnidadMedida = '" + Texto(UnidadMedida) + "', UltimoCosto = " + UltimoCosto + ", CostoPromedio = " + CostoPromedio + ", Precio1 = " + Precio1 + ", Precio2 = " + Precio2 + ", Precio3 = " + Precio3 + ", Precio4 = " + Precio4 + ", Precio5 = " + Precio5 + ", Descuento = " + Descuento + ", TasaIva = " + TasaIva + ", TasaIeps = " + TasaIeps + ", TasaRetenido = '" + TasaRetenido + "', TasaIsr = " + TasaIsr + ", Categoria = '" + Texto(Categoria) + "', Existencias = " + Existencias + ", ExistenciasOptimas = " + ExistenciasOptimas + ", Estado = '" + Texto(Estado) + "', Adicional1 = '" + Texto(Adicional1) + "', Adicional2 = '" + Texto(Adicional2) + "', Adicional3 = '" + Texto(Adicional3) + "', Adicional4 = '" + Texto(Adicional4) + "', adicional5 = '" + Texto(Adicional5) + "', FechaModificacion = '" + Consulta.FechaActual() + "', IdDescuento=" + IdDescuento + ",Ordenamiento=" + Ordenamiento + " WHERE Id = '" + Texto(Id) + "'";
+            Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "Articulos SET CodigoBarras = '" + Texto(CodigoBarras) + "', Descripcion = '" + Texto(Descripcion) + "', UnidadMedida = '" + Texto(UnidadMedida) + "', UltimoCosto = " + UltimoCosto + ", CostoPromedio = " + CostoPromedio + ", Precio1 = " + Precio1 + ", Precio2 = " + Precio2 + ", Precio3 = " + Precio3 + ", Precio4 = " + Precio4 + ", Precio5 = " + Precio5 + ", Descuento = " + Descuento + ", TasaIva = " + TasaIva + ", TasaIeps = " + TasaIeps + ", TasaRetenido = '" + TasaRetenido + "', TasaIsr = " + TasaIsr + ", Categoria = '" + Texto(Categoria) + "', Existencias = " + Existencias + ", ExistenciasOptimas = " + ExistenciasOptimas + ", Estado = '" + Texto(Estado) + "', Adicional1 = '" + Texto(Adicional1) + "', Adicional2 = '" + Texto(Adicional2) + "', Adicional3 = '" + Texto(Adicional3) + "', Adicional4 = '" + Texto(Adicional4) + "', adicional5 = '" + Texto(Adicional5) + "', FechaModificacion = '" + Consulta.FechaActual() + "', IdDescuento=@IdDescuento,Ordenamiento=@Ordenamiento WHERE Id = @Id";
 				try {
-                    Consulta.RegistroModificado(Instruccion, "articulos");
+                    Consulta.RegistroModificado(Instruccion, "articulos", new SqlParameter("@IdDescuento", IdDescuento), new SqlParameter("@Ordenamiento", Ordenamiento), new SqlParameter("@Id", Id));
 
-                    if (Consulta.DatoTablas("SELECT Id FROM [Tabla]complementoarticulo WHERE IdArticulo=" + Id) == "Error")
+                    if (Consulta.DatoTablas("SELECT Id FROM [Tabla]complementoarticulo WHERE IdArticulo=@Id", new SqlParameter("@Id", Id)) == "Error")
                         Error = GuardarComplemento(Id, CodigoBarras, Grupo, Imagen);
                     else
                         Error = ModificarComplemento(Id, CodigoBarras, Grupo,Imagen);
@@ -143,10 +144,10 @@ namespace BririRen.galnorel.sistema.clases
             Instruccion = "INSERT INTO " + Session["Rfc"] + Sucursal + "Articulos (CodigoBarras, Descripcion, UnidadMedida, UltimoCosto, CostoPromedio,Precio1, Precio2, Precio3, Precio4, Precio5, Descuento, TasaIva, TasaIeps, TasaRetenido, TasaIsr, Categoria, Existencias, ExistenciasOptimas, Estado, Adicional1, Adicional2, Adicional3, Adicional4,  Adicional5, FechaModificacion, IdDescuento,Ordenamiento) VALUES ('" + Texto(CodigoBarras) + "','" + Texto(Descripcion) + "','" + Texto(UnidadMedida) + "'," + UltimoCosto + "," + CostoPromedio + "," + Precio1 + "," +
                 Precio2 + "," + Precio3 + "," + Precio4 + "," + Precio5 + "," + Descuento + "," + TasaIva + "," + TasaIeps + "," + TasaRetenido + "," + TasaIsr + ",'" + Texto(Categoria) + "'," +
                 Existencias + "," + ExistenciasOptimas + ",'" + Texto(Estado) + "','" + Texto(Adicional1) + "','" +
-                Texto(Adicional2) + "','" + Texto(Adicional3) + "','" + Texto(Adicional4) + "','" + Texto(Adicional5) + "','" + Consulta.FechaActual() + "'," + IdDescuento + "," + Ordenamiento + ")";
+                Texto(Adicional2) + "','" + Texto(Adicional3) + "','" + Texto(Adicional4) + "','" + Texto(Adicional5) + "','" + Consulta.FechaActual() + "',@IdDescuento,@Ordenamiento)";
 
 				try {
-                    string IdArticulo = Consulta.RegistroModificado(Instruccion, "articulos");
+                    string IdArticulo = Consulta.RegistroModificado(Instruccion, "articulos", new SqlParameter("@IdDescuento", IdDescuento), new SqlParameter("@Ordenamiento", Ordenamiento));
                     GuardarComplemento(IdArticulo, CodigoBarras, Grupo, Imagen);
                 }
 				catch (Exception Ex) {
@@ -306,11 +307,11 @@ namespace BririRen.galnorel.sistema.clases
                 Acceso.RegistroModificado(Instruccion, "");
 
 
-                Instruccion = "UPDATE [Tabla]articulos SET ExistenciasOptimas = (((VentasUltimaSemana*PorcentajeAumento)/100)+VentasUltimaSemana) * " + SemanasOptimo +
-                ", PuntoReorden = (((VentasUltimaSemana*PorcentajeAumento)/100)+VentasUltimaSemana) * " + SemanasReorden +
+                Instruccion = "UPDATE [Tabla]articulos SET ExistenciasOptimas = (((VentasUltimaSemana*PorcentajeAumento)/100)+VentasUltimaSemana) * @SemanasOptimo" +
+                ", PuntoReorden = (((VentasUltimaSemana*PorcentajeAumento)/100)+VentasUltimaSemana) * @SemanasReorden" +
                 " WHERE Categoria='Producto' AND PorcentajeAumento IS NOT NULL AND VentasUltimaSemana IS NOT NULL";
                 
-                Acceso.RegistroModificado(Instruccion, "");
+                Acceso.RegistroModificado(Instruccion, "", new SqlParameter("@SemanasOptimo", SemanasOptimo), new SqlParameter("@SemanasReorden", SemanasReorden));
 
                 Instruccion = "UPDATE [Tabla]articulos SET ExistenciasOptimas = 0 WHERE ExistenciasOptimas<0 OR ExistenciasOptimas IS NULL";
                 Acceso.RegistroModificado(Instruccion, "");
@@ -332,7 +333,7 @@ namespace BririRen.galnorel.sistema.clases
                 Consulta.RegistroModificado(Instruccion, "complementoarticulo");
 
                 Imagen = Consulta.RedimensionarImagen(Imagen, 60, 60);
-                Consulta.InsertarArchivo("UPDATE [Tabla]complementoarticulo SET Imagen=@Datos WHERE IdArticulo=" + IdArticulo, Imagen);
+                Consulta.InsertarArchivo("UPDATE [Tabla]complementoarticulo SET Imagen=@Datos WHERE IdArticulo='" + Texto(IdArticulo) + "'", Imagen);
             }
             catch (Exception Ex)
             {
@@ -350,14 +351,14 @@ namespace BririRen.galnorel.sistema.clases
             {
 
                 Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "complementoarticulo SET CodigoBarras = '" + Texto(CodigoBarras)
-                              + "', Grupo='" + Texto(Grupo) + "'WHERE IdArticulo = " + IdArticulo;
+                              + "', Grupo='" + Texto(Grupo) + "'WHERE IdArticulo = @IdArticulo";
 
-                Consulta.RegistroModificado(Instruccion, "complementoarticulo");
+                Consulta.RegistroModificado(Instruccion, "complementoarticulo", new SqlParameter("@IdArticulo", IdArticulo));
 
                 if (Imagen.Length > 0)
                 {
                     Imagen = Consulta.RedimensionarImagen(Imagen, 60, 60);
-                    Consulta.InsertarArchivo("UPDATE [Tabla]complementoarticulo SET Imagen=@Datos WHERE IdArticulo=" + IdArticulo, Imagen);
+                    Consulta.InsertarArchivo("UPDATE [Tabla]complementoarticulo SET Imagen=@Datos WHERE IdArticulo='" + Texto(IdArticulo) + "'", Imagen);
                 }
             }
             catch (Exception Ex)
@@ -375,8 +376,8 @@ namespace BririRen.galnorel.sistema.clases
             
             try
             {
-                Instruccion = "DELETE FROM [Tabla]complementoarticulo WHERE IdArticulo = " + IdArticulo;
-                Consulta.RegistroModificado(Instruccion, "complementoarticulo");
+                Instruccion = "DELETE FROM [Tabla]complementoarticulo WHERE IdArticulo = @IdArticulo";
+                Consulta.RegistroModificado(Instruccion, "complementoarticulo", new SqlParameter("@IdArticulo", IdArticulo));
             }
             catch (Exception Ex)
             {
@@ -393,8 +394,8 @@ namespace BririRen.galnorel.sistema.clases
             string Error, IdArticulo;
 
             ObtenerId(out Error, out IdArticulo, Buscar);
-            Instruccion = String.Format("SELECT * FROM [Tabla]articulos WHERE Id={0}", IdArticulo);
-            Tabla = Consulta.RegistroConsultado(Instruccion);
+            Instruccion = "SELECT * FROM [Tabla]articulos WHERE Id=@IdArticulo";
+            Tabla = Consulta.RegistroConsultado(Instruccion, new SqlParameter("@IdArticulo", IdArticulo));
             Datos = Tabla.Rows[0];
 
         }

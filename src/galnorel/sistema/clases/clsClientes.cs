@@ -2,6 +2,7 @@ namespace BririRen.galnorel.sistema.clases
 {
     using System;
     using System.Data;
+    using System.Data.SqlClient;
     using System.Web.UI;
 
     public class clsClientes : Page
@@ -71,10 +72,10 @@ namespace BririRen.galnorel.sistema.clases
         public DataTable Seleccionar(string Id)
         {
             clsAccesoDatos datos = new clsAccesoDatos();
-            this.Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "Clientes WHERE Id = " + Id;
+            this.Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "Clientes WHERE Id = @Id";
             try
             {
-                return datos.RegistroConsultado(this.Instruccion);
+                return datos.RegistroConsultado(this.Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception exception)
             {
@@ -133,10 +134,10 @@ namespace BririRen.galnorel.sistema.clases
         public void Eliminar(string Id)
         {
             clsAccesoDatos datos = new clsAccesoDatos();
-            this.Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "Clientes WHERE Id = " + Id;
+            this.Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "Clientes WHERE Id = @Id";
             try
             {
-                datos.RegistroModificado(this.Instruccion, "clientes");
+                datos.RegistroModificado(this.Instruccion, "clientes", new SqlParameter("@Id", Id));
             }
             catch (Exception exception)
             {
@@ -153,11 +154,11 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos datos = new clsAccesoDatos();
             this.Instruccion = string.Concat(new object[] { "UPDATE ", Session["Rfc"], Session["Sucursal"], "Clientes SET Rfc='", Texto(Rfc), "',RazonSocial='", Texto(RazonSocial), "',Calle = '", Texto(Calle), "',NoExterior = '", Texto(NoExterior), "', NoInterior = '", Texto(NoInterior), "',Colonia = '", Texto(Colonia), "', Localidad = '", Texto(Localidad), "',Referencia = '", Texto(Referencia), "', Municipio = '", Texto(Municipio), "',Estado = '", Texto(Estado), "', Pais = '", Texto(Pais), "',CodigoPostal = '", Texto(CodigoPostal), "',Telefono = '", Texto(Telefono), "', Correo = '", Texto(Correo), "',PrecioPreferente = '", Texto(PrecioPreferente), "', CondicionPago = '", 
-                Texto(CondicionPago), "',NumCtaPago = '", Texto(NumCtaPago), "', MetodoDePago = '", Texto(MetodoDePago), "' WHERE Id=", Id
+                Texto(CondicionPago), "',NumCtaPago = '", Texto(NumCtaPago), "', MetodoDePago = '", Texto(MetodoDePago), "' WHERE Id=@Id"
              });
             try
             {
-                datos.RegistroModificado(this.Instruccion, "clientes");
+                datos.RegistroModificado(this.Instruccion, "clientes", new SqlParameter("@Id", Id));
             }
             catch (Exception exception)
             {
@@ -231,8 +232,8 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos datos = new clsAccesoDatos();
             DataTable table = new DataTable();
             this.ObtenerId(out error, out IdCliente, Buscar);
-            this.Instruccion = string.Format("SELECT * FROM [Tabla]clientes WHERE Id={0}", IdCliente + " OR NombreEmpresa='" + Texto(Buscar) + "' OR RazonSocial='" + Texto(Buscar) + "'");
-            if ((table = datos.RegistroConsultado(this.Instruccion)).Rows.Count > 0)
+            this.Instruccion = "SELECT * FROM [Tabla]clientes WHERE Id=@IdCliente OR NombreEmpresa=@Buscar OR RazonSocial=@Buscar";
+            if ((table = datos.RegistroConsultado(this.Instruccion, new SqlParameter("@IdCliente", IdCliente), new SqlParameter("@Buscar", Buscar))).Rows.Count > 0)
             {
                 Datos = table.Rows[0];
             }

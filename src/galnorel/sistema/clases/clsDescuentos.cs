@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlClient;
 using BririRen;
 
 namespace BririRen.galnorel.sistema.clases
@@ -55,11 +56,11 @@ namespace BririRen.galnorel.sistema.clases
             // Parametros por default
             if (Sucursal == "") Sucursal = Session["Sucursal"].ToString();
             //Instruccion para devolver datos
-            Instruccion = "SELECT * FROM [Tabla]Descuentos WHERE Id = " + Id;
+            Instruccion = "SELECT * FROM [Tabla]Descuentos WHERE Id = @Id";
             try
             {
                 //Devolver Registro
-                return Acceso.RegistroConsultado(Instruccion);
+                return Acceso.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -78,8 +79,8 @@ namespace BririRen.galnorel.sistema.clases
             string IdDocumento = "";
             try
             {
-                Instruccion = "INSERT INTO [Tabla]Descuentos (Descripcion,Descuento,TipoDescuento,AplicaDesde,TipoAplica) VALUES ('" + (Descripcion ?? "").Replace("'", "''") + "','" + Descuento + "','" + TipoDescuento + "','" + AplicaDesde + "','" + TipoAplica + "')";
-                IdDocumento = Acceso.RegistroModificado(Instruccion, "descuentos");
+                Instruccion = "INSERT INTO [Tabla]Descuentos (Descripcion,Descuento,TipoDescuento,AplicaDesde,TipoAplica) VALUES ('" + (Descripcion ?? "").Replace("'", "''") + "',@Descuento,@TipoDescuento,@AplicaDesde,@TipoAplica)";
+                IdDocumento = Acceso.RegistroModificado(Instruccion, "descuentos", new SqlParameter("@Descuento", Descuento), new SqlParameter("@TipoDescuento", TipoDescuento), new SqlParameter("@AplicaDesde", AplicaDesde), new SqlParameter("@TipoAplica", TipoAplica));
                 RActividades.Agregar(IdDocumento, "Descuento", "Agregar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
             }
             catch (Exception ex)
@@ -94,8 +95,8 @@ namespace BririRen.galnorel.sistema.clases
             Error = "";
             try
             {
-                Instruccion = "UPDATE [Tabla]Descuentos SET Descripcion='" + (Descripcion ?? "").Replace("'", "''") + "', Descuento ='" + Descuento + "',TipoDescuento='" + TipoDescuento + "',AplicaDesde='" + AplicaDesde + "',TipoAplica='" + TipoAplica + "' WHERE Id = '" + Id + "'";
-                Acceso.RegistroModificado(Instruccion, "descuentos");
+                Instruccion = "UPDATE [Tabla]Descuentos SET Descripcion='" + (Descripcion ?? "").Replace("'", "''") + "', Descuento =@Descuento,TipoDescuento=@TipoDescuento,AplicaDesde=@AplicaDesde,TipoAplica=@TipoAplica WHERE Id = @Id";
+                Acceso.RegistroModificado(Instruccion, "descuentos", new SqlParameter("@Descuento", Descuento), new SqlParameter("@TipoDescuento", TipoDescuento), new SqlParameter("@AplicaDesde", AplicaDesde), new SqlParameter("@TipoAplica", TipoAplica), new SqlParameter("@Id", Id));
                 RActividades.Agregar(Id, "Descuento", "Modificar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
             }
             catch (Exception ex)
@@ -108,13 +109,13 @@ namespace BririRen.galnorel.sistema.clases
         {
             try
             {
-                Instruccion = "DELETE FROM [Tabla]Descuentos WHERE Id = '" + Id + "'";
-                Acceso.RegistroModificado(Instruccion, "descuentos");
+                Instruccion = "DELETE FROM [Tabla]Descuentos WHERE Id = @Id";
+                Acceso.RegistroModificado(Instruccion, "descuentos", new SqlParameter("@Id", Id));
                 RActividades.Agregar(Id, "Descuento", "Eliminar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
 
                 // Actualizar las tablas para que ya no tengan el descuento 
-                Acceso.RegistroModificado("UPDATE [Tabla]articulos SET IdDescuento=0 WHERE IdDescuento=" + Id, "articulos");
-                Acceso.RegistroModificado("UPDATE [Tabla]clientes SET IdDescuento=0 WHERE IdDescuento=" + Id, "clientes");
+                Acceso.RegistroModificado("UPDATE [Tabla]articulos SET IdDescuento=0 WHERE IdDescuento=@Id", "articulos", new SqlParameter("@Id", Id));
+                Acceso.RegistroModificado("UPDATE [Tabla]clientes SET IdDescuento=0 WHERE IdDescuento=@Id", "clientes", new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
@@ -143,8 +144,8 @@ namespace BririRen.galnorel.sistema.clases
             try
             {
                 //Encontrar los datos
-                Instruccion = "SELECT * FROM [Tabla]descuentos WHERE Id=" + IdDescuento;
-                Descuento = Acceso.RegistroConsultado(Instruccion);
+                Instruccion = "SELECT * FROM [Tabla]descuentos WHERE Id=@IdDescuento";
+                Descuento = Acceso.RegistroConsultado(Instruccion, new SqlParameter("@IdDescuento", IdDescuento));
                 if (Descuento.Rows.Count > 0)
                 {
                     // Descuento Documento venta
@@ -154,28 +155,28 @@ namespace BririRen.galnorel.sistema.clases
                         LimpiarDescuentos(IdDocumento, Documento, Descuento.Rows[0]["TipoDescuento"].ToString(), TipoDesglose);
                         Desglose.CalcularTotalesVenta("desglose" + Documento, IdDocumento);
                         //Actualizar el valor del descuento en el documento
-                        Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Descuentos = '" + Descuento.Rows[0]["Descuento"].ToString() + "', TipoDescuento='" + Descuento.Rows[0]["TipoDescuento"].ToString() + "' WHERE Id =" + IdDocumento;
-                        Acceso.RegistroModificado(Instruccion, "documento" + Documento);
+                        Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Descuentos = '" + Descuento.Rows[0]["Descuento"].ToString() + "', TipoDescuento=@TipoDescuento WHERE Id =@IdDocumento";
+                        Acceso.RegistroModificado(Instruccion, "documento" + Documento, new SqlParameter("@TipoDescuento", Descuento.Rows[0]["TipoDescuento"].ToString()), new SqlParameter("@IdDocumento", IdDocumento));
                         //Calcular el descuento
                         //Si el descuento es por dinero Total=Total-Descuentos, Saldo=Saldo-Descuentos; si es por porcentaje Descuentos=(Total*Descuentos)/100, Total=Total-Descuentos
                         if (Descuento.Rows[0]["TipoDescuento"].ToString() == "Dinero")
                         {
-                            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Total=Total-Descuentos, Saldo=Saldo-Descuentos WHERE Id=" + IdDocumento;
-                            Acceso.RegistroModificado(Instruccion, "documento" + Documento);
+                            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Total=Total-Descuentos, Saldo=Saldo-Descuentos WHERE Id=@IdDocumento";
+                            Acceso.RegistroModificado(Instruccion, "documento" + Documento, new SqlParameter("@IdDocumento", IdDocumento));
                         }
                         else if (Descuento.Rows[0]["TipoDescuento"].ToString() == "Porcentaje")
                         {
-                            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Descuentos=((Total*Descuentos)/100), Total=Total-((Total*Descuentos)/100) WHERE Id=" + IdDocumento;
-                            Acceso.RegistroModificado(Instruccion, "documento" + Documento);
+                            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Descuentos=((Total*Descuentos)/100), Total=Total-((Total*Descuentos)/100) WHERE Id=@IdDocumento";
+                            Acceso.RegistroModificado(Instruccion, "documento" + Documento, new SqlParameter("@IdDocumento", IdDocumento));
                         }
                     }
                     // Descuento a artículo
                     else if (Tipo == "articulo")
                     {
-                        DesgloseArticulo = Acceso.RegistroConsultado("SELECT * FROM [Tabla]desglose" + Documento + " WHERE Id=" + IdDesgloseArticulo);
+                        DesgloseArticulo = Acceso.RegistroConsultado("SELECT * FROM [Tabla]desglose" + Documento + " WHERE Id=@IdDesgloseArticulo", new SqlParameter("@IdDesgloseArticulo", IdDesgloseArticulo));
                         //Actualizar el valor del descuento en el deglose
-                        Instruccion = "UPDATE [Tabla]Desglose" + Documento + " SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE Id=" + IdDesgloseArticulo;
-                        Acceso.RegistroModificado(Instruccion, "desglose" + Documento);
+                        Instruccion = "UPDATE [Tabla]Desglose" + Documento + " SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE Id=@IdDesgloseArticulo";
+                        Acceso.RegistroModificado(Instruccion, "desglose" + Documento, new SqlParameter("@IdDesgloseArticulo", IdDesgloseArticulo));
                         //Volver a calcular los totales
                         Desglose.CalcularImportesIndividual("desglose" + Documento, Descuento.Rows[0]["TipoDescuento"].ToString(), TipoDesglose, IdDocumento, DesgloseArticulo.Rows[0]["IdArticulo"].ToString());
                         Desglose.CalcularTotalesV("desglose" + Documento, IdDocumento);
@@ -203,35 +204,35 @@ namespace BririRen.galnorel.sistema.clases
                 if (Tipo == "venta")
                 {
                     //Encontrar Id del descuento
-                    IdDescuento = Acceso.DatoTablas("SELECT IdDescuento FROM [Tabla]clientes WHERE Id=" + IdCliente);
+                    IdDescuento = Acceso.DatoTablas("SELECT IdDescuento FROM [Tabla]clientes WHERE Id=@IdCliente", new SqlParameter("@IdCliente", IdCliente));
                     if (IdDescuento != "0" && IdDescuento != "Error") AplicarDescuento(out Error, IdDocumento, Documento, "0", IdDescuento, "venta", TipoDesglose);
                 }
                 // Descuentos por artículo
                 else if (Tipo == "articulo")
                 {
                     // Encontrar detalle del artículo y la descripción del descuento
-                    DesgloseArticulo = Acceso.RegistroConsultado("SELECT * FROM [Tabla]desglose" + Documento + " WHERE IdDocumento=" + IdDocumento + " AND IdArticulo=" + IdArticulo);
+                    DesgloseArticulo = Acceso.RegistroConsultado("SELECT * FROM [Tabla]desglose" + Documento + " WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo", new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
                     IdDescuento = Acceso.DatoTablas("SELECT IdDescuento FROM [Tabla]articulos WHERE Id=" + DesgloseArticulo.Rows[0]["IdArticulo"]);
                     Descuento = Seleccionar(IdDescuento, "");
 
                     // LimpiarDescuento
-                    Acceso.RegistroModificado("UPDATE [Tabla]desglose" + Documento + " SET Descuento = 0, Descuentos=0 WHERE IdDocumento=" + IdDocumento + " AND IdArticulo="+IdArticulo, "");
+                    Acceso.RegistroModificado("UPDATE [Tabla]desglose" + Documento + " SET Descuento = 0, Descuentos=0 WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo", "", new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
 
                     //Validar si aplica descuento
                     if ( Descuento.Rows[0]["TipoAplica"].ToString() == "Unidades" )
                     {
                         if (Convert.ToDouble(DesgloseArticulo.Rows[0]["Cantidad"]) >= Convert.ToDouble(Descuento.Rows[0]["AplicaDesde"]) )
                         {
-                            Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE IdDocumento=" + IdDocumento + " AND IdArticulo=" + IdArticulo;
-                            Acceso.RegistroModificado(Instruccion, "desglose" + Documento);
+                            Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo";
+                            Acceso.RegistroModificado(Instruccion, "desglose" + Documento, new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
                         }
                     }
                     else if (Descuento.Rows[0]["TipoAplica"].ToString() == "Dinero" )
                     {
                         if (Convert.ToDouble(DesgloseArticulo.Rows[0]["SubImporte"]) >= Convert.ToDouble(Descuento.Rows[0]["AplicaDesde"]) )
                         {
-                            Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE IdDocumento=" + IdDocumento + " AND IdArticulo=" + IdArticulo;
-                            Acceso.RegistroModificado(Instruccion, "desglose" + Documento);
+                            Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo";
+                            Acceso.RegistroModificado(Instruccion, "desglose" + Documento, new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
                         }
                     }
                     //Calcular los importes
@@ -249,12 +250,12 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsDesgloseDocumentos Desglose = new clsDesgloseDocumentos();
             //Limpiar Desglose
-            Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Descuento=0,Descuentos=0 WHERE IdDocumento=" + IdDocumento;
-            Acceso.RegistroModificado(Instruccion, "desglose" + Documento);
+            Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Descuento=0,Descuentos=0 WHERE IdDocumento=@IdDocumento";
+            Acceso.RegistroModificado(Instruccion, "desglose" + Documento, new SqlParameter("@IdDocumento", IdDocumento));
             Desglose.CalcularImportes("desglose" + Documento, TipoDescuento, TipoDesglose, IdDocumento, "");
             //Limpiar documento
-            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Descuentos=0 WHERE Id=" + IdDocumento;
-            Acceso.RegistroModificado(Instruccion, "documento" + Documento);
+            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Descuentos=0 WHERE Id=@IdDocumento";
+            Acceso.RegistroModificado(Instruccion, "documento" + Documento, new SqlParameter("@IdDocumento", IdDocumento));
             Desglose.CalcularTotalesVenta("desglose" + Documento , IdDocumento);
         }
         #endregion

@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.Data;
+using System.Data.SqlClient;
 
 namespace BririRen.galnorel.sistema.clases
 {
@@ -36,7 +37,7 @@ namespace BririRen.galnorel.sistema.clases
 
                 if (Accion == "Agregar")
                 {
-                    string Existente = con.DatoTablas("SELECT Codigo FROM " + Session["Rfc"] + Session["Sucursal"] + "proveedores WHERE ''<>'" + Codigo + "' AND Codigo='" + Codigo + "'");
+                    string Existente = con.DatoTablas("SELECT Codigo FROM " + Session["Rfc"] + Session["Sucursal"] + "proveedores WHERE ''<>@Codigo AND Codigo=@Codigo", new SqlParameter("@Codigo", Codigo));
                     if (Existente != "Error")
                         return "Ya existe un proveedor registrado con ese Código.";
                 }
@@ -44,7 +45,7 @@ namespace BririRen.galnorel.sistema.clases
                 //Modificar
                 if (Accion == "Modificar")
                 {
-                    string Existente = con.DatoTablas("SELECT Codigo FROM " + Session["Rfc"] + Session["Sucursal"] + "proveedores WHERE ''<>'" + Codigo + "' AND Codigo='" + Codigo + "' AND Id <> '" + Id + "'");
+                    string Existente = con.DatoTablas("SELECT Codigo FROM " + Session["Rfc"] + Session["Sucursal"] + "proveedores WHERE ''<>@Codigo AND Codigo=@Codigo AND Id <> '" + Id + "'", new SqlParameter("@Codigo", Codigo));
 
                     if (Existente != "Error")
                         return "Ya existe un proveedor registrado con ese Código.";
@@ -95,10 +96,10 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos con = new clsAccesoDatos();
 
-            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "Proveedores WHERE Id = " + Id;
+            Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "Proveedores WHERE Id = @Id";
             try
             {
-                return con.RegistroConsultado(Instruccion);
+                return con.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception Excepcion)
             {
@@ -148,16 +149,20 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos con = new clsAccesoDatos();
             if (Mensaje == "")
             {
-                Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "Proveedores SET Codigo = '" + Codigo + "',NombreEmpresa = '" + NombreEmpresa + "',Rfc = '" + Rfc
-                    + "',RazonSocial = '" + RazonSocial + "',Calle = '" + Calle + "',NoExterior = '" + NoExterior + "', NoInterior = '" + NoInterior + "',Colonia = '" + Colonia + "', Localidad = '" + Localidad + "',Referencia = '" + Referencia + "', Municipio = '" + Municipio + "',Estado = '" + Estado
-                    + "', Pais = '" + Pais + "',CodigoPostal = '" + CodigoPostal + "',Telefono = '" + Telefono + "', Correo = '" + Correo + "',PrecioPreferente = '" + PrecioPreferente
-                    + "', CondicionPago = '" + CondicionPago + "',DiasCredito = " + DiasCredito + ", LimiteCredito = " + LimiteCredito + ",Vendedor = '" + Vendedor + "', Ruta = '" + Ruta + "', Adicional1 = '" + Adicional1
-                    + "',Adicional2 = '" + Adicional2 + "', Adicional3 = '" + Adicional3 + "',Adicional4 = '" + Adicional4 + "', Adicional5 = '" + Adicional5
-                    + "',FechaModificacion = '" + con.FechaActual() + "' WHERE Id = " + Id;
+                Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "Proveedores SET Codigo = @Codigo,NombreEmpresa = @NombreEmpresa,Rfc = @Rfc"
+                    + ",RazonSocial = @RazonSocial,Calle = @Calle,NoExterior = @NoExterior, NoInterior = @NoInterior,Colonia = @Colonia, Localidad = @Localidad,Referencia = @Referencia, Municipio = @Municipio,Estado = @Estado"
+                    + ", Pais = @Pais,CodigoPostal = @CodigoPostal,Telefono = @Telefono, Correo = @Correo,PrecioPreferente = @PrecioPreferente"
+                    + ", CondicionPago = @CondicionPago,DiasCredito = " + DiasCredito + ", LimiteCredito = " + LimiteCredito + ",Vendedor = @Vendedor, Ruta = @Ruta, Adicional1 = @Adicional1"
+                    + ",Adicional2 = @Adicional2, Adicional3 = @Adicional3,Adicional4 = @Adicional4, Adicional5 = @Adicional5"
+                    + ",FechaModificacion = '" + con.FechaActual() + "' WHERE Id = " + Id;
                 try
                 {
                     
-                    con.RegistroModificado(Instruccion, "proveedores");
+                    con.RegistroModificado(Instruccion, "proveedores", new SqlParameter("@Codigo", Codigo), new SqlParameter("@NombreEmpresa", NombreEmpresa), new SqlParameter("@Rfc", Rfc),
+                        new SqlParameter("@RazonSocial", RazonSocial), new SqlParameter("@Calle", Calle), new SqlParameter("@NoExterior", NoExterior), new SqlParameter("@NoInterior", NoInterior), new SqlParameter("@Colonia", Colonia), new SqlParameter("@Localidad", Localidad), new SqlParameter("@Referencia", Referencia), new SqlParameter("@Municipio", Municipio), new SqlParameter("@Estado", Estado),
+                        new SqlParameter("@Pais", Pais), new SqlParameter("@CodigoPostal", CodigoPostal), new SqlParameter("@Telefono", Telefono), new SqlParameter("@Correo", Correo), new SqlParameter("@PrecioPreferente", PrecioPreferente),
+                        new SqlParameter("@CondicionPago", CondicionPago), new SqlParameter("@Vendedor", Vendedor), new SqlParameter("@Ruta", Ruta), new SqlParameter("@Adicional1", Adicional1),
+                        new SqlParameter("@Adicional2", Adicional2), new SqlParameter("@Adicional3", Adicional3), new SqlParameter("@Adicional4", Adicional4), new SqlParameter("@Adicional5", Adicional5));
                 }
                 catch (Exception Excepcion)
                 {
@@ -212,14 +217,15 @@ namespace BririRen.galnorel.sistema.clases
 
             if (Mensaje == "")
             {
-                Instruccion = "INSERT INTO " + Session["Rfc"] + Session["Sucursal"] + "Proveedores (Codigo, NombreEmpresa, Rfc, RazonSocial, Calle, NoExterior, NoInterior, Colonia, Localidad, Referencia, Municipio, Estado, Pais, CodigoPostal, Telefono, Correo, PrecioPreferente, CondicionPago, DiasCredito, LimiteCredito, Vendedor, Ruta,  Adicional1, Adicional2,  Adicional3, Adicional4, Adicional5, FechaModificacion) VALUES ('" +
-                        Codigo + "','" + NombreEmpresa + "','" + Rfc + "','" + RazonSocial + "','" + Calle + "','" + NoExterior + "','" + NoInterior + "','" + Colonia + "','" + Localidad + "','" + Referencia + "','" + Municipio + "','" + Estado + "','" + Pais +
-                        "','" + CodigoPostal + "','" + Telefono + "','" + Correo + "','" + PrecioPreferente + "','" + CondicionPago + "'," + DiasCredito + "," + LimiteCredito + ",'" + Vendedor + "','" + Ruta + "','" + Adicional1 + "','" + Adicional2 + "','" + Adicional3 + "','" + Adicional4 + "','" + Adicional5
-                        + "','" + con.FechaActual() + "')";
+                Instruccion = "INSERT INTO " + Session["Rfc"] + Session["Sucursal"] + "Proveedores (Codigo, NombreEmpresa, Rfc, RazonSocial, Calle, NoExterior, NoInterior, Colonia, Localidad, Referencia, Municipio, Estado, Pais, CodigoPostal, Telefono, Correo, PrecioPreferente, CondicionPago, DiasCredito, LimiteCredito, Vendedor, Ruta,  Adicional1, Adicional2,  Adicional3, Adicional4, Adicional5, FechaModificacion) VALUES (" +
+                        "@Codigo,@NombreEmpresa,@Rfc,@RazonSocial,@Calle,@NoExterior,@NoInterior,@Colonia,@Localidad,@Referencia,@Municipio,@Estado,@Pais" +
+                        ",@CodigoPostal,@Telefono,@Correo,@PrecioPreferente,@CondicionPago," + DiasCredito + "," + LimiteCredito + ",@Vendedor,@Ruta,@Adicional1,@Adicional2,@Adicional3,@Adicional4,@Adicional5"
+                        + ",'" + con.FechaActual() + "')";
 
                 try
                 {
-                    con.RegistroModificado(Instruccion, "proveedores");
+                    con.RegistroModificado(Instruccion, "proveedores", new SqlParameter("@Codigo", Codigo), new SqlParameter("@NombreEmpresa", NombreEmpresa), new SqlParameter("@Rfc", Rfc), new SqlParameter("@RazonSocial", RazonSocial), new SqlParameter("@Calle", Calle), new SqlParameter("@NoExterior", NoExterior), new SqlParameter("@NoInterior", NoInterior), new SqlParameter("@Colonia", Colonia), new SqlParameter("@Localidad", Localidad), new SqlParameter("@Referencia", Referencia), new SqlParameter("@Municipio", Municipio), new SqlParameter("@Estado", Estado), new SqlParameter("@Pais", Pais),
+                        new SqlParameter("@CodigoPostal", CodigoPostal), new SqlParameter("@Telefono", Telefono), new SqlParameter("@Correo", Correo), new SqlParameter("@PrecioPreferente", PrecioPreferente), new SqlParameter("@CondicionPago", CondicionPago), new SqlParameter("@Vendedor", Vendedor), new SqlParameter("@Ruta", Ruta), new SqlParameter("@Adicional1", Adicional1), new SqlParameter("@Adicional2", Adicional2), new SqlParameter("@Adicional3", Adicional3), new SqlParameter("@Adicional4", Adicional4), new SqlParameter("@Adicional5", Adicional5));
                 }
                 catch (Exception Excepcion)
                 {
@@ -242,10 +248,10 @@ namespace BririRen.galnorel.sistema.clases
         public void Eliminar(string Id)
         {
             clsAccesoDatos con = new clsAccesoDatos();
-            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "Proveedores WHERE Id = " + Id;
+            Instruccion = "DELETE FROM " + Session["Rfc"] + Session["Sucursal"] + "Proveedores WHERE Id = @Id";
             try
             {
-                con.RegistroModificado(Instruccion,"proveedores");
+                con.RegistroModificado(Instruccion,"proveedores", new SqlParameter("@Id", Id));
             }
             catch (Exception Excepcion)
             {
@@ -315,8 +321,8 @@ namespace BririRen.galnorel.sistema.clases
 
             string Error, IdProveedor;
             ObtenerId(out Error, out IdProveedor, Buscar);
-            Instruccion = String.Format("SELECT * FROM [Tabla]proveedores WHERE Id={0}", IdProveedor);
-            dtTabla = con.RegistroConsultado(Instruccion);
+            Instruccion = "SELECT * FROM [Tabla]proveedores WHERE Id=@IdProveedor";
+            dtTabla = con.RegistroConsultado(Instruccion, new SqlParameter("@IdProveedor", IdProveedor));
             Datos = dtTabla.Rows[0];
 
         }//SeleccionarProveedor
