@@ -91,6 +91,8 @@ namespace BririRen.Tests
             var r = d.Post(d.Get("sistema/usuarios.aspx?registro=IdNuevo&origen=List"), "LnkGuardar", Tercero);
             Assert.True(Emergente(r));
             Assert.Null(Fila(c.Get("sistema/listados.aspx?listado=Usuario"), Usuario + "c"));
+            r = d.Post(d.Post(r, "AceptarPopup", D("TxtUsuarioPopup", Usuario, "TxtContrasenaPopup", "clave1")), "LnkGuardar", Tercero);
+            Assert.True(Emergente(r)); // la contrasena de quien autoriza distingue mayusculas
             r = d.Post(d.Post(r, "AceptarPopup", Autoriza), "LnkGuardar", Tercero);
             Assert.Contains("listados.aspx?listado=Usuario", r.Url);
             Assert.NotNull(Fila(c.Get("sistema/listados.aspx?listado=Usuario"), Usuario + "c"));
@@ -105,6 +107,12 @@ namespace BririRen.Tests
             Assert.Equal("Juarez", Valor(e, "TxtCalle"));
             d.Post(e, "LnkGuardar", D("TxtCalle", "Hidalgo"));
             Assert.Equal("Hidalgo", Valor(Abrir(c, "Empresa", Rfc), "TxtCalle"));
+
+            // Quien solo crea usuarios no autoriza modificarlos
+            c.Post(Abrir(c, "Usuario", Usuario), "LnkGuardar", D("ChkUsuariosModificar", null));
+            var m = d.Post(d.Get(Abrir(c, "Usuario", Usuario + "c").Url), "AceptarPopup", Autoriza);
+            Assert.True(Emergente(d.Post(m, "LnkGuardar", D("TxtNombre", "Carla Ruiz"))));
+            Assert.NotNull(Fila(c.Get("sistema/listados.aspx?listado=Usuario"), Usuario + "c", "Carla Diaz"));
         }
 
         [Fact]

@@ -195,7 +195,7 @@ namespace BririRen.galnorel.sistema
             clsAutorizacion Consultar = new clsAutorizacion();
             string Usuario = TxtUsuarioPopup.Text;
             string Contrasena = TxtContrasenaPopup.Text;
-            Permiso = Consultar.Confirmar(Usuario, Contrasena, Session["IdEmpresa"].ToString(), "UsuariosCrear");
+            Permiso = Consultar.Confirmar(Usuario, Contrasena, Session["IdEmpresa"].ToString(), Request.QueryString["registro"] == "IdModificar" ? "UsuariosModificar" : "UsuariosCrear");
             if (Permiso == "0")
             {
                 LblUsuario.Text = "Ingresa un nombre de usuario y contraseña válidos";

@@ -13,7 +13,7 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatosGeneral Acceso = new clsAccesoDatosGeneral();
             string Error;
             return Acceso.DatoTablas(out Error, "SELECT [" + Permiso.Replace("]", "]]") + "] FROM Usuarios WHERE Usuario = @Usuario " +
-                                    "AND Contrasena = @Contrasena AND IdEmpresa = @IdEmpresa", new SqlParameter("@Usuario", Usuario ?? ""), new SqlParameter("@Contrasena", Contrasena ?? ""), new SqlParameter("@IdEmpresa", IdEmpresa));
+                                    "AND Contrasena = @Contrasena COLLATE Latin1_General_CS_AS AND IdEmpresa = @IdEmpresa", new SqlParameter("@Usuario", Usuario ?? ""), new SqlParameter("@Contrasena", Contrasena ?? ""), new SqlParameter("@IdEmpresa", IdEmpresa));
         }
         public string ValidaPermiso(string Usuario, string IdEmpresa, string Permiso)
         {

@@ -153,12 +153,12 @@ namespace BririRen.galnorel.sistema.clases
         {
             
             clsAccesoDatosGeneral AccesoDatosGeneral = new clsAccesoDatosGeneral();
-            Instruccion = "SELECT * FROM empresas WHERE Id = " + Id;
+            Instruccion = "SELECT * FROM empresas WHERE Id = @Id";
                         
             try
             {
                 string Error;
-                return AccesoDatosGeneral.RegistroConsultado(out Error, Instruccion);
+                return AccesoDatosGeneral.RegistroConsultado(out Error, Instruccion, new SqlParameter("@Id", Id));
             }
             catch (Exception ex)
             {
