@@ -128,7 +128,7 @@ namespace BririRen.Tests
             string Rfc, Usuario;
             var c = P.Entrar(out Rfc, out Usuario);
             Permitir(c, Usuario, "ChkProveedoresCrear", "ChkProveedoresConsultar", "ChkProveedoresModificar");
-            var Datos = Cliente("P1", "Distribuidora D'Angelo");
+            var Datos = Cliente("P'1", "Distribuidora D'Angelo");
             Datos["TxtDiasCredito"] = ""; Datos["TxtLimiteCredito"] = "";
             var l = Nuevo(c, "Proveedor", Datos);
             Assert.Contains("listados.aspx?listado=Proveedor", l.Url);
@@ -137,6 +137,13 @@ namespace BririRen.Tests
             Assert.Equal("0.00", Valor(e, "TxtLimiteCredito"));
             l = c.Post(e, "LnkGuardar", D("TxtCalle", "Paseo O'Higgins"));
             Assert.Contains("Paseo O'Higgins 12", WebUtility.HtmlDecode(Fila(l, "Distribuidora D'Angelo")));
+            Assert.Equal("Ya existe un proveedor registrado con ese Código.", Nuevo(c, "Proveedor", Cliente("P'1", "Otra Distribuidora")).Etiqueta("LblError"));
+
+            // Sin ProveedoresCrear el servidor no guarda aunque se ignore el popup
+            c.Post(EnFila(c, Lista(c, "Usuario"), ">" + Usuario + "<", 1), "LnkGuardar", D("ChkProveedoresCrear", null));
+            var n = c.Post(c.Get("sistema/proveedores.aspx?registro=IdNuevo&Id=0&origen=List"), "LnkGuardar", Cliente("P2", "Distribuidora Sur"));
+            Assert.True(Popup(n, "Permisos"));
+            Assert.DoesNotContain("Distribuidora Sur", Lista(c, "Proveedor").Texto);
         }
 
         [Fact]
@@ -210,6 +217,7 @@ namespace BririRen.Tests
             Nuevo(c, "Cliente", Cliente("C2", "Cremeria Luna"));
             var l = EnFila(c, Lista(c, "Cliente"), "Cremeria Sol", 0);
             Assert.True(Popup(l, "Borrar"));
+            Assert.DoesNotContain("VarIdEliminar", l.Html); // el Id a eliminar queda en el servidor
             l = c.Post(l, "BtnSi");
             Assert.DoesNotContain("Cremeria Sol", l.Texto);
             Assert.Contains("Cremeria Luna", Lista(c, "Cliente").Texto);
@@ -249,6 +257,7 @@ namespace BririRen.Tests
             var m = c.Post(Lista(c, "Articulo"), "LnkModificacionMasiva");
             Assert.Contains("editarregistros.aspx?Listado=Articulos", m.Url);
             m = c.Post(c.Post(m, "CmbCampos", D("CmbCampos", "Descripcion")), "LnkListar");
+            Assert.DoesNotContain("VarTabla", m.Html); // la tabla y el campo quedan en el servidor
             string f = Fila(m, "Tornillo");
             string Caja = ClienteWeb.Atributo(Regex.Match(f, "<input[^>]*type=\"text\"[^>]*>").Value, "name");
             string Indice = Regex.Match(f, "NumFila\\((?:'|&#39;)(\\d+)").Groups[1].Value;
@@ -259,9 +268,11 @@ namespace BririRen.Tests
             Assert.NotNull(Fila(l, "Tornillo de acero"));
             Assert.NotNull(Fila(l, "Clavo"));
 
-            // Sin ArticulosModificar no se listan sus campos
+            // Sin ArticulosModificar no se guarda ni se listan sus campos
             var u = EnFila(c, Lista(c, "Usuario"), Usuario, 1);
             c.Post(u, "LnkGuardar", D("ChkArticulosModificar", null));
+            Assert.True(Popup(c.Post(m, "BtnGuardar", D(Caja, "Tornillo de fierro", "VarFila", Indice)), "Permisos"));
+            Assert.NotNull(Fila(Lista(c, "Articulo"), "Tornillo de acero"));
             m = c.Get("sistema/editarregistros.aspx?Listado=Articulos");
             Assert.True(Popup(m, "Permisos"));
             Assert.DoesNotContain(">Descripcion<", m.Html);

@@ -172,6 +172,13 @@ namespace BririRen.galnorel.sistema
             clsAccesoDatos Datos = new clsAccesoDatos();
             string Instruccion = "";
             string Valor;
+            clsAutorizacion Autorizacion = new clsAutorizacion();
+            Permiso = Autorizacion.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), TablaModificar + "Modificar");
+            if ((Permiso == "0" || Permiso == "Error") && Convert.ToString(ViewState["Autorizado"]) != TablaModificar)
+            {
+                VarPermisosModalPopupExtender.Show();
+                return;
+            }
             int Indice = Convert.ToInt32(VarFila.Value);
             string Id = Server.HtmlDecode(Grilla.Rows[Indice].Cells[0].Text);
 

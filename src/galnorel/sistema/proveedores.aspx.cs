@@ -89,6 +89,10 @@ namespace BririRen.galnorel.sistema
 
             Registro = Request.QueryString["registro"];
             IdRecibe = Request.QueryString["Id"];
+            clsAutorizacion ObjPermiso = new clsAutorizacion();
+            Permiso = ObjPermiso.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), Registro == "IdNuevo" ? "ProveedoresCrear" : "ProveedoresModificar");
+            if ((Permiso == "0" || Permiso == "Error") && ViewState["Autorizado"] == null)
+            { VarPermisosModalPopupExtender.Show(); return; }
             if (TxtDiasCredito.Text == "") { TxtDiasCredito.Text = "0"; }
             if (TxtLimiteCredito.Text == "") { TxtLimiteCredito.Text = "0"; }
 
@@ -136,7 +140,7 @@ namespace BririRen.galnorel.sistema
             clsAutorizacion ClsAutorizacion = new clsAutorizacion();
             String Usuario = TxtUsuarioPopup.Text;
             String Contrasena = TxtContrasenaPopup.Text;
-            Permiso = ClsAutorizacion.Confirmar(Usuario, Contrasena, Session["IdEmpresa"].ToString(), "ProveedoresCrear");
+            Permiso = ClsAutorizacion.Confirmar(Usuario, Contrasena, Session["IdEmpresa"].ToString(), Request.QueryString["registro"] == "IdModificar" ? "ProveedoresModificar" : "ProveedoresCrear");
             if (Permiso == "0")
             {
                 LblUsuario.Text = "Ingresa un nombre de usuario y contraseña válidos";
@@ -147,6 +151,7 @@ namespace BririRen.galnorel.sistema
                 LblUsuario.Text = "Nombre de usuario o contraseña incorrectos.";
                 VarPermisosModalPopupExtender.Show();
             }
+            else ViewState["Autorizado"] = Permiso;
         }
 
         protected void BtnCancelarPopup_Click(object sender, EventArgs e) 

@@ -163,7 +163,7 @@ namespace BririRen.galnorel.sistema.clases
         /// <param name="InstruccionSQL">Instruccion SQL a ejecutar en el motor de base de datos</param>
         /// <param name="Datos">Objeto que contiene la información a actualizar</param>
         /// <returns>true si la instruccion fue ejecutada</returns>
-        public Boolean InsertarArchivo(string InstruccionSQL, byte[] Datos)
+        public Boolean InsertarArchivo(string InstruccionSQL, byte[] Datos, params SqlParameter[] Parametros)
         {
             try { InstruccionSQL = InstruccionSQL.Replace("[Tabla]", Session["Rfc"].ToString() + Session["Sucursal"].ToString()); }
             catch { LlenarSession(""); }
@@ -175,6 +175,7 @@ namespace BririRen.galnorel.sistema.clases
             {
                 ConexionBD.Open();
                 MiComando.Parameters.AddWithValue("Datos", Datos);
+                MiComando.Parameters.AddRange(Parametros);
 
                 MiComando.ExecuteNonQuery();
                 return true;

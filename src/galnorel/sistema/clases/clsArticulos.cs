@@ -333,7 +333,7 @@ namespace BririRen.galnorel.sistema.clases
                 Consulta.RegistroModificado(Instruccion, "complementoarticulo");
 
                 Imagen = Consulta.RedimensionarImagen(Imagen, 60, 60);
-                Consulta.InsertarArchivo("UPDATE [Tabla]complementoarticulo SET Imagen=@Datos WHERE IdArticulo='" + Texto(IdArticulo) + "'", Imagen);
+                Consulta.InsertarArchivo("UPDATE [Tabla]complementoarticulo SET Imagen=@Datos WHERE IdArticulo=@IdArticulo", Imagen, new SqlParameter("@IdArticulo", IdArticulo));
             }
             catch (Exception Ex)
             {
@@ -358,7 +358,7 @@ namespace BririRen.galnorel.sistema.clases
                 if (Imagen.Length > 0)
                 {
                     Imagen = Consulta.RedimensionarImagen(Imagen, 60, 60);
-                    Consulta.InsertarArchivo("UPDATE [Tabla]complementoarticulo SET Imagen=@Datos WHERE IdArticulo='" + Texto(IdArticulo) + "'", Imagen);
+                    Consulta.InsertarArchivo("UPDATE [Tabla]complementoarticulo SET Imagen=@Datos WHERE IdArticulo=@IdArticulo", Imagen, new SqlParameter("@IdArticulo", IdArticulo));
                 }
             }
             catch (Exception Ex)

@@ -155,27 +155,27 @@ namespace BririRen.galnorel.sistema.clases
                         LimpiarDescuentos(IdDocumento, Documento, Descuento.Rows[0]["TipoDescuento"].ToString(), TipoDesglose);
                         Desglose.CalcularTotalesVenta("desglose" + Documento, IdDocumento);
                         //Actualizar el valor del descuento en el documento
-                        Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Descuentos = '" + Descuento.Rows[0]["Descuento"].ToString() + "', TipoDescuento=@TipoDescuento WHERE Id =@IdDocumento";
+                        Instruccion = "UPDATE [[Tabla]documento" + Documento.Replace("]", "]]") + "] SET Descuentos = '" + Descuento.Rows[0]["Descuento"].ToString() + "', TipoDescuento=@TipoDescuento WHERE Id =@IdDocumento";
                         Acceso.RegistroModificado(Instruccion, "documento" + Documento, new SqlParameter("@TipoDescuento", Descuento.Rows[0]["TipoDescuento"].ToString()), new SqlParameter("@IdDocumento", IdDocumento));
                         //Calcular el descuento
                         //Si el descuento es por dinero Total=Total-Descuentos, Saldo=Saldo-Descuentos; si es por porcentaje Descuentos=(Total*Descuentos)/100, Total=Total-Descuentos
                         if (Descuento.Rows[0]["TipoDescuento"].ToString() == "Dinero")
                         {
-                            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Total=Total-Descuentos, Saldo=Saldo-Descuentos WHERE Id=@IdDocumento";
+                            Instruccion = "UPDATE [[Tabla]documento" + Documento.Replace("]", "]]") + "] SET Total=Total-Descuentos, Saldo=Saldo-Descuentos WHERE Id=@IdDocumento";
                             Acceso.RegistroModificado(Instruccion, "documento" + Documento, new SqlParameter("@IdDocumento", IdDocumento));
                         }
                         else if (Descuento.Rows[0]["TipoDescuento"].ToString() == "Porcentaje")
                         {
-                            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Descuentos=((Total*Descuentos)/100), Total=Total-((Total*Descuentos)/100) WHERE Id=@IdDocumento";
+                            Instruccion = "UPDATE [[Tabla]documento" + Documento.Replace("]", "]]") + "] SET Descuentos=((Total*Descuentos)/100), Total=Total-((Total*Descuentos)/100) WHERE Id=@IdDocumento";
                             Acceso.RegistroModificado(Instruccion, "documento" + Documento, new SqlParameter("@IdDocumento", IdDocumento));
                         }
                     }
                     // Descuento a artículo
                     else if (Tipo == "articulo")
                     {
-                        DesgloseArticulo = Acceso.RegistroConsultado("SELECT * FROM [Tabla]desglose" + Documento + " WHERE Id=@IdDesgloseArticulo", new SqlParameter("@IdDesgloseArticulo", IdDesgloseArticulo));
+                        DesgloseArticulo = Acceso.RegistroConsultado("SELECT * FROM [[Tabla]desglose" + Documento.Replace("]", "]]") + "] WHERE Id=@IdDesgloseArticulo", new SqlParameter("@IdDesgloseArticulo", IdDesgloseArticulo));
                         //Actualizar el valor del descuento en el deglose
-                        Instruccion = "UPDATE [Tabla]Desglose" + Documento + " SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE Id=@IdDesgloseArticulo";
+                        Instruccion = "UPDATE [[Tabla]Desglose" + Documento.Replace("]", "]]") + "] SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE Id=@IdDesgloseArticulo";
                         Acceso.RegistroModificado(Instruccion, "desglose" + Documento, new SqlParameter("@IdDesgloseArticulo", IdDesgloseArticulo));
                         //Volver a calcular los totales
                         Desglose.CalcularImportesIndividual("desglose" + Documento, Descuento.Rows[0]["TipoDescuento"].ToString(), TipoDesglose, IdDocumento, DesgloseArticulo.Rows[0]["IdArticulo"].ToString());
@@ -211,19 +211,19 @@ namespace BririRen.galnorel.sistema.clases
                 else if (Tipo == "articulo")
                 {
                     // Encontrar detalle del artículo y la descripción del descuento
-                    DesgloseArticulo = Acceso.RegistroConsultado("SELECT * FROM [Tabla]desglose" + Documento + " WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo", new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
+                    DesgloseArticulo = Acceso.RegistroConsultado("SELECT * FROM [[Tabla]desglose" + Documento.Replace("]", "]]") + "] WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo", new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
                     IdDescuento = Acceso.DatoTablas("SELECT IdDescuento FROM [Tabla]articulos WHERE Id=" + DesgloseArticulo.Rows[0]["IdArticulo"]);
                     Descuento = Seleccionar(IdDescuento, "");
 
                     // LimpiarDescuento
-                    Acceso.RegistroModificado("UPDATE [Tabla]desglose" + Documento + " SET Descuento = 0, Descuentos=0 WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo", "", new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
+                    Acceso.RegistroModificado("UPDATE [[Tabla]desglose" + Documento.Replace("]", "]]") + "] SET Descuento = 0, Descuentos=0 WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo", "", new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
 
                     //Validar si aplica descuento
                     if ( Descuento.Rows[0]["TipoAplica"].ToString() == "Unidades" )
                     {
                         if (Convert.ToDouble(DesgloseArticulo.Rows[0]["Cantidad"]) >= Convert.ToDouble(Descuento.Rows[0]["AplicaDesde"]) )
                         {
-                            Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo";
+                            Instruccion = "UPDATE [[Tabla]desglose" + Documento.Replace("]", "]]") + "] SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo";
                             Acceso.RegistroModificado(Instruccion, "desglose" + Documento, new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
                         }
                     }
@@ -231,7 +231,7 @@ namespace BririRen.galnorel.sistema.clases
                     {
                         if (Convert.ToDouble(DesgloseArticulo.Rows[0]["SubImporte"]) >= Convert.ToDouble(Descuento.Rows[0]["AplicaDesde"]) )
                         {
-                            Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo";
+                            Instruccion = "UPDATE [[Tabla]desglose" + Documento.Replace("]", "]]") + "] SET Descuento=" + Descuento.Rows[0]["Descuento"] + " WHERE IdDocumento=@IdDocumento AND IdArticulo=@IdArticulo";
                             Acceso.RegistroModificado(Instruccion, "desglose" + Documento, new SqlParameter("@IdDocumento", IdDocumento), new SqlParameter("@IdArticulo", IdArticulo));
                         }
                     }
@@ -250,11 +250,11 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsDesgloseDocumentos Desglose = new clsDesgloseDocumentos();
             //Limpiar Desglose
-            Instruccion = "UPDATE [Tabla]desglose" + Documento + " SET Descuento=0,Descuentos=0 WHERE IdDocumento=@IdDocumento";
+            Instruccion = "UPDATE [[Tabla]desglose" + Documento.Replace("]", "]]") + "] SET Descuento=0,Descuentos=0 WHERE IdDocumento=@IdDocumento";
             Acceso.RegistroModificado(Instruccion, "desglose" + Documento, new SqlParameter("@IdDocumento", IdDocumento));
             Desglose.CalcularImportes("desglose" + Documento, TipoDescuento, TipoDesglose, IdDocumento, "");
             //Limpiar documento
-            Instruccion = "UPDATE [Tabla]documento" + Documento + " SET Descuentos=0 WHERE Id=@IdDocumento";
+            Instruccion = "UPDATE [[Tabla]documento" + Documento.Replace("]", "]]") + "] SET Descuentos=0 WHERE Id=@IdDocumento";
             Acceso.RegistroModificado(Instruccion, "documento" + Documento, new SqlParameter("@IdDocumento", IdDocumento));
             Desglose.CalcularTotalesVenta("desglose" + Documento , IdDocumento);
         }
