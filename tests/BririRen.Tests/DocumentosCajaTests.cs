@@ -53,6 +53,23 @@ namespace BririRen.Tests
             Assert.Contains("40.0000", Fila(Cobros, "V100"));
             string Ticket = Latin1.GetString(File.ReadAllBytes(Impresora));
             Assert.Contains(Cajon + "COBRO EN CAJA\n40.00\n", Ticket);
+            var l = c.Get("sistema/listados.aspx?listado=Cobrar");
+            var t = c.Post(c.Post(l, EnFila(l, "V100", "BtnSeleccionar")), "BtnTarjeta", D("TxtEfectivoRecibido", "100", "ChkImprimirCobros", null));
+            Assert.Equal("El saldo de la cuenta a la que quiere abonar es menor.", t.Etiqueta("LblError")); // la tarjeta no da cambio
+            Assert.Contains("60.0000", Fila(c.Get("sistema/listados.aspx?listado=Cobrar"), "V100"));
+        }
+
+        [Fact]
+        public void CobrarBuscaYPaginaIdaYVuelta()
+        {
+            string Rfc, Usuario;
+            var c = P.Entrar(out Rfc, out Usuario);
+            for (int i = 10; i <= 20; i++)
+                Importar(c, "Venta", "V" + i, 10m);
+            var l = c.Post(c.Get("sistema/listados.aspx?listado=Cobrar"), "BtnBuscar", D("TxtBuscar", "Cliente"));
+            string Grilla = Regex.Match(l.Html, "__doPostBack\\((?:'|&#39;)([^'&]*\\$GrillaListado)").Groups[1].Value;
+            l = c.Post(c.Post(l, Grilla, null, null, "Page$2"), Grilla, null, null, "Page$1");
+            Assert.Equal(10, Regex.Matches(l.Html, "Cliente de V\\d+").Cast<Match>().Select(m => m.Value).Distinct().Count());
         }
 
         [Fact]
@@ -61,12 +78,12 @@ namespace BririRen.Tests
             string Usuario, Impresora;
             var c = Preparar(out Usuario, out Impresora);
             Importar(c, "Venta", "V200", 100m);
-            var Cobros = c.Post(Cobrar(c, "Cobrar", "V200", "40", false), "BtnCobro");
+            var Cobros = c.Post(Cobrar(c, "Cobrar", "V200", "150", false), "BtnCobro"); // 100 del saldo y 50 de cambio
             var s = c.Post(c.Post(Cobros, EnFila(Cobros, "V200", "BtnBorrar")), "BtnSi");
             Assert.Null(Fila(s, "V200"));
             var r = c.Post(s, "BtnCobrar");
             Assert.Contains("listado=Cobrar", r.Url);
-            Assert.Contains("100.0000", Fila(r, "V200"));
+            Assert.Contains("<td>100.0000</td><td>0.0000</td><td>100.0000</td>", Fila(r, "V200"));
         }
 
         [Fact]
@@ -172,9 +189,10 @@ namespace BririRen.Tests
             var l = c.Get("sistema/listados.aspx?listado=Formatoimpresion");
             var f = c.Post(l, EnFila(l, "salida0002.rdlc", "BtnSeleccionar"));
             Assert.Equal("salida0002.rdlc", Valor(f, "TxtArchivo"));
-            var g = c.Post(f, "LnkGuardar", D("TxtArchivo", "salida0009.rdlc"));
+            Assert.DoesNotContain("VarCondicion", f.Html); // la condicion queda en el servidor
+            var g = c.Post(f, "LnkGuardar", D("TxtArchivo", "salida'09.rdlc"));
             Assert.Contains("listado=Formatoimpresion", g.Url);
-            Assert.Contains("salida0009.rdlc", g.Html);
+            Assert.Contains("salida&#39;09.rdlc", g.Html);
             Assert.DoesNotContain("salida0002.rdlc", g.Html);
 
             LineaTicket(c, "venta", "Texto", "GRACIAS", "9");

@@ -27,6 +27,7 @@ namespace BririRen.Tests
             Assert.Equal("80.0000", f.Etiqueta("LblSubtotal"));
             Assert.Equal("12.8000", f.Etiqueta("LblTrasladados"));
             Assert.Equal("92.8000", f.Etiqueta("LblTotal"));
+            Assert.DoesNotContain("VarTabla", f.Html); // la tabla de los conceptos queda en el servidor
             var l = c.Post(f, "LnkGuardar");
             Assert.Contains("listados.aspx?listado=Factura", l.Url);
             Assert.Contains("<td>Facturado</td><td>92.8000</td>", Fila(l, "Tienda Lupita SA"));
@@ -58,7 +59,7 @@ namespace BririRen.Tests
             string Rfc, Usuario;
             var c = P.Entrar(out Rfc, out Usuario);
             Nuevo(c, "Cliente", D("TxtCodigo", "C1", "TxtNombreEmpresa", "Panaderia O'Higgins & Hijos", "TxtRazonSocial", "Panaderia O'Higgins & Hijos SA",
-                "TxtRfc", "PAOH800101AB1", "TxtPais", "Mexico", "TxtCalle", "Reforma"));
+                "TxtRfc", "PAOH800101AB1", "TxtPais", "Mexico", "TxtCalle", "Reforma", "TxtCorreo", "o'higgins@panaderia.test"));
             Nuevo(c, "Articulo", D("TxtCodigoBarras", "7503", "TxtDescripcion", "Cafe d'Oro", "TxtPrecio1", "10", "TxtUltimoCosto", "5", "TxtTasaIva", "16", "TxtExistencias", "5"));
             var f = c.Post(c.Post(Lista(c, "Factura"), "BtnNuevo"), "BtnAgregar", D("TxtCantidad", "2"));
             var l = c.Post(f, "LnkGuardar");
@@ -66,6 +67,7 @@ namespace BririRen.Tests
             var m = c.Get("sistema/mostrar.aspx?Listado=Factura&Id=1");
             Assert.Contains("<td>Panaderia O&#39;Higgins &amp; Hijos SA</td>", m.Html);
             Assert.Contains("Cafe d&#39;Oro", m.Html);
+            Assert.Equal("o'higgins@panaderia.test", Valor(m, "TxtCorreo")); // la addenda lo guarda tal cual
         }
 
         [Fact]
@@ -137,7 +139,7 @@ namespace BririRen.Tests
             var c = P.Entrar(out Rfc, out Usuario);
             Permitir(c, Usuario, "ChkProveedoresCrear", "ChkProveedoresConsultar", "ChkComprasCrear", "ChkComprasConsultar", "ChkPagosCrear", "ChkPagosConsultar", "ChkCrearCaja");
             Catalogos(c);
-            Nuevo(c, "Proveedor", D("TxtCodigo", "P1", "TxtNombreEmpresa", "Distribuidora Norte", "TxtRazonSocial", "Distribuidora Norte SA", "TxtPais", "Mexico"));
+            Nuevo(c, "Proveedor", D("TxtCodigo", "P1", "TxtNombreEmpresa", "Distribuidora O'Norte", "TxtRazonSocial", "Distribuidora O'Norte SA", "TxtPais", "Mexico"));
             var h = c.Post(c.Get("sistema/index.aspx"), "BtnAbrirCaja", D("TxtSaldoInicial", "500", "TxtCajaChica", "100"));
             Assert.Equal("Caja 1 abierta.", h.Etiqueta("LblCaja"));
             var k = c.Post(Lista(c, "Compra"), "BtnNuevo");
@@ -149,10 +151,17 @@ namespace BririRen.Tests
             Assert.DoesNotContain("VarId", k.Html); // el Id de la compra no viaja en un campo del formulario
             var l = c.Post(k, "LnkCerrar", D("TxtObservaciones", "Entregar 'urgente'"));
             Assert.Contains("listados.aspx?listado=Compra", l.Url);
-            Assert.Contains("<td>92.8000</td><td>0.0000</td><td>92.8000</td>", Fila(l, "Distribuidora Norte"));
-            Assert.Contains("<td>92.8000</td>", Fila(Lista(c, "Pagar"), "Distribuidora Norte"));
+            Assert.Contains("<td>92.8000</td><td>0.0000</td><td>92.8000</td>", Fila(l, "Distribuidora O'Norte"));
+            Assert.Contains("<td>92.8000</td>", Fila(Lista(c, "Pagar"), "Distribuidora O'Norte"));
             Assert.Equal("9.0000", Existencias(c, "Jabon de olivo"));
             Assert.Equal("14.0000", Existencias(c, "Shampoo"));
+
+            // Sin ComprasCrear el servidor no agrega articulos aunque se ignore el popup
+            var u = Lista(c, "Usuario");
+            c.Post(c.Post(u, EnFila(u, Usuario, "BtnSeleccionar")), "LnkGuardar", D("ChkComprasCrear", null));
+            k = c.Get("sistema/compras.aspx");
+            k = c.Post(k, "BtnAgregar", D("CmbArticulo", Opcion(k, "Shampoo"), "TxtCantidad", "1"));
+            Assert.Null(Fila(k, "<td>Shampoo</td>"));
         }
 
         // Un cliente con RFC y dos articulos con IVA del 16%: Jabon (precio 10, costo 5, 5 piezas) y Shampoo (20, 10, 8 piezas)

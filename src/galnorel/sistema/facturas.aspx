@@ -8,7 +8,6 @@
     <asp:Label ID="LblError" runat="server" ForeColor="Red" />
 </asp:Content>
 <asp:Content ID="Content3" ContentPlaceHolderID="contenido" runat="server">
-    <asp:HiddenField ID="VarTabla" runat="server" />
     <table>
         <tr><td>Serie:</td><td><asp:TextBox ID="TxtSerie" runat="server" /></td></tr>
         <tr><td>Folio:</td><td><asp:TextBox ID="TxtFolio" runat="server" /></td></tr>

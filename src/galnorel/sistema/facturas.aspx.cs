@@ -16,6 +16,13 @@ namespace BririRen.galnorel.sistema
         private const string Desglosar = "Desglosar"; //Los impuestos se calculan aparte del precio
         private const string Version = "3.2";
 
+        //La tabla temporal de los conceptos queda en el estado de la pagina, que el navegador no puede alterar
+        private string TablaDocumento
+        {
+            get { return Convert.ToString(ViewState["TablaDocumento"]); }
+            set { ViewState["TablaDocumento"] = value; }
+        }
+
         protected void Page_Load(object sender, EventArgs e)
         {
             Listado = Request.QueryString["listado"];
@@ -51,7 +58,7 @@ namespace BririRen.galnorel.sistema
             CmbArticulo.DataBind();
 
             //Las consultas de clsFacturas agregan el prefijo de la empresa al nombre de la tabla
-            VarTabla.Value = ObjFacturas.CrearTablaDocumento().Replace(Session["Rfc"].ToString() + Session["Sucursal"].ToString(), "");
+            TablaDocumento = ObjFacturas.CrearTablaDocumento().Replace(Session["Rfc"].ToString() + Session["Sucursal"].ToString(), "");
             TxtSerie.Text = ObjFacturas.SerieDocumento(Listado);
             TxtFolio.Text = ObjFacturas.FolioDocumento(Listado);
             TxtFecha.Text = ObjAcceso.FechaActual();
@@ -62,12 +69,12 @@ namespace BririRen.galnorel.sistema
         {
             clsFacturas ObjFacturas = new clsFacturas();
 
-            GrillaConceptos.DataSource = ObjFacturas.ListarArticulo(VarTabla.Value, FolioAux);
+            GrillaConceptos.DataSource = ObjFacturas.ListarArticulo(TablaDocumento, FolioAux);
             GrillaConceptos.DataBind();
-            GrillaImpuestos.DataSource = ObjFacturas.CalcularImpuestos(VarTabla.Value, FolioAux);
+            GrillaImpuestos.DataSource = ObjFacturas.CalcularImpuestos(TablaDocumento, FolioAux);
             GrillaImpuestos.DataBind();
 
-            DataTable Totales = ObjFacturas.CalcularTotales(VarTabla.Value, FolioAux);
+            DataTable Totales = ObjFacturas.CalcularTotales(TablaDocumento, FolioAux);
             LblSubtotal.Text = Totales.Rows[0]["Importes"].ToString();
             LblDescuento.Text = Totales.Rows[0]["Descuento"].ToString();
             LblTrasladados.Text = Totales.Rows[0]["ImpuestosTrasladados"].ToString();
@@ -107,7 +114,7 @@ namespace BririRen.galnorel.sistema
                 return;
             }
 
-            ObjFacturas.AgregarArticulo(out Error, VarTabla.Value, FolioAux, Convert.ToInt32(CmbArticulo.SelectedValue), Articulo["CodigoBarras"].ToString(),
+            ObjFacturas.AgregarArticulo(out Error, TablaDocumento, FolioAux, Convert.ToInt32(CmbArticulo.SelectedValue), Articulo["CodigoBarras"].ToString(),
                 Articulo["Descripcion"].ToString(), Convert.ToDecimal(TxtCantidad.Text), Convert.ToDouble(Articulo[Precio]), Convert.ToDouble(Articulo["Descuento"]),
                 Convert.ToDecimal(Articulo["TasaIva"]), Convert.ToDecimal(Articulo["TasaRetenido"]), Convert.ToDecimal(Articulo["TasaIeps"]), Convert.ToDecimal(Articulo["TasaIsr"]),
                 Articulo["UnidadMedida"].ToString(), "Porcentaje", Desglosar);
@@ -118,7 +125,7 @@ namespace BririRen.galnorel.sistema
         protected void GrillaConceptos_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             clsFacturas ObjFacturas = new clsFacturas();
-            ObjFacturas.EliminarArticulo(VarTabla.Value, FolioAux, GrillaConceptos.DataKeys[e.RowIndex].Value.ToString());
+            ObjFacturas.EliminarArticulo(TablaDocumento, FolioAux, GrillaConceptos.DataKeys[e.RowIndex].Value.ToString());
             ListarConceptos();
         } //GrillaConceptos_RowDeleting
 
@@ -133,7 +140,7 @@ namespace BririRen.galnorel.sistema
             //Datos del emisor (la empresa) y del receptor (el cliente)
             DataRow Emisor = ObjAcceso.DatosEmpresa(Session["Usuario"].ToString()).Rows[0];
             DataRow Receptor = ObjClientes.Seleccionar(CmbCliente.SelectedValue).Rows[0];
-            int Conceptos = ObjFacturas.ListarArticulo(VarTabla.Value, FolioAux).Rows.Count;
+            int Conceptos = ObjFacturas.ListarArticulo(TablaDocumento, FolioAux).Rows.Count;
             string LugarExpedicion = Emisor["Municipio"] + ", " + Emisor["Estado"];
 
             if (Session["ServicioContratado"].ToString().Contains("CFDI"))
@@ -152,7 +159,7 @@ namespace BririRen.galnorel.sistema
                 return;
             }
 
-            DataRow Totales = ObjFacturas.CalcularTotales(VarTabla.Value, FolioAux).Rows[0];
+            DataRow Totales = ObjFacturas.CalcularTotales(TablaDocumento, FolioAux).Rows[0];
             ObjFacturas.Agregar(out Error, "", "Porcentaje", Dato(Receptor, "PrecioPreferente"), Dato(Receptor, "Correo"), Version, "", "", "", "", "", Dato(Emisor, "Telefono"), Dato(Receptor, "Telefono"), "",
                 TxtSerie.Text, Folio, TxtFecha.Text, CmbFormaDePago.SelectedValue, TxtCondicionesDePago.Text, Convert.ToDouble(Totales["Importes"]), Convert.ToDouble(Totales["Descuento"]), "",
                 Convert.ToDouble(TxtTipoCambio.Text), CmbMoneda.SelectedValue, Convert.ToDouble(Totales["Total"]), Dato(Receptor, "MetodoDePago"), Listado == "Credito" ? "egreso" : "ingreso",
@@ -163,7 +170,7 @@ namespace BririRen.galnorel.sistema
                 "", Dato(Receptor, "Codigo"), Dato(Receptor, "Rfc"), Dato(Receptor, "RazonSocial"), Dato(Receptor, "NombreEmpresa"), Dato(Receptor, "Calle"), Dato(Receptor, "NoExterior"), Dato(Receptor, "NoInterior"), Dato(Receptor, "Colonia"),
                 Dato(Receptor, "Localidad"), Dato(Receptor, "Referencia"), Dato(Receptor, "Municipio"), Dato(Receptor, "Estado"), Dato(Receptor, "Pais"), Dato(Receptor, "CodigoPostal"),
                 "", "", "", "", "", "", "", "", "", "", "", "", "",
-                Convert.ToDouble(Totales["ImpuestosRetenidos"]), Convert.ToDouble(Totales["ImpuestosTrasladados"]), VarTabla.Value, FolioAux, Dato(Receptor, "NumCtaPago"),
+                Convert.ToDouble(Totales["ImpuestosRetenidos"]), Convert.ToDouble(Totales["ImpuestosTrasladados"]), TablaDocumento, FolioAux, Dato(Receptor, "NumCtaPago"),
                 LugarExpedicion, Dato(Emisor, "RegimenFiscal"), Listado, "", CmbTipoTimbrado.SelectedValue, ChkInventario.Checked, Desglosar, CmbCliente.SelectedValue);
 
             if (Error != "")

@@ -6,7 +6,6 @@ namespace BririRen.galnorel.sistema
         protected global::System.Web.UI.WebControls.LinkButton LnkGuardar;
         protected global::System.Web.UI.WebControls.LinkButton LnkCancelar;
         protected global::System.Web.UI.WebControls.Label LblError;
-        protected global::System.Web.UI.WebControls.HiddenField VarTabla;
         protected global::System.Web.UI.WebControls.TextBox TxtSerie;
         protected global::System.Web.UI.WebControls.TextBox TxtFolio;
         protected global::System.Web.UI.WebControls.TextBox TxtFecha;

@@ -70,7 +70,6 @@
     <asp:HiddenField ID="VarDatosSerializado" runat="server" />
     <asp:HiddenField ID="VarListaImpresoras" runat="server" />
     <asp:HiddenField ID="VarCopias" runat="server" />
-    <asp:HiddenField ID="VarIdDocumento" runat="server" />
 
     <asp:GridView ID="GrillaListado" runat="server" AutoGenerateColumns="true" AllowPaging="true" ShowHeader="true"
         OnRowDeleting="GrillaListado_RowDeleting" OnSelectedIndexChanging="GrillaListado_SelectedIndexChanging"

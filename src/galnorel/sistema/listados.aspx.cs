@@ -33,7 +33,7 @@ namespace BririRen.galnorel.sistema
         private String Contrasena;
         private String Busqueda;
 
-        //La condicion de busqueda y el Id a eliminar quedan en el estado de la pagina, que el navegador no puede alterar
+        //La condicion de busqueda, el Id a eliminar y el documento a cobrar quedan en el estado de la pagina, que el navegador no puede alterar
         private String Condicion
         {
             get { return Convert.ToString(ViewState["Condicion"]); }
@@ -43,6 +43,11 @@ namespace BririRen.galnorel.sistema
         {
             get { return Convert.ToString(ViewState["IdEliminar"]); }
             set { ViewState["IdEliminar"] = value; }
+        }
+        private String IdDocumento
+        {
+            get { return Convert.ToString(ViewState["IdDocumento"]); }
+            set { ViewState["IdDocumento"] = value; }
         }
 
         decimal Total = 0;
@@ -724,7 +729,7 @@ namespace BririRen.galnorel.sistema
                 String TablaDevoluciones = "";
                 String TablaAbonos = "";
 
-                VarIdDocumento.Value = Id;
+                IdDocumento = Id;
 
                 if (Listado == "Cobrar")
                 {
@@ -740,7 +745,7 @@ namespace BririRen.galnorel.sistema
                 }
 
                 Documentos.CalcularIntereses(Id, Documento, Acceso.DatoTablas("SELECT PorcentajeIntereses FROM " + Session["Rfc"] + Session["Sucursal"] + Documento + " WHERE Id=" + Id), Acceso.DatoTablas("SELECT Intereses FROM " + Session["Rfc"] + Session["Sucursal"] + Documento + " WHERE Id=" + Id));
-                LblTotalCobro.Text = Acceso.DatoTablas("SELECT Saldo FROM " + Session["Rfc"] + Session["Sucursal"] + Documento + " WHERE Id=" + VarIdDocumento.Value);
+                LblTotalCobro.Text = Acceso.DatoTablas("SELECT Saldo FROM " + Session["Rfc"] + Session["Sucursal"] + Documento + " WHERE Id=" + IdDocumento);
                 TxtEfectivoRecibido.Text = LblTotalCobro.Text;
                 
                 if (Session["IdCaja"] == null || Session["IdCaja"].ToString() == "0")
@@ -757,7 +762,7 @@ namespace BririRen.galnorel.sistema
             }
             else if (Listado == "Cobro" || Listado == "Pago")
             {   
-                VarIdDocumento.Value = Id;               
+                IdDocumento = Id;               
                 Imprimir();
             }
             else if (Listado == "Descuentos")
@@ -1430,10 +1435,11 @@ namespace BririRen.galnorel.sistema
             }
             else if (Listado == "Cobrar")
             {
-                if (Condicion != "")
-                    Condicion = Condicion + " AND ";
+                String Condiciones = Condicion;
+                if (Condiciones != "")
+                    Condiciones = Condiciones + " AND ";
                 GrillaListado.ShowFooter = true;
-                GrillaListado.DataSource = Documentos.Listar(Condicion + "Estadodocumento <> 'Cancelado' AND Saldo > 0", 0, "documentoVenta", "Id");
+                GrillaListado.DataSource = Documentos.Listar(Condiciones + "Estadodocumento <> 'Cancelado' AND Saldo > 0 AND Folio <> ''", 0, "documentoVenta", "Id");
                 GrillaListado.Columns[0].HeaderText = "Adicional";
                 GrillaListado.Columns[1].HeaderText = "Cobrar";
                 GrillaListado.PageIndex = e.NewPageIndex;
@@ -1441,10 +1447,11 @@ namespace BririRen.galnorel.sistema
             }
             else if (Listado == "Pagar")
             {
-                if (Condicion != "")
-                    Condicion = Condicion + " AND ";
+                String Condiciones = Condicion;
+                if (Condiciones != "")
+                    Condiciones = Condiciones + " AND ";
                 GrillaListado.ShowFooter = true;
-                GrillaListado.DataSource = Documentos.Listar(Condicion + "Estadodocumento <> 'Cancelado' AND Saldo > 0", 0, "documentoCompra", "Id");
+                GrillaListado.DataSource = Documentos.Listar(Condiciones + "Estadodocumento <> 'Cancelado' AND Saldo > 0 AND Folio <> ''", 0, "documentoCompra", "Id");
                 GrillaListado.Columns[0].HeaderText = "Adicional";
                 GrillaListado.Columns[1].HeaderText = "Pagar";
                 GrillaListado.PageIndex = e.NewPageIndex;
@@ -1529,7 +1536,7 @@ namespace BririRen.galnorel.sistema
             AbrirCajonDinero();
 
             double EfectivoRecibi = Convert.ToDouble(EfectivoRecibido);
-            double SaldoDoc = Convert.ToDouble(Acceso.DatoTablas("SELECT saldo FROM [Tabla]" + Documento + " WHERE Id=" + VarIdDocumento.Value));
+            double SaldoDoc = Convert.ToDouble(Acceso.DatoTablas("SELECT saldo FROM [Tabla]" + Documento + " WHERE Id=" + IdDocumento));
             
             double Efectivo = 0;
             double Vale = 0;
@@ -1569,8 +1576,9 @@ namespace BririRen.galnorel.sistema
             String IdCobro;
             String Folio1 = Folio.FolioDocumento(Tabla, "");
              
-            Resultado = Cobros.Agregar(out IdCobro, VarIdDocumento.Value, Folio1, Acceso.FechaActual(), Session["Usuario"].ToString(), Cambio, Convert.ToDouble(EfectivoRecibido), Efectivo, Vale, Tarjeta, Cheque, Deposito, Dolar, Convert.ToDouble(TipoCambio),Tabla,0 , "0", Session["IdCaja"].ToString(),Observaciones);
-            Documentos.ActualizarSaldo(EfectivoRecibi.ToString(), Documento, VarIdDocumento.Value, "cobro");
+            Resultado = Cobros.Agregar(out IdCobro, IdDocumento, Folio1, Acceso.FechaActual(), Session["Usuario"].ToString(), Cambio, Convert.ToDouble(EfectivoRecibido), Efectivo, Vale, Tarjeta, Cheque, Deposito, Dolar, Convert.ToDouble(TipoCambio),Tabla,0 , "0", Session["IdCaja"].ToString(),Observaciones);
+            if (Resultado != "") { LblError.Text = Resultado; return; }
+            Documentos.ActualizarSaldo((FormaPago == "DOLAR" ? EfectivoRecibi : EfectivoRecibi - Cambio).ToString(), Documento, IdDocumento, "cobro");
 
             // Si se debe imprimir se guarda en una variable el resultado para que se muestre si surgio un problema.
             if (ChkImprimirCobros.Checked)
@@ -1601,7 +1609,7 @@ namespace BririRen.galnorel.sistema
 
             String Puerto = Acceso.DatoConfiguracion("PuertoImpresora");
 
-            Resultado = ImpDirecta.ImpresionDirecta(Puerto, Tabla, VarIdDocumento.Value, CmbTipoImpresion.SelectedValue, TxtCopias.Text);
+            Resultado = ImpDirecta.ImpresionDirecta(Puerto, Tabla, IdDocumento, CmbTipoImpresion.SelectedValue, TxtCopias.Text);
             LblError.Text = Resultado;
         }
 

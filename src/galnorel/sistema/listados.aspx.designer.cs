@@ -79,6 +79,5 @@ namespace BririRen.galnorel.sistema
         protected global::System.Web.UI.WebControls.Button BtnCancelarCobro;
         protected global::System.Web.UI.WebControls.CheckBox ChkImprimirCobros;
         protected global::System.Web.UI.WebControls.LinkButton LinkButton1;
-        protected global::System.Web.UI.WebControls.HiddenField VarIdDocumento;
     }
 }

@@ -30,8 +30,11 @@ namespace BririRen.galnorel.sistema.clases
                 Tab = "documentocompra";
             double Saldo = 0;
             //Encontrar Saldo
-            string aux = Acceso.DatoTablas("SELECT Saldo FROM " + Session["Rfc"] + Session["Sucursal"] + Tab + " WHERE Id=" + IdCuenta);
+            string aux = Acceso.DatoTablas("SELECT Saldo FROM " + Session["Rfc"] + Session["Sucursal"] + Tab + " WHERE Id=@IdCuenta", new SqlParameter("@IdCuenta", IdCuenta));
             if (aux != "Error") Saldo = Convert.ToDouble(aux);
+            //Lo que no es efectivo no da cambio: no puede pasar del saldo
+            if (Vale + Tarjeta + Cheque + Deposito > Saldo)
+                return "El saldo de la cuenta a la que quiere abonar es menor.";
             
             //Comprobar el Folio
             string Datos = Acceso.DatoTablas("SELECT Folio FROM " + Session["Rfc"] + Session["Sucursal"] + Tabla + " WHERE Folio=@Folio", new SqlParameter("@Folio", Folio));
@@ -260,7 +263,7 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos Acceso = new clsAccesoDatos();
                 // Encontrar datos originales
             string IdCredito = Acceso.DatoTablas("SELECT IdCuenta FROM [Tabla]" + Tabla + " WHERE Id=" + Id);
-            string Abonos = Acceso.DatoTablas("SELECT AbonoTotal FROM [Tabla]" + Tabla + " WHERE Id=" + Id);
+            string Abonos = Acceso.DatoTablas("SELECT AbonoTotal - CASE WHEN Dolar > 0 THEN 0 ELSE Cambio END FROM [Tabla]" + Tabla + " WHERE Id=" + Id);
             // Actualizar Saldo del documento 
             if (Tabla == "Cobros")
             {

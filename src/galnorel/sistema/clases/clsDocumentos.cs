@@ -253,12 +253,13 @@ namespace BririRen.galnorel.sistema.clases
                     string IdCobro = "";
                     AbonoCredito = cobro.Agregar(out IdCobro, IdDocumento, Folio, objeto.FechaActual(), Session["Usuario"].ToString(), Cambio, Convert.ToDouble(Efectivo), AbonoEfectivo, AbonoVale, AbonoTarjeta, AbonoCheque, AbonoDeposito, AbonoDolar, Convert.ToDouble(TipoCambio),
                         tabla, 0, "0", Session["IdCaja"].ToString(), Observaciones);
-                    ActualizarSaldo(Efectivo.ToString(), "documento" + Documento, IdDocumento);
+                    if (AbonoCredito == "") ActualizarSaldo((FormaPago == "DOLAR" ? Efectivo : Efectivo - Cambio).ToString(), "documento" + Documento, IdDocumento);
                     if (ActualizarInventario)
                     {
                         if (Documento == "venta") InventarioDocumento(out Error, IdDocumento, "desglose" + Documento, "restar");
                         else if (Documento == "compra") InventarioDocumento(out Error, IdDocumento, "desglose" + Documento, "sumar");
                     }
+                    if (Error == "") Error = AbonoCredito;
 
                 }
 
@@ -422,8 +423,8 @@ namespace BririRen.galnorel.sistema.clases
             var objeto = new clsAccesoDatos();
 
             Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + Tabla +
-                " WHERE Id = " + Id;
-            try { return objeto.RegistroConsultado(Instruccion); }
+                " WHERE Id = @Id";
+            try { return objeto.RegistroConsultado(Instruccion, new SqlParameter("@Id", Id)); }
             catch (Exception ex) { throw new Exception(ex.Message); }
             finally { }
         }
@@ -465,8 +466,8 @@ namespace BririRen.galnorel.sistema.clases
         {
             var objeto = new clsAccesoDatos();
             Error = "";
-            Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + Tabla + " SET Documento='" + Documento + "', Formato='" + Formato + "', Archivo='" + Archivo + "' WHERE Id=" + Id;
-            try { objeto.RegistroModificado(Instruccion, Tabla); }
+            Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + Tabla + " SET Documento=@Documento, Formato=@Formato, Archivo=@Archivo WHERE Id=@Id";
+            try { objeto.RegistroModificado(Instruccion, Tabla, new SqlParameter("@Documento", Documento), new SqlParameter("@Formato", Formato), new SqlParameter("@Archivo", Archivo), new SqlParameter("@Id", Id)); }
             catch (Exception ex) { Error = ex.Message; }
         }
 

@@ -207,19 +207,19 @@ namespace BririRen.galnorel.sistema.clases
                 {
                     if 
                         (
-                        objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=" + IdDocumento 
+                        objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=@Id" 
                         + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString()) != "Error"
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != "Error"
 
-                        && objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=" + IdDocumento
+                        && objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
                         + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString()) != ""
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != ""
 
                         )
                     {
-                        ds.Tables["Concepto"].Rows[Columna]["Iva"] = Convert.ToDecimal(objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=" + IdDocumento
+                        ds.Tables["Concepto"].Rows[Columna]["Iva"] = Convert.ToDecimal(objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
                         + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString()));
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)));
                     }
                     else
                     {
@@ -229,19 +229,19 @@ namespace BririRen.galnorel.sistema.clases
 
                     if
                         (
-                        objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=" + IdDocumento
+                        objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
                         + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString()) != "Error"
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != "Error"
 
-                        && objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=" + IdDocumento
+                        && objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
                         + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString()) != ""
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != ""
 
                         )
                     {
-                        ds.Tables["Concepto"].Rows[Columna]["PrecioPublico"] = Convert.ToDecimal(objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=" + IdDocumento
+                        ds.Tables["Concepto"].Rows[Columna]["PrecioPublico"] = Convert.ToDecimal(objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
                         + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString()));
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)));
                     }
                     else
                     {
@@ -355,7 +355,7 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos objDatos = new clsAccesoDatos();
             string Nombre;
 
-            dt = objDatos.RegistroConsultado("SELECT Serie,Folio,RfcEmisor,RfcReceptor FROM " + Session["Rfc"] + Session["Sucursal"] + "documento" + Listado + " WHERE Id=" + IdDocumento);
+            dt = objDatos.RegistroConsultado("SELECT Serie,Folio,RfcEmisor,RfcReceptor FROM \"[Tabla]documento" + Listado.Replace("\"", "\"\"") + "\" WHERE Id=@Id", new SqlParameter("@Id", IdDocumento));
 
             Nombre = dt.Rows[0]["Serie"].ToString() + "_" + dt.Rows[0]["Folio"].ToString() + "_" + dt.Rows[0]["RfcEmisor"].ToString() + "_" + dt.Rows[0]["RfcReceptor"].ToString();
 
@@ -371,7 +371,7 @@ namespace BririRen.galnorel.sistema.clases
 
             try
             {
-                dt = objDatos.RegistroConsultado("SELECT RfcEmisor,ArchivoXml FROM " + Session["Rfc"] + Session["Sucursal"] + "documento" + Listado + " WHERE Id=" + IdDocumento);
+                dt = objDatos.RegistroConsultado("SELECT RfcEmisor,ArchivoXml FROM \"[Tabla]documento" + Listado.Replace("\"", "\"\"") + "\" WHERE Id=@Id", new SqlParameter("@Id", IdDocumento));
 
                 ArchivoXml = (byte[])dt.Rows[0]["ArchivoXml"];
 
@@ -512,7 +512,7 @@ namespace BririRen.galnorel.sistema.clases
                 System.IO.MemoryStream memArchivoXml;
                 memArchivoXml = new System.IO.MemoryStream(ArchivoXml);
 
-                dt = objDatos.RegistroConsultado("SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "documento" + Listado + " WHERE Id=" + Id);
+                dt = objDatos.RegistroConsultado("SELECT * FROM \"[Tabla]documento" + Listado.Replace("\"", "\"\"") + "\" WHERE Id=@Id", new SqlParameter("@Id", Id));
 
                 MemoryStream XmlAddenda;
                 Error = AgregarAddenda(memArchivoXml, out XmlAddenda, dt, Listado,Previa);
@@ -779,19 +779,6 @@ namespace BririRen.galnorel.sistema.clases
 
                 switch (Letra)
                 {
-                    case "&":
-                        Letra = "&amp;";
-                        break;
-                    case "<":
-                        Letra = "&lt;";
-                        break;
-                    case ">":
-                        Letra = "&gt;";
-                        break;
-                    case "'":
-                        Letra = "&apos;";
-                        break;
-
                     default:
                         char LetraChar = Convert.ToChar(Letra);
                         switch ((int)LetraChar)
