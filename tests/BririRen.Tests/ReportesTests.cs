@@ -179,6 +179,7 @@ namespace BririRen.Tests
             r = c.Get(Url);
             Assert.True(Popup(r));
             Assert.Equal("", Valor(r, "TxtNombre"));
+            Assert.True(Popup(c.Post(r, "LnkExportar"))); // ni descarga su definicion
             r = c.Post(r, "LnkGuardar", new Dictionary<string, string> { { "TxtNombre", "Cambiado" } });
             Assert.True(Popup(r));
             Assert.DoesNotContain("Cambiado", Admin.Get("sistema/listados.aspx?listado=Reportes").Texto);

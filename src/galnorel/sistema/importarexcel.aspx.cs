@@ -114,7 +114,7 @@ namespace BririRen.galnorel.sistema
                 if (ValidaPermiso == "1" || ValidaPermiso == "2")
                 {
                     if (VarExtension.Value == ".zip" || VarExtension.Value == ".ZIP")
-                        Error = Exportar.ImportarTodo(TxtNombreArchivo.Text);
+                        Error = Exportar.ImportarTodo(System.IO.Path.GetFileName(TxtNombreArchivo.Text.Replace('\\', '/')));
                     else
                         Error = "El archivo no contiene la extencion zip";
                     if (Error == "") Exito = "Proceso de recuperación exitoso.";
@@ -133,7 +133,7 @@ namespace BririRen.galnorel.sistema
                 if (ValidaPermiso == "1" || ValidaPermiso == "2")
                 {
                     if (VarExtension.Value == ".zip" || VarExtension.Value == ".ZIP")
-                        Error = Exportar.ImportarTablas(TxtNombreArchivo.Text, CmbListaTablas.SelectedValue);
+                        Error = Exportar.ImportarTablas(System.IO.Path.GetFileName(TxtNombreArchivo.Text.Replace('\\', '/')), CmbListaTablas.SelectedValue);
                     else
                         Error = "El archivo no contiene la extencion zip";
                     if (Error == "") Exito = "Proceso de recuperación exitoso.";
@@ -143,7 +143,7 @@ namespace BririRen.galnorel.sistema
             else
             {
                 if (TxtNombreArchivo.Text == "") Error = "No indicaste un archivo para importar los datos";
-                    else Error = Exportar.Importar(TxtNombreArchivo.Text, VarExtension.Value, TxtNombreHoja.Text, TxtNombreTabla.Text, ChkEliminarAnteriores.Checked, VarIdAgregado.Value, "");
+                    else Error = Exportar.Importar(System.IO.Path.GetFileName(TxtNombreArchivo.Text.Replace('\\', '/')), VarExtension.Value, TxtNombreHoja.Text, TxtNombreTabla.Text, ChkEliminarAnteriores.Checked, VarIdAgregado.Value, "");
                 TxtNombreArchivo.Text = "";
                 if (Error != "")
                 {
@@ -159,7 +159,7 @@ namespace BririRen.galnorel.sistema
                 }
             }
 
-            LblError.Text = Error;
+            LblError.Text = HttpUtility.HtmlEncode(Error);
             LblExito.Text = Exito;
         }
 

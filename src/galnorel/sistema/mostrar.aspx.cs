@@ -114,7 +114,7 @@ namespace BririRen.galnorel.sistema
             }
             else
             {
-                LblError.Text = Error;
+                LblError.Text = HttpUtility.HtmlEncode(Error);
             }
         }
 
@@ -146,7 +146,7 @@ namespace BririRen.galnorel.sistema
             {
                 Mostrar.Enviar(out Error, Id, ReportViewer1.LocalReport, Session["RfcEmisor"].ToString(), Listado, CmbTipoImpresion.SelectedValue, out QRCodeImagePath, out Cadena, out ReporteCorreo, out ReporteAdenda, TxtCorreo.Text, "", Previa);
                 if (Error != "")
-                    LblError.Text = Error;
+                    LblError.Text = HttpUtility.HtmlEncode(Error);
                 else
                     LblExito.Text = "El correo fue enviado con éxito";
             }
@@ -234,7 +234,7 @@ namespace BririRen.galnorel.sistema
                 Javascript = "<script type='text/javascript'> ImprimirJS();</script>";
                 ScriptManager.RegisterStartupScript(this, typeof(Page), "invocarfuncion", Javascript, false);
             }
-            LblError.Text = Error;
+            LblError.Text = HttpUtility.HtmlEncode(Error);
         }
 
         public void Impresoras() 

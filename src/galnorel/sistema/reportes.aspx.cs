@@ -148,6 +148,7 @@ namespace BririRen.galnorel.sistema
 
         protected void LnkExportar_Click(object sender, EventArgs e)
         {
+            if (!RegistroValidar()) return;
             string path = "";
             clases.clsExportarDatos Exportar = new clases.clsExportarDatos();
             Exportar.Exportar(out path, "reportes", Request.QueryString.Get("Id"), "");
