@@ -120,10 +120,10 @@ namespace BririRen.galnorel.sistema
 
         protected void AbrirCajon_Click(object sender, EventArgs e)
         {
-            clsImpresionDirecta direct = new clsImpresionDirecta();
+            clsImpresionDirecta impresionDirecta = new clsImpresionDirecta();
             try
             {
-                direct.AbrirCajon();
+                impresionDirecta.AbrirCajon();
             }
             catch (Exception exception)
             {
@@ -272,20 +272,19 @@ namespace BririRen.galnorel.sistema
 
         protected void CargarCaja(string Id)
         {
-            DataTable table = new DataTable();
-            table = Caja.SeleccionarValores(Id);
-            foreach (DataColumn Columna in table.Columns)
-                if (table.Rows[0][Columna].ToString() == "")
-                    table.Rows[0][Columna] = 0;
-            if (table.Rows[0]["Vale"].ToString() != "")
+            DataTable valores = Caja.SeleccionarValores(Id);
+            foreach (DataColumn Columna in valores.Columns)
+                if (valores.Rows[0][Columna].ToString() == "")
+                    valores.Rows[0][Columna] = 0;
+            if (valores.Rows[0]["Vale"].ToString() != "")
             {
-                TxtValeRegistrado.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["Vale"]), "Moneda");
-                TxtTarjetaRegistrado.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["Tarjeta"]), "Moneda");
-                TxtChequeRegistrado.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["Cheque"]), "Moneda");
-                TxtDepositoRegistrado.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["Deposito"]), "Moneda");
-                TxtDolarRegistrado.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["CantidadDolar"]), "Moneda");
-                TxtTipoCambio.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["TipoCambio"]), "Moneda");
-                VarEfectivoRegistrado.Value = table.Rows[0]["Efectivo"].ToString();
+                TxtValeRegistrado.Text = Acceso.Formato(Convert.ToDouble(valores.Rows[0]["Vale"]), "Moneda");
+                TxtTarjetaRegistrado.Text = Acceso.Formato(Convert.ToDouble(valores.Rows[0]["Tarjeta"]), "Moneda");
+                TxtChequeRegistrado.Text = Acceso.Formato(Convert.ToDouble(valores.Rows[0]["Cheque"]), "Moneda");
+                TxtDepositoRegistrado.Text = Acceso.Formato(Convert.ToDouble(valores.Rows[0]["Deposito"]), "Moneda");
+                TxtDolarRegistrado.Text = Acceso.Formato(Convert.ToDouble(valores.Rows[0]["CantidadDolar"]), "Moneda");
+                TxtTipoCambio.Text = Acceso.Formato(Convert.ToDouble(valores.Rows[0]["TipoCambio"]), "Moneda");
+                VarEfectivoRegistrado.Value = valores.Rows[0]["Efectivo"].ToString();
                 long idCaja;
                 long.TryParse(Id, out idCaja);
                 TxtGastos.Text = Acceso.DatoTablas("SELECT SUM(AbonoTotal) FROM " + Session["Rfc"] + Session["Sucursal"] + "pagos WHERE IdCaja=" + idCaja);
@@ -318,8 +317,8 @@ namespace BririRen.galnorel.sistema
                     TxtDolarRegistrado.Text = "0";
                 }
                 TxtGastos.Text = Acceso.Formato(Convert.ToDouble(TxtGastos.Text), "Moneda");
-                TxtEfectivoRegistrado.Text = Acceso.Formato(((Convert.ToDouble(table.Rows[0]["Efectivo"]) + Convert.ToDouble(TxtCajaChica.Text)) + Convert.ToDouble(TxtDineroCaja.Text)) - Convert.ToDouble(TxtGastos.Text), "Moneda");
-                TxtTotalRegistrado.Text = Convert.ToString(((((((Convert.ToDouble(TxtEfectivoRegistrado.Text) + Convert.ToDouble(table.Rows[0]["Vale"])) + Convert.ToDouble(table.Rows[0]["Tarjeta"])) + Convert.ToDouble(table.Rows[0]["Cheque"])) + Convert.ToDouble(table.Rows[0]["Deposito"])) + Convert.ToDouble(table.Rows[0]["Dolares"]))));
+                TxtEfectivoRegistrado.Text = Acceso.Formato(((Convert.ToDouble(valores.Rows[0]["Efectivo"]) + Convert.ToDouble(TxtCajaChica.Text)) + Convert.ToDouble(TxtDineroCaja.Text)) - Convert.ToDouble(TxtGastos.Text), "Moneda");
+                TxtTotalRegistrado.Text = Convert.ToString(((((((Convert.ToDouble(TxtEfectivoRegistrado.Text) + Convert.ToDouble(valores.Rows[0]["Vale"])) + Convert.ToDouble(valores.Rows[0]["Tarjeta"])) + Convert.ToDouble(valores.Rows[0]["Cheque"])) + Convert.ToDouble(valores.Rows[0]["Deposito"])) + Convert.ToDouble(valores.Rows[0]["Dolares"]))));
             }
         }
 
@@ -360,30 +359,29 @@ namespace BririRen.galnorel.sistema
 
         public void Impresoras()
         {
-            List<string> list = new List<string>();
             string mensaje = "";
-            list = Imprimir.DeserializarLista(out mensaje, VarListaImpresoras.Value);
+            List<string> listaImpresoras = Imprimir.DeserializarLista(out mensaje, VarListaImpresoras.Value);
             CmbImpresora.Items.Clear();
             CmbImpresora.Items.Insert(0, new ListItem("Mostrar en pantalla", "Mostrar en pantalla"));
             CmbImpresora.Items.Insert(0, new ListItem("Guardar en PDF", "Guardar en PDF"));
             CmbImpresora.Items.Insert(0, new ListItem("ImpresoraTicket", "ImpresoraTicket"));
             if (mensaje == "")
             {
-                for (int j = 0; j < list.Count; j++)
+                for (int j = 0; j < listaImpresoras.Count; j++)
                 {
-                    CmbImpresora.Items.Insert(0, new ListItem(list[j], list[j]));
+                    CmbImpresora.Items.Insert(0, new ListItem(listaImpresoras[j], listaImpresoras[j]));
                 }
             }
             else
             {
                 LblError.Text = mensaje;
             }
-            string str2 = Acceso.DatoConfiguracion("Impresora." + Session["Usuario"].ToString() + ".CorteCaja");
+            string impresora = Acceso.DatoConfiguracion("Impresora." + Session["Usuario"].ToString() + ".CorteCaja");
             for (int i = 0; i < CmbImpresora.Items.Count; i++)
             {
-                if (str2 == CmbImpresora.Items[i].Text)
+                if (impresora == CmbImpresora.Items[i].Text)
                 {
-                    CmbImpresora.SelectedValue = str2;
+                    CmbImpresora.SelectedValue = impresora;
                 }
             }
         }
@@ -397,31 +395,30 @@ namespace BririRen.galnorel.sistema
         protected void GrillaListadoCajas_SelectedIndexChanging(object sender, GridViewSelectEventArgs e)
         {
             VarId.Value = GrillaCajas.Rows[e.NewSelectedIndex].Cells[1].Text;
-            DataTable table = new DataTable();
-            table = Caja.Seleccionar(VarId.Value);
-            string str = table.Rows[0]["FechaApertura"].ToString();
-            string str2 = table.Rows[0]["UsuarioApertura"].ToString();
-            TxtDineroCaja.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["SaldoInicial"]), "Moneda");
-            TxtCajaChica.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["CajaChica"]), "Moneda");
-            LblCaja.Text = "Caja" + VarId.Value + " " + str2 + " " + str;
-            TxtDejarCaja.Text = Acceso.Formato(Convert.ToDouble(table.Rows[0]["SaldoInicial"]), "Moneda");
-            string str3 = Acceso.DatoConfiguracion("Impresion." + Session["Usuario"].ToString() + ".CorteCaja");
+            DataTable datosCaja = Caja.Seleccionar(VarId.Value);
+            string fechaApertura = datosCaja.Rows[0]["FechaApertura"].ToString();
+            string usuarioApertura = datosCaja.Rows[0]["UsuarioApertura"].ToString();
+            TxtDineroCaja.Text = Acceso.Formato(Convert.ToDouble(datosCaja.Rows[0]["SaldoInicial"]), "Moneda");
+            TxtCajaChica.Text = Acceso.Formato(Convert.ToDouble(datosCaja.Rows[0]["CajaChica"]), "Moneda");
+            LblCaja.Text = "Caja" + VarId.Value + " " + usuarioApertura + " " + fechaApertura;
+            TxtDejarCaja.Text = Acceso.Formato(Convert.ToDouble(datosCaja.Rows[0]["SaldoInicial"]), "Moneda");
+            string tipoImpresion = Acceso.DatoConfiguracion("Impresion." + Session["Usuario"].ToString() + ".CorteCaja");
             for (int i = 0; i < CmbTipoImpresion.Items.Count; i++)
             {
-                if (CmbTipoImpresion.Items[i].Value == str3)
+                if (CmbTipoImpresion.Items[i].Value == tipoImpresion)
                 {
-                    CmbTipoImpresion.SelectedValue = str3;
+                    CmbTipoImpresion.SelectedValue = tipoImpresion;
                 }
             }
             InicializarLista();
             CargarCaja(VarId.Value);
-            string str4 = Acceso.DatoConfiguracion("AbrirCajonCaja");
-            if (str4 == "1")
+            string abrirCajon = Acceso.DatoConfiguracion("AbrirCajonCaja");
+            if (abrirCajon == "1")
             {
                 try
                 {
-                    clsImpresionDirecta direct = new clsImpresionDirecta();
-                    direct.AbrirCajon();
+                    clsImpresionDirecta impresionDirecta = new clsImpresionDirecta();
+                    impresionDirecta.AbrirCajon();
                 }
                 catch (Exception exception)
                 {
@@ -539,12 +536,12 @@ namespace BririRen.galnorel.sistema
             }
             else if (CmbImpresora.SelectedValue == "ImpresoraTicket")
             {
-                clsImpresionDirecta direct = new clsImpresionDirecta();
+                clsImpresionDirecta impresionDirecta = new clsImpresionDirecta();
                 if (TxtCopias.Text == "")
                 {
                     TxtCopias.Text = "0";
                 }
-                mensaje = direct.ImpresionDirecta(port, "corte", VarId.Value, CmbTipoImpresion.SelectedValue, TxtCopias.Text);
+                mensaje = impresionDirecta.ImpresionDirecta(port, "corte", VarId.Value, CmbTipoImpresion.SelectedValue, TxtCopias.Text);
             }
             else
             {
@@ -567,10 +564,10 @@ namespace BririRen.galnorel.sistema
             {
                 CargarLista();
                 TxtCopias.Text = Acceso.DatoConfiguracion("Copias." + Session["Usuario"].ToString() + ".CorteCaja");
-                string str = Acceso.DatoConfiguracion("Impresora." + Session["Usuario"].ToString() + ".CorteCaja");
-                if (((str == "Guardar en PDF") || (str == "Mostrar en pantalla")) || (str == "ImpresoraTicket"))
+                string impresora = Acceso.DatoConfiguracion("Impresora." + Session["Usuario"].ToString() + ".CorteCaja");
+                if (((impresora == "Guardar en PDF") || (impresora == "Mostrar en pantalla")) || (impresora == "ImpresoraTicket"))
                 {
-                    CmbImpresora.SelectedValue = str;
+                    CmbImpresora.SelectedValue = impresora;
                 }
             }
             else

@@ -882,9 +882,8 @@ namespace BririRen.galnorel.sistema
                     String GrupoDevolucion = Acceso.DatoTablas("SELECT Grupo FROM [Tabla]documento" + Listado + " WHERE Id=" + IdEliminar);
 
                     String Consultar = "SELECT * FROM [Tabla]" + Ordenes + " WHERE IdCredito=" + IdEliminar;
-                    DataTable Consulta = new DataTable();
 
-                    Consulta = Acceso.RegistroConsultado(Consultar);
+                    DataTable Consulta = Acceso.RegistroConsultado(Consultar);
 
                     String AbonoTotalString;
   
@@ -1565,18 +1564,18 @@ namespace BririRen.galnorel.sistema
             if (FormaPago == "DOLAR")
             {
                 Pesos = SaldoDoc * Convert.ToDouble(TipoCambio);
-                Cambio = Pesos - Convert.ToDouble(EfectivoRecibi);
+                Cambio = Pesos - EfectivoRecibi;
             }
             else
-                Cambio = Convert.ToDouble(EfectivoRecibi) - SaldoDoc;
+                Cambio = EfectivoRecibi - SaldoDoc;
             
             if (Cambio < 0)
                 Cambio = 0;
 
             String IdCobro;
-            String Folio1 = Folio.FolioDocumento(Tabla, "");
+            String FolioCobro = Folio.FolioDocumento(Tabla, "");
              
-            Resultado = Cobros.Agregar(out IdCobro, IdDocumento, Folio1, Acceso.FechaActual(), Session["Usuario"].ToString(), Cambio, Convert.ToDouble(EfectivoRecibido), Efectivo, Vale, Tarjeta, Cheque, Deposito, Dolar, Convert.ToDouble(TipoCambio),Tabla,0 , "0", Session["IdCaja"].ToString(),Observaciones);
+            Resultado = Cobros.Agregar(out IdCobro, IdDocumento, FolioCobro, Acceso.FechaActual(), Session["Usuario"].ToString(), Cambio, Convert.ToDouble(EfectivoRecibido), Efectivo, Vale, Tarjeta, Cheque, Deposito, Dolar, Convert.ToDouble(TipoCambio),Tabla,0 , "0", Session["IdCaja"].ToString(),Observaciones);
             if (Resultado != "") { LblError.Text = Resultado; return; }
             Documentos.ActualizarSaldo((FormaPago == "DOLAR" ? EfectivoRecibi : EfectivoRecibi - Cambio).ToString(), Documento, IdDocumento, "cobro");
 
@@ -1627,9 +1626,7 @@ namespace BririRen.galnorel.sistema
             if (e.Row.RowType == DataControlRowType.DataRow)
             {
                 if (Listado == "Factura" || Listado == "Credito") {
-                    DataTable Acuse = new DataTable();
-
-                    Acuse = Acceso.RegistroConsultado("SELECT AcuseCancelacion FROM [Tabla]documento" + Listado + " WHERE id=" + e.Row.Cells[3].Text);
+                    DataTable Acuse = Acceso.RegistroConsultado("SELECT AcuseCancelacion FROM [Tabla]documento" + Listado + " WHERE id=" + e.Row.Cells[3].Text);
 
                     if (Acuse.Rows[0]["AcuseCancelacion"].ToString() == "")
                         e.Row.Cells[2].Text = null;
@@ -1653,9 +1650,7 @@ namespace BririRen.galnorel.sistema
             { 
                 if (e.Row.RowType == DataControlRowType.DataRow)
                 {
-                    DataTable Acuse = new DataTable();
-
-                    Acuse = Acceso.RegistroConsultado("SELECT AcuseCancelacion FROM [Tabla]documento" + Listado + " WHERE id=" + e.Row.Cells[3].Text);
+                    DataTable Acuse = Acceso.RegistroConsultado("SELECT AcuseCancelacion FROM [Tabla]documento" + Listado + " WHERE id=" + e.Row.Cells[3].Text);
 
                     if (Acuse.Rows[0]["AcuseCancelacion"].ToString() == "")
                         e.Row.Cells[2].Text = null;
@@ -1757,8 +1752,8 @@ namespace BririRen.galnorel.sistema
         {
             if (e.CommandName == "Acuse")
             {
-                int button = Convert.ToInt32(e.CommandArgument);
-                GridViewRow row = GrillaListado.Rows[button];
+                int Indice = Convert.ToInt32(e.CommandArgument);
+                GridViewRow row = GrillaListado.Rows[Indice];
 
                 String Id = row.Cells[3].Text;
 

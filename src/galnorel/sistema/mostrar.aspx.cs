@@ -57,7 +57,7 @@ namespace BririRen.galnorel.sistema
             string Listado = Request.QueryString["Listado"];
             VarListado.Value = Request.QueryString["Listado"];
             string Error;
-            byte[] Reporte1;
+            byte[] DefinicionReporte;
             //Visualizamos la página para imprimir la página en cuestión            
             string ImpresoraPredeterminada = Acceso.DatoConfiguracion("Impresora." + 
                                                                        Session["Usuario"].ToString() + "." +
@@ -76,10 +76,10 @@ namespace BririRen.galnorel.sistema
                     CmbTipoImpresion.SelectedValue = PredeterminadoImpresion;
             }
             if (Listado != "Corte")
-                TablasReporte = Reporte.Mostrar(out Error, Id, out Reporte1, Listado, CmbTipoImpresion.SelectedValue, Previa);
+                TablasReporte = Reporte.Mostrar(out Error, Id, out DefinicionReporte, Listado, CmbTipoImpresion.SelectedValue, Previa);
             else
             {
-                TablasReporte = Mostrar.Mostrar(out Error, Id, out Reporte1, "CorteCaja", "Corte", "", CmbTipoImpresion.SelectedValue);
+                TablasReporte = Mostrar.Mostrar(out Error, Id, out DefinicionReporte, "CorteCaja", "Corte", "", CmbTipoImpresion.SelectedValue);
                 PnlEnviar.Visible = false;
             }
             //Si no hubo errores al extraer los datos necesarios, se procede a poner el resultado en el reporteador
@@ -87,7 +87,7 @@ namespace BririRen.galnorel.sistema
             {                
                 try
                 {
-                    MemoryStream MemoriaReporte = new MemoryStream(Reporte1);
+                    MemoryStream MemoriaReporte = new MemoryStream(DefinicionReporte);
                     ReportViewer1.LocalReport.LoadReportDefinition(MemoriaReporte);
                     ReportViewer1.LocalReport.DataSources.Clear();
                     foreach (DataTable Tabla in TablasReporte.Tables)
@@ -242,9 +242,8 @@ namespace BririRen.galnorel.sistema
             clsAccesoDatos Acceso = new clsAccesoDatos();
             string Listado = Request.QueryString["Listado"];
             clsImprimirReporte Imprimir = new clsImprimirReporte();
-            List<string> Impresoras = new List<string>();
             string Error = "";
-            Impresoras = Imprimir.DeserializarLista(out Error, VarListaImpresoras.Value);
+            List<string> Impresoras = Imprimir.DeserializarLista(out Error, VarListaImpresoras.Value);
             CmbImpresora.Items.Clear();
             CmbImpresora.Items.Insert(0, new ListItem("ImpresoraTicket", "ImpresoraTicket"));
             CmbImpresora.Items.Insert(0, new ListItem("Mostrar en pantalla", "Mostrar en pantalla"));

@@ -37,8 +37,8 @@ namespace BririRen.galnorel.sistema.clases
                 return "El saldo de la cuenta a la que quiere abonar es menor.";
             
             //Comprobar el Folio
-            string Datos = Acceso.DatoTablas("SELECT Folio FROM " + Session["Rfc"] + Session["Sucursal"] + Tabla + " WHERE Folio=@Folio", new SqlParameter("@Folio", Folio));
-            if (Datos != "Error") return "El Folio " + Datos + " ya fue utilizado, cierre esta ventana de cobro y vuelva a intentarlo ";
+            string FolioExistente = Acceso.DatoTablas("SELECT Folio FROM " + Session["Rfc"] + Session["Sucursal"] + Tabla + " WHERE Folio=@Folio", new SqlParameter("@Folio", Folio));
+            if (FolioExistente != "Error") return "El Folio " + FolioExistente + " ya fue utilizado, cierre esta ventana de cobro y vuelva a intentarlo ";
             return "";
         }
         
@@ -47,24 +47,24 @@ namespace BririRen.galnorel.sistema.clases
             //Conexion para accesar a datos
             clsAccesoDatos Acceso = new clsAccesoDatos();
             //Instrucción para devolver datos
-            string N = "";
+            string TablaDocumentos = "";
             Tabla = Tabla + "s";
 
             if (Tabla == "Cobros")
             {
                 Tabla = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + "cobros t";
-                N = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + "documentoventa d";
+                TablaDocumentos = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + "documentoventa d";
             }
             else if (Tabla == "Pagos")
             {
                 Tabla = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + "pagos t";    
-                N = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + "documentocompra d";
+                TablaDocumentos = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + "documentocompra d";
             }
 
-            string C = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + "Clientes c";
+            string TablaClientes = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + "Clientes c";
 
             Instruccion = "SELECT t.Id, t.Folio AS FolioAbono, d.Folio AS FolioVenta, c.Codigo AS CodCliente, d.RazonSocialReceptor AS Cliente,  t.Efectivo, t.Vale, t.Tarjeta, t.Cheque, t.Deposito, t.Dolar, t.AbonoTotal, t.Cambio, t.Usuario, t.TipoCambio, t.Fecha " +
-                " FROM "+Tabla+" LEFT JOIN "+N+" ON d.Id = t.IdCuenta LEFT JOIN "+C+" ON d.RazonSocialReceptor = c.RazonSocial";
+                " FROM "+Tabla+" LEFT JOIN "+TablaDocumentos+" ON d.Id = t.IdCuenta LEFT JOIN "+TablaClientes+" ON d.RazonSocialReceptor = c.RazonSocial";
             //Validar si la condición es diferente a vacía
             if (Condicion != "")
             {
@@ -262,16 +262,16 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos Acceso = new clsAccesoDatos();
                 // Encontrar datos originales
-            string IdCredito = Acceso.DatoTablas("SELECT IdCuenta FROM [Tabla]" + Tabla + " WHERE Id=" + Id);
+            string IdCuenta = Acceso.DatoTablas("SELECT IdCuenta FROM [Tabla]" + Tabla + " WHERE Id=" + Id);
             string Abonos = Acceso.DatoTablas("SELECT AbonoTotal - CASE WHEN Dolar > 0 THEN 0 ELSE Cambio END FROM [Tabla]" + Tabla + " WHERE Id=" + Id);
             // Actualizar Saldo del documento 
             if (Tabla == "Cobros")
             {
-                Instruccion = "UPDATE [Tabla]documentoVenta SET Abonos = Abonos - " + Abonos + ", Saldo = Saldo + " + Abonos + " WHERE Id=" + IdCredito;
+                Instruccion = "UPDATE [Tabla]documentoVenta SET Abonos = Abonos - " + Abonos + ", Saldo = Saldo + " + Abonos + " WHERE Id=" + IdCuenta;
             }
             else if (Tabla == "Pagos")
             {
-                Instruccion = "UPDATE [Tabla]documentoCompra SET Abonos = Abonos - " + Abonos + ", Saldo = Saldo + " + Abonos + " WHERE  Id=" + IdCredito;
+                Instruccion = "UPDATE [Tabla]documentoCompra SET Abonos = Abonos - " + Abonos + ", Saldo = Saldo + " + Abonos + " WHERE  Id=" + IdCuenta;
             }
             try
             {

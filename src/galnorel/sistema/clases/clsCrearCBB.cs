@@ -23,7 +23,7 @@ namespace BririRen.galnorel.sistema.clases
             byte[] ArchivoXmlByte;//Guarda el vector con el archivo XML
             clsAccesoDatos dbConexion = new clsAccesoDatos();//Consulta
             DataTable dt = new DataTable();//Manipulador
-            DataTable dtDatosFactura = new DataTable();//Manipulador
+            DataTable dtEmpresa = new DataTable();//Manipulador
             DataTable dtDatosDetalle = DatosFactura(IdDocumento, Listado);//Datos que requerimos de la tabla documento
             DataTable dtDatosConceptos = ConceptosFactura(IdDocumento, Listado);//Datos que requerimos de la tabla desglose
             int Registro=0;//Contador
@@ -212,8 +212,8 @@ namespace BririRen.galnorel.sistema.clases
 
             CCXml.AppendChild(Comprobante_);
             ArchivoXmlByte = System.Text.Encoding.UTF8.GetBytes(CCXml.OuterXml);
-            dtDatosFactura = dbConexion.DatosEmpresa(RfcEmisor);
-            ActualizarFolio(IdDocumento, ArchivoXmlByte, dtDatosFactura, Listado);
+            dtEmpresa = dbConexion.DatosEmpresa(RfcEmisor);
+            ActualizarFolio(IdDocumento, ArchivoXmlByte, dtEmpresa, Listado);
 
 
 

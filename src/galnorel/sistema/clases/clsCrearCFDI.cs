@@ -51,7 +51,7 @@ namespace BririRen.galnorel.sistema.clases
             DateTime Fecha = Convert.ToDateTime(dtDatos.Rows[0]["Fecha"]);
             string strFecha = Fecha.ToString("yyyy-MM-ddTHH:mm:ss");
             Fecha = Convert.ToDateTime(dtDatos.Rows[0]["FechaFolioFiscalOrig"]);
-            string a2FechaFolioFiscalOrig = Fecha.ToString("yyyy-MM-ddTHH:mm:ss");
+            string FechaFolioFiscalOrig = Fecha.ToString("yyyy-MM-ddTHH:mm:ss");
 
             string ComprobanteXmlns = @"http://www.sat.gob.mx/cfd/3";
             string ComprobantePrefix = "cfdi";
@@ -312,16 +312,14 @@ namespace BririRen.galnorel.sistema.clases
         {
             Listado = ListadoSql(Listado);
             clsAccesoDatos DBC = new clsAccesoDatos();
-            DataTable dtDatos = new DataTable();
-            dtDatos = DBC.RegistroConsultado("SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "documento" + Listado + " WHERE Id=" + IdSql(Id));
+            DataTable dtDatos = DBC.RegistroConsultado("SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "documento" + Listado + " WHERE Id=" + IdSql(Id));
             return dtDatos;
         }
         public DataTable ConceptosFactura(string Id, string Listado)
         {
             Listado = ListadoSql(Listado);
             clsAccesoDatos DBC = new clsAccesoDatos();
-            DataTable dtConceptos = new DataTable();
-            dtConceptos = DBC.RegistroConsultado("SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "desglose" + Listado + " WHERE IdDocumento=" + IdSql(Id));
+            DataTable dtConceptos = DBC.RegistroConsultado("SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + "desglose" + Listado + " WHERE IdDocumento=" + IdSql(Id));
             return dtConceptos;
         }
         static void CrearCertificados(string RfcEmpresa, out byte[] ArchivoCer, out byte[] ArchivoKey, out string Contrasena)
@@ -342,7 +340,7 @@ namespace BririRen.galnorel.sistema.clases
             DataTable dtImpuestos = new DataTable();
 
             DateTime Fecha = Convert.ToDateTime(dtDatos.Rows[0]["Fecha"]);
-            DateTime a2FechaFolioFiscalOrig = Convert.ToDateTime(dtDatos.Rows[0]["FechaFolioFiscalOrig"]);
+            DateTime FechaFolioFiscalOrig = Convert.ToDateTime(dtDatos.Rows[0]["FechaFolioFiscalOrig"]);
             string CO = "||";
 
             //3.2 Agregar atributos requeridos por la secuencia (ordenados)

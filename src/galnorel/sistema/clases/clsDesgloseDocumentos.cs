@@ -50,9 +50,8 @@ namespace BririRen.galnorel.sistema.clases
         public string AgregarIdArticulo(string IdArticulo, string IdDocumento, string Tabla, string Cantidad, string PrecioPreferente, string TipoDescuento, string Desglosar, string UnidadMedida)
         {
             clsAccesoDatos BaseDatos = new clsAccesoDatos();
-            System.Data.DataTable Registro = new System.Data.DataTable();
             string Error = "";
-            Registro = BaseDatos.RegistroConsultado("SELECT * FROM [Tabla]articulos where Id="+IdArticulo);
+            System.Data.DataTable Registro = BaseDatos.RegistroConsultado("SELECT * FROM [Tabla]articulos where Id="+IdArticulo);
 
             string IdDetalle = BaseDatos.DatoTablas("SELECT Id FROM [Tabla]" + Tabla + " WHERE IdArticulo = " + IdArticulo + " AND IdDocumento =" + IdDocumento);
             if(IdDetalle=="Error")
@@ -96,9 +95,8 @@ namespace BririRen.galnorel.sistema.clases
         public void CalcularTotalesVenta(string Tabla, string IdDocumento)
         {
             clsAccesoDatos BaseDatos = new clsAccesoDatos();
-            System.Data.DataTable Registro = new System.Data.DataTable();
 
-            Registro = CalcularTotales(Tabla, IdDocumento);
+            System.Data.DataTable Registro = CalcularTotales(Tabla, IdDocumento);
             if (Registro.Rows[0]["Importes"].ToString() == "") Registro.Rows[0]["Importes"] = "0";
             if (Registro.Rows[0]["Descuento"].ToString() == "") Registro.Rows[0]["Descuento"] = "0";
             if (Registro.Rows[0]["SubTotal"].ToString() == "") Registro.Rows[0]["SubTotal"] = "0";
@@ -123,9 +121,8 @@ namespace BririRen.galnorel.sistema.clases
         public void CalcularTotalesV(string Tabla, string IdDocumento)
         {
             clsAccesoDatos BaseDatos = new clsAccesoDatos();
-            System.Data.DataTable Registro = new System.Data.DataTable();
 
-            Registro = CalcularTotales(Tabla, IdDocumento);
+            System.Data.DataTable Registro = CalcularTotales(Tabla, IdDocumento);
             if (Registro.Rows[0]["Importes"].ToString() == "") Registro.Rows[0]["Importes"] = "0";
             if (Registro.Rows[0]["Descuento"].ToString() == "") Registro.Rows[0]["Descuento"] = "0";
             if (Registro.Rows[0]["SubTotal"].ToString() == "") Registro.Rows[0]["SubTotal"] = "0";
@@ -620,9 +617,7 @@ namespace BririRen.galnorel.sistema.clases
                 if(Documento=="Entrada")  NomDoc="documentoSalida";
                 if(Documento=="Salida") NomDoc="documentoEntrada";
 
-                System.Data.DataTable Registro = new System.Data.DataTable();
-
-                Registro = CalcularTotales(Tabla, IdDocumento, Sucursal);
+                System.Data.DataTable Registro = CalcularTotales(Tabla, IdDocumento, Sucursal);
                 Instruccion = "UPDATE " + Session["Rfc"] + Sucursal + NomDoc + " SET SubImporte=" + Registro.Rows[0]["Importes"] + ",Descuentos=" + Registro.Rows[0]["Descuento"] + ",Importe=" + Registro.Rows[0]["Subtotal"] + ",IepsTotal=" + Registro.Rows[0]["IepsTotal"] + ",IvaTotal=" + Registro.Rows[0]["IvaTotal"] + ",RetencionTotal=" + Registro.Rows[0]["RetencionTotal"] + ",IsrTotal=" + Registro.Rows[0]["IsrTotal"] + ",Total=" + Registro.Rows[0]["Total"] + " WHERE Id=" + IdDocumento;
                 BaseDatos.RegistroModificado(Instruccion,"");
     
@@ -631,13 +626,12 @@ namespace BririRen.galnorel.sistema.clases
         public string TrasladarArticulo(string IdArticulo, string Sucursal, string Documento)
         {
             clsArticulos Articulo = new clsArticulos();
-            System.Data.DataTable Datos = new System.Data.DataTable();
             string Suc = "";
 
             if (Documento == "Entrada") { Suc = Sucursal; Sucursal = Session["Sucursal"].ToString(); }
             else if (Documento == "Salida") Suc = Session["Sucursal"].ToString();
 
-            Datos = Articulo.Seleccionar(IdArticulo,Suc);
+            System.Data.DataTable Datos = Articulo.Seleccionar(IdArticulo,Suc);
 
             try
             {
@@ -657,14 +651,13 @@ namespace BririRen.galnorel.sistema.clases
         public void BorrarArticuloSucursal(string Sucursal,string Documento,string IdDocumento,string IdGrilla)
         {
             clsAccesoDatos BaseDatos = new clsAccesoDatos();
-            System.Data.DataTable Datos = new System.Data.DataTable();
             string Tabla = "";
             if (Documento == "Entrada") Tabla = "desgloseSalida";
             if (Documento == "Salida") Tabla = "desgloseEntrada";
             string Codigo, Cantidad, ValorUnitario, Cantidad2, Id, Descripcion;
 
             Instruccion = "SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] +  "desglose" + Documento + " WHERE Id=" + IdGrilla;
-            Datos = BaseDatos.RegistroConsultado(Instruccion);
+            System.Data.DataTable Datos = BaseDatos.RegistroConsultado(Instruccion);
 
             Codigo = Datos.Rows[0]["NoIdentificacion"].ToString();
             Cantidad = Datos.Rows[0]["Cantidad"].ToString();
@@ -699,9 +692,8 @@ namespace BririRen.galnorel.sistema.clases
             }
 
             CalcularImportes("desglosePedido", TipoDescuento, Desglosar,IdDocumento);
-            System.Data.DataTable Registro = new System.Data.DataTable();
 
-            Registro = CalcularTotales("desglosePedido", IdDocumento);
+            System.Data.DataTable Registro = CalcularTotales("desglosePedido", IdDocumento);
 
             if (Desglosar == "Desglosar" || Desglosar == "Aumentar")
             {

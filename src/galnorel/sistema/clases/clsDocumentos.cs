@@ -104,8 +104,7 @@ namespace BririRen.galnorel.sistema.clases
         {
             var objeto = new clsAccesoDatos();
             Error = "";
-            DataTable TablaArticulo = new DataTable();
-            TablaArticulo = null;
+            DataTable TablaArticulo = null;
             Instruccion = "SELECT a.Id, a.Descripcion " +
             " FROM [Tabla]articulos a " +
             " INNER JOIN [Tabla]complementoarticulo c ON a.Id = c.IdArticulo " +
@@ -183,7 +182,7 @@ namespace BririRen.galnorel.sistema.clases
             var Bitacora = new clsRegistroActividades();
             var objetoFolio = new clsFolios();
             var cobro = new clsCobros();
-            var Fecha = new DataTable();
+            var DtsDesglose = new DataTable();
             var DesgloseTemp = new DataTable();
 
             Error = ""; Cambio = 0;
@@ -194,13 +193,13 @@ namespace BririRen.galnorel.sistema.clases
                 {
                     if (Documento == "venta")
                     {
-                        Fecha = objeto.RegistroConsultado("SELECT * FROM [Tabla]desglose" + Documento + "  WHERE IdDocumento=" + IdDocumento);
-                        for (int i = 0; i < Fecha.Rows.Count; i = i + 1)
+                        DtsDesglose = objeto.RegistroConsultado("SELECT * FROM [Tabla]desglose" + Documento + "  WHERE IdDocumento=" + IdDocumento);
+                        for (int i = 0; i < DtsDesglose.Rows.Count; i = i + 1)
                         {
-                            var dts = objeto.RegistroConsultado("SELECT Descripcion, Existencias FROM [Tabla]articulos WHERE Id= " + Fecha.Rows[i]["IdArticulo"]);
+                            var dts = objeto.RegistroConsultado("SELECT Descripcion, Existencias FROM [Tabla]articulos WHERE Id= " + DtsDesglose.Rows[i]["IdArticulo"]);
                             if (dts.Rows.Count > 0)
                             {
-                                if (Convert.ToDouble(Fecha.Rows[i]["Cantidad"]) > Convert.ToDouble(dts.Rows[0]["Existencias"]))
+                                if (Convert.ToDouble(DtsDesglose.Rows[i]["Cantidad"]) > Convert.ToDouble(dts.Rows[0]["Existencias"]))
                                     Error = Error + "Solo tiene " + dts.Rows[0]["Existencias"] + " existencias del articulo " + dts.Rows[0]["Descripcion"] + "<br>";
                             }
                         };
@@ -236,12 +235,12 @@ namespace BririRen.galnorel.sistema.clases
                     if (FormaPago == "DOLAR") AbonoDolar = Efectivo;
                     if (FormaPago == "DOLAR")
                     {
-                        var xd1 = Convert.ToDouble(TotalDoc) * Convert.ToDouble(TipoCambio);
-                        Cambio = xd1 - Convert.ToDouble(Efectivo);
+                        var TotalConvertido = TotalDoc * Convert.ToDouble(TipoCambio);
+                        Cambio = TotalConvertido - Efectivo;
                     }
                     else
                     {
-                        Cambio = Convert.ToDouble(Efectivo) - Convert.ToDouble(TotalDoc);
+                        Cambio = Efectivo - TotalDoc;
                     }
                     if (Cambio < 0) Cambio = 0;
 
@@ -251,7 +250,7 @@ namespace BririRen.galnorel.sistema.clases
                     else if (Documento == "compra") tabla = "Pagos";
                     string Folio = objetoFolio.FolioDocumento(tabla);
                     string IdCobro = "";
-                    AbonoCredito = cobro.Agregar(out IdCobro, IdDocumento, Folio, objeto.FechaActual(), Session["Usuario"].ToString(), Cambio, Convert.ToDouble(Efectivo), AbonoEfectivo, AbonoVale, AbonoTarjeta, AbonoCheque, AbonoDeposito, AbonoDolar, Convert.ToDouble(TipoCambio),
+                    AbonoCredito = cobro.Agregar(out IdCobro, IdDocumento, Folio, objeto.FechaActual(), Session["Usuario"].ToString(), Cambio, Efectivo, AbonoEfectivo, AbonoVale, AbonoTarjeta, AbonoCheque, AbonoDeposito, AbonoDolar, Convert.ToDouble(TipoCambio),
                         tabla, 0, "0", Session["IdCaja"].ToString(), Observaciones);
                     if (AbonoCredito == "") ActualizarSaldo((FormaPago == "DOLAR" ? Efectivo : Efectivo - Cambio).ToString(), "documento" + Documento, IdDocumento);
                     if (ActualizarInventario)
@@ -559,7 +558,7 @@ namespace BririRen.galnorel.sistema.clases
             int Total;
             double Cantidad = 0;
             string IdVale, IdValeD;
-            string Observaciones = "";
+            string IdDocumentoVale = "";
             int Cancelado = 0;
             if (Cancelado == 0)
             {
@@ -593,8 +592,8 @@ namespace BririRen.galnorel.sistema.clases
                     vale = ListarIdArticulo("Id=" + IdVale, 0, "documentodevolucion", "Id");
                     for (int j = 0; j < vale.Rows.Count; j++)
                     {
-                        Observaciones = vale.Rows[j]["Id"].ToString();
-                        DtsDesgloseDocumento= ListarIdArticulo("IdDocumento=" + Observaciones, 0, "desglosedevolucion", "Id");
+                        IdDocumentoVale = vale.Rows[j]["Id"].ToString();
+                        DtsDesgloseDocumento= ListarIdArticulo("IdDocumento=" + IdDocumentoVale, 0, "desglosedevolucion", "Id");
                         for (int k = 0; k < DtsDesgloseDocumento.Rows.Count; k++)
                         {
                             IdValeD = DtsDesgloseDocumento.Rows[k]["Id"].ToString();
@@ -627,8 +626,8 @@ namespace BririRen.galnorel.sistema.clases
                     vale = ListarIdArticulo("Id=" + IdVale, 0, "documentorechazo", "Id");
                     for (int i = 0; i < vale.Rows.Count; i++)
                     {
-                        Observaciones = vale.Rows[i]["Id"].ToString();
-                        DtsDesgloseDocumento = ListarIdArticulo("IdDocumento=" + Observaciones, 0, "desgloserechazo", "Id");
+                        IdDocumentoVale = vale.Rows[i]["Id"].ToString();
+                        DtsDesgloseDocumento = ListarIdArticulo("IdDocumento=" + IdDocumentoVale, 0, "desgloserechazo", "Id");
                         for (int j = 0; j < DtsDesgloseDocumento.Rows.Count; j++)
                         {
                             IdValeD = DtsDesgloseDocumento.Rows[j]["Id"].ToString();
@@ -689,7 +688,7 @@ namespace BririRen.galnorel.sistema.clases
                     var FechaActual = objeto.Fecha();
                     if (FechaActual >= FechaIntereses)
                     {
-                        Interesado = Convert.ToDouble(Saldo) * Convert.ToDouble(Tasa) / 100;
+                        Interesado = Saldo * Convert.ToDouble(Tasa) / 100;
                         FechaIntereses = FechaIntereses.AddDays(30);
 
                         Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + Tabla + " SET FechaIntereses='" + FechaIntereses.ToString(objeto.DatoConfiguracion("FormatoFecha")) +
@@ -716,16 +715,16 @@ namespace BririRen.galnorel.sistema.clases
         public void LiberarPedido(string IdDocumento,string Documento)
         {
             var objeto = new clsAccesoDatos();
-            var Estado = "";
+            var IdCotizacion = "";
             var IdPedido = "";
             //busca la cotizacion al cancelar el pedido
             if (Documento == "Pedido")
             {
-                Estado = objeto.DatoTablas("SELECT Id FROM " + Session["Rfc"] + Session["Sucursal"] + "documentocotizacion WHERE Grupo=" + IdDocumento);
-                if (Estado != "Error" && IdPedido!="0")
-                    if (EstadoDocumento(Estado, "documentocotizacion") == "En Proceso")
+                IdCotizacion = objeto.DatoTablas("SELECT Id FROM " + Session["Rfc"] + Session["Sucursal"] + "documentocotizacion WHERE Grupo=" + IdDocumento);
+                if (IdCotizacion != "Error" && IdPedido!="0")
+                    if (EstadoDocumento(IdCotizacion, "documentocotizacion") == "En Proceso")
                     {
-                        Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "documentoCotizacion SET EstadoDocumento='', Grupo=0 WHERE Id=" + Estado;
+                        Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "documentoCotizacion SET EstadoDocumento='', Grupo=0 WHERE Id=" + IdCotizacion;
                         objeto.RegistroModificado(Instruccion, "documentoCotizacion");
                     }
             }
@@ -733,17 +732,17 @@ namespace BririRen.galnorel.sistema.clases
             if (Documento == "Venta")
             {
                 IdPedido = objeto.DatoTablas("SELECT Id FROM " + Session["Rfc"] + Session["Sucursal"] + "documentoPedido WHERE Grupo=" + IdDocumento);
-                Estado = objeto.DatoTablas("SELECT Id FROM " + Session["Rfc"] + Session["Sucursal"] + "documentocotizacion WHERE Grupo=" + IdPedido);
+                IdCotizacion = objeto.DatoTablas("SELECT Id FROM " + Session["Rfc"] + Session["Sucursal"] + "documentocotizacion WHERE Grupo=" + IdPedido);
                 if (IdPedido != "Error" && IdPedido != "0")
                     if (EstadoDocumento(IdPedido, "documentopedido") == "Entregado")
                     {
                         Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "documentoPedido SET EstadoDocumento='', Grupo=0 WHERE Id=" + IdPedido;
                         objeto.RegistroModificado(Instruccion, "documentoPedido");
                     }
-                if (Estado != "Error" && IdPedido != "0")
-                    if (EstadoDocumento(Estado, "documentocotizacion") == "Entregado")
+                if (IdCotizacion != "Error" && IdPedido != "0")
+                    if (EstadoDocumento(IdCotizacion, "documentocotizacion") == "Entregado")
                     {
-                        Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "documentoCotizacion SET EstadoDocumento='En Proceso' WHERE Id=" + Estado;
+                        Instruccion = "UPDATE " + Session["Rfc"] + Session["Sucursal"] + "documentoCotizacion SET EstadoDocumento='En Proceso' WHERE Id=" + IdCotizacion;
                         objeto.RegistroModificado(Instruccion, "documentoCotizacion");
                     }
             }
@@ -767,7 +766,7 @@ namespace BririRen.galnorel.sistema.clases
                 Cobro = ListarIdArticulo("IdCuenta=" + Id, 0, Tabla, "AbonoTotal");
                 for (int i = 0; i < Cobro.Rows.Count; i++)
                 {
-                    Dinero = Convert.ToDouble(Dinero) + Convert.ToDouble(Cobro.Rows[i]["AbonoTotal"]);
+                    Dinero = Dinero + Convert.ToDouble(Cobro.Rows[i]["AbonoTotal"]);
                 }
             }
             return Dinero;
@@ -981,8 +980,8 @@ namespace BririRen.galnorel.sistema.clases
             if (Inventario == "") InventarioG(Id, "Sumar", "desglosePedido", "documentoPedido");
             Eliminar(Id, "documentoPedido");
             Bitacora.Agregar(Id, "Pedido", "Cancelar", Session["Usuario"].ToString(), ConsultaSQL());
-            string IdPedido = objeto.DatoTablas("SELECT Id FROM " + Session["Rfc"] + Session["Sucursal"] + "documentocotizacion WHERE Grupo=" + Id);
-            if (IdPedido != "0" && IdPedido != "Error")  CambiarEstadoDocumento(IdPedido, "Cotizacion", "Cancelado"); 
+            string IdCotizacion = objeto.DatoTablas("SELECT Id FROM " + Session["Rfc"] + Session["Sucursal"] + "documentocotizacion WHERE Grupo=" + Id);
+            if (IdCotizacion != "0" && IdCotizacion != "Error")  CambiarEstadoDocumento(IdCotizacion, "Cotizacion", "Cancelado"); 
         }
         public void CancelarVenta(string Id)
         {
@@ -1224,8 +1223,7 @@ namespace BririRen.galnorel.sistema.clases
                 string Folio = objeto.DatoTablas("SELECT Folio FROM [Tabla]documento" + Documento + " WHERE Id=" + IdDocumento);
                 string Archivo = Documento+"."+ Folio +".pdf";
 
-                Microsoft.Reporting.WebForms.LocalReport Reporte = new Microsoft.Reporting.WebForms.LocalReport();
-                Reporte = objetoImprimir.LocalReporte(out Error,Documento, IdDocumento, "","",Formato,"");
+                Microsoft.Reporting.WebForms.LocalReport Reporte = objetoImprimir.LocalReporte(out Error,Documento, IdDocumento, "","",Formato,"");
                 bytes = Reporte.Render(tipo, null, out mimeType, out encoding, out extension, out streamids, out warnings);
                 //datos
                 Mail.From = new System.Net.Mail.MailAddress(CorreoSalida, "Selvenix", System.Text.Encoding.UTF8);

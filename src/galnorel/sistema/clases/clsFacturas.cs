@@ -20,11 +20,11 @@ namespace BririRen.galnorel.sistema.clases
         bool ActualizarInventario, bool FacturarNotas)
         {
             // Comprobamos si ya existe ese numero de folio
-            String Error;
+            String FolioExistente;
 
             Instruccion = "SELECT Folio FROM " + Session["Rfc"] + Session["Sucursal"] + "documento" + Listado + " WHERE Serie=@Serie AND Folio=@Folio";
-            Error = Consultar.DatoTablas(Instruccion, new SqlParameter("@Serie", Serie), new SqlParameter("@Folio", Folio));
-            if (Error != "Error")
+            FolioExistente = Consultar.DatoTablas(Instruccion, new SqlParameter("@Serie", Serie), new SqlParameter("@Folio", Folio));
+            if (FolioExistente != "Error")
                 FolioNuevo = FolioDocumento(Listado);
             else
                 FolioNuevo = Folio;
@@ -90,11 +90,11 @@ namespace BririRen.galnorel.sistema.clases
         public String ComprobarDocumentoCBB(String Version, String Serie, String Folio, out String FolioNuevo, String Fecha, String RfcEmisor, String RazonSocialEmisor, String CalleEmisor, String MunicipioEmisor, String EstadoEmisor, String PaisEmisor, String CodigoPostalEmisor, String RfcReceptor, int Conceptos, String Listado,
         String FolioTemp, bool ActualizarInventario, bool FacturarNotas)
         {
-            String Error;
+            String FolioExistente;
 
             Instruccion = "SELECT Folio FROM " + Session["Rfc"] + Session["Sucursal"] + "documento" + Listado + " WHERE Serie=@Serie AND Folio=@Folio";
-            Error = Consultar.DatoTablas(Instruccion, new SqlParameter("@Serie", Serie), new SqlParameter("@Folio", Folio));
-            if (Error != "Error")
+            FolioExistente = Consultar.DatoTablas(Instruccion, new SqlParameter("@Serie", Serie), new SqlParameter("@Folio", Folio));
+            if (FolioExistente != "Error")
                 FolioNuevo = FolioDocumento(Listado);
             else
                 FolioNuevo = Folio;
@@ -353,9 +353,8 @@ namespace BririRen.galnorel.sistema.clases
                 if (Listado == "Factura")
                 {
                     clsDocumentos Documento = new clsDocumentos();
-                    DataTable Tabla = new DataTable();
 
-                    Tabla = Documento.Listar("Grupo=" + IdDocumento, 0, "documentoVenta", "");
+                    DataTable Tabla = Documento.Listar("Grupo=" + IdDocumento, 0, "documentoVenta", "");
 
                     for (int i = 0; i < Tabla.Rows.Count; i++)
                     {
@@ -530,12 +529,12 @@ namespace BririRen.galnorel.sistema.clases
 
         public String SerieDocumento(String Listado)
         {
-            String Folio;
+            String Serie;
             clsFolios ClaseFolios = new clsFolios();
             try
             {
-                Folio = ClaseFolios.SerieDocumento("documento" + Listado);
-                return Folio;
+                Serie = ClaseFolios.SerieDocumento("documento" + Listado);
+                return Serie;
             }
             catch { return "1"; }
         }
@@ -738,8 +737,7 @@ namespace BririRen.galnorel.sistema.clases
 
             FolioInicial = 1;
             FolioFinal = 1;
-            DataTable TablaAprobacion = new DataTable();
-            TablaAprobacion = Consultar.DatosEmpresa("");
+            DataTable TablaAprobacion = Consultar.DatosEmpresa("");
 
 
             String Tex = TablaAprobacion.Rows[0]["CadenaAprobacion"].ToString();
@@ -767,10 +765,9 @@ namespace BririRen.galnorel.sistema.clases
         public String IdCliente(String TablaTemp, String FolioTemp)
         {
             clsAccesoDatos Consultar = new clsAccesoDatos();
-            DataTable Tabla = new DataTable();
 
             Instruccion = "SELECT IdDocumento FROM " + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + TablaTemp + " WHERE Folio=" + FolioTemp;
-            Tabla = Consultar.RegistroConsultado(Instruccion);
+            DataTable Tabla = Consultar.RegistroConsultado(Instruccion);
 
             for (int i = 0; i < Tabla.Rows.Count; i++)
             {
@@ -784,11 +781,10 @@ namespace BririRen.galnorel.sistema.clases
         public void EstadoFacturarNotas(String TablaTemp, String FolioTemp, String Estado)
         {
             clsAccesoDatos Consultar = new clsAccesoDatos();
-            DataTable Tabla = new DataTable();
             String IdDocumento;
 
             Instruccion = "SELECT IdDocumento FROM " + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + TablaTemp + " WHERE Folio=" + FolioTemp;
-            Tabla = Consultar.RegistroConsultado(Instruccion);
+            DataTable Tabla = Consultar.RegistroConsultado(Instruccion);
             IdDocumento = Tabla.Rows[0]["IdDocumento"].ToString();
 
             for (int i = 0; i < Tabla.Rows.Count; i++)
@@ -813,12 +809,11 @@ namespace BririRen.galnorel.sistema.clases
         public void NotasFacturadas(String TablaTemp, String FolioTemp, String Folio, String Serie, String IdFactura)
         {
             clsAccesoDatos Consultar = new clsAccesoDatos();
-            DataTable Tabla = new DataTable();
             String Estado;
             String Grupo = "Facturado " + Serie + Folio;
 
             Instruccion = "SELECT IdDocumento FROM " + Session["Rfc"] + Session["Sucursal"] + TablaTemp + " WHERE Folio=" + FolioTemp;
-            Tabla = Consultar.RegistroConsultado(Instruccion);
+            DataTable Tabla = Consultar.RegistroConsultado(Instruccion);
 
             for (int i = 0; i < Tabla.Rows.Count; i++)
             {
@@ -838,10 +833,9 @@ namespace BririRen.galnorel.sistema.clases
         public String TipoDescuento(String TablaTemp, String FolioTemp)
         {
             clsAccesoDatos Consultar = new clsAccesoDatos();
-            DataTable Tabla = new DataTable();
 
             Instruccion = "SELECT IdDocumento FROM " + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + TablaTemp + " WHERE Folio=" + FolioTemp;
-            Tabla = Consultar.RegistroConsultado(Instruccion);
+            DataTable Tabla = Consultar.RegistroConsultado(Instruccion);
 
             for (int i = 0; i < Tabla.Rows.Count; i++)
             {
@@ -856,10 +850,9 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos Consultar = new clsAccesoDatos();
             clsDocumentos Doc = new clsDocumentos();
-            DataTable Tabla = new DataTable();
 
             Instruccion = "SELECT IdDocumento FROM " + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + TablaTemp + " WHERE Folio=" + FolioTemp;
-            Tabla = Consultar.RegistroConsultado(Instruccion);
+            DataTable Tabla = Consultar.RegistroConsultado(Instruccion);
 
             for (int i = 0; i < Tabla.Rows.Count; i++)
             {
@@ -942,8 +935,7 @@ namespace BririRen.galnorel.sistema.clases
         {
             clsAccesoDatos Consultar = new clsAccesoDatos();
             Decimal CalculoTotal, CalculoUnitario, ValorDecimal;
-            DataTable Tabla = new DataTable();
-            Tabla = Consultar.RegistroConsultado("SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + NombreTabla + " WHERE Folio=" + FolioTemp);
+            DataTable Tabla = Consultar.RegistroConsultado("SELECT * FROM " + Session["Rfc"] + Session["Sucursal"] + NombreTabla + " WHERE Folio=" + FolioTemp);
             for (int i = 0; i < Tabla.Rows.Count; i++)
             {
                 CalculoTotal = Convert.ToDecimal(Tabla.Rows[i]["ValorUnitario"]) / (Convert.ToDecimal(Tabla.Rows[i]["Iva"]) / 100 + 1);

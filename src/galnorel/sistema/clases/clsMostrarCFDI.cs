@@ -31,10 +31,9 @@ namespace BririRen.galnorel.sistema.clases
         public DataSet Mostrar(out string Error,string IdDocumento,out Byte[] Reporte
             ,string Listado,string Formato,string Previa = "")
         {
-            DataSet ds = new DataSet();
             Reporte = null;
             
-            ds = this.CrearDataSet(out Error,IdDocumento,Listado,Formato,Previa);
+            DataSet ds = this.CrearDataSet(out Error,IdDocumento,Listado,Formato,Previa);
             if (Error != "") return ds;
 
             Reporte = this.CargarRDLC(ArchivoRDLC);
@@ -110,8 +109,8 @@ namespace BririRen.galnorel.sistema.clases
                 Total = String.Format("{0:0000000000.000000}", Convert.ToDouble(Total));
 
 
-                clsAccesoDatos objDatos9 = new clsAccesoDatos();
-                dtEmpresa = objDatos9.DatosEmpresa(Rfc);
+                clsAccesoDatos objDatosEmpresa = new clsAccesoDatos();
+                dtEmpresa = objDatosEmpresa.DatosEmpresa(Rfc);
 
                 if (ServicioContratado.Contains("CFDI"))
                 {
@@ -203,49 +202,49 @@ namespace BririRen.galnorel.sistema.clases
                 ds.Tables["Concepto"].Columns.Add("Iva", typeof(decimal));
                 ds.Tables["Concepto"].Columns.Add("PrecioPublico", typeof(decimal));
 
-                for (int Columna = 0; Columna < ds.Tables["Concepto"].Rows.Count; Columna++)
+                for (int Fila = 0; Fila < ds.Tables["Concepto"].Rows.Count; Fila++)
                 {
                     if 
                         (
                         objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=@Id" 
-                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != "Error"
+                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Fila]["Descripcion"].ToString())
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Fila]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != "Error"
 
                         && objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
-                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != ""
+                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Fila]["Descripcion"].ToString())
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Fila]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != ""
 
                         )
                     {
-                        ds.Tables["Concepto"].Rows[Columna]["Iva"] = Convert.ToDecimal(objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
-                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)));
+                        ds.Tables["Concepto"].Rows[Fila]["Iva"] = Convert.ToDecimal(objDatos.DatoTablas("SELECT Iva FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
+                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Fila]["Descripcion"].ToString())
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Fila]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)));
                     }
                     else
                     {
-                        ds.Tables["Concepto"].Rows[Columna]["Iva"] = "0.00";
+                        ds.Tables["Concepto"].Rows[Fila]["Iva"] = "0.00";
                     }
 
 
                     if
                         (
                         objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
-                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != "Error"
+                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Fila]["Descripcion"].ToString())
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Fila]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != "Error"
 
                         && objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
-                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != ""
+                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Fila]["Descripcion"].ToString())
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Fila]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)) != ""
 
                         )
                     {
-                        ds.Tables["Concepto"].Rows[Columna]["PrecioPublico"] = Convert.ToDecimal(objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
-                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Columna]["Descripcion"].ToString())
-                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Columna]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)));
+                        ds.Tables["Concepto"].Rows[Fila]["PrecioPublico"] = Convert.ToDecimal(objDatos.DatoTablas("SELECT PrecioPublico FROM [Tabla]desglosefactura WHERE IdDocumento=@Id"
+                        + " AND Descripcion ='" + TextoSql(ds.Tables["Concepto"].Rows[Fila]["Descripcion"].ToString())
+                        + "' AND Cantidad=" + ds.Tables["Concepto"].Rows[Fila]["Cantidad"].ToString(), new SqlParameter("@Id", IdDocumento)));
                     }
                     else
                     {
-                        ds.Tables["Concepto"].Rows[Columna]["PrecioPublico"] = "0.00";
+                        ds.Tables["Concepto"].Rows[Fila]["PrecioPublico"] = "0.00";
                     }
                 }
 
@@ -387,7 +386,6 @@ namespace BririRen.galnorel.sistema.clases
         private string AgregarAddenda(MemoryStream XmlTimbrado,out MemoryStream XmlAddenda, DataTable dtDatos, string Listado,string Previa="")
         {
             clsAccesoDatos objDatos = new clsAccesoDatos();
-            DataTable dtEmpresa = new DataTable();
 
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
@@ -401,7 +399,7 @@ namespace BririRen.galnorel.sistema.clases
             String prefixIdentificador = "cfdi";
 
             /////////////////////   Datos del Emisor  /////////////////////////////////////
-            dtEmpresa = objDatos.DatosEmpresa(dtDatos.Rows[0]["RfcEmisor"].ToString());
+            DataTable dtEmpresa = objDatos.DatosEmpresa(dtDatos.Rows[0]["RfcEmisor"].ToString());
             ////////////////////////////////////////////////////////////////////////////////
 
             XmlTimbrado.Position = 0;
@@ -456,9 +454,7 @@ namespace BririRen.galnorel.sistema.clases
                 AgregaAtributo("N", "C", ref doc, ref nDatosAddenda, "Previa", "Previa");
             }
 
-            clsAccesoDatos objDatos1 = objDatos;
-
-            DataTable dt = objDatos1.RegistroConsultado(
+            DataTable dt = objDatos.RegistroConsultado(
                 "SELECT 'Trasladado' AS TipoImpuesto,'IEPS' AS Impuesto,Ieps AS Tasa,SUM(Importe) AS Importe,SUM(IepsTotal) AS TotalImpuestos FROM " + Session["Rfc"] + Session["Sucursal"] + "desglose" + Listado 
                 +      " WHERE Ieps>0 AND IdDocumento=" + dtDatos.Rows[0]["Id"] + " GROUP BY Ieps" 
                 + " UNION " 
@@ -575,7 +571,7 @@ namespace BririRen.galnorel.sistema.clases
                 string NombreArchivoX = NombreXml;
                 string NombreArchivoP = NombrePdf;
 
-                string stpuser = "mail.correo-facturas.example";
+                string stpservidor = "mail.correo-facturas.example";
                 string stpmail = "cfdi@correo-facturas.example";
                 string stppswd = System.Configuration.ConfigurationManager.AppSettings["ContrasenaCorreo:" + stpmail];
 
@@ -641,7 +637,7 @@ namespace BririRen.galnorel.sistema.clases
                 Error = "Crear Credenciales";
                 smtpclient.Credentials = new System.Net.NetworkCredential(stpmail, stppswd);
                 smtpclient.Port = 587;
-                smtpclient.Host = stpuser;
+                smtpclient.Host = stpservidor;
                 smtpclient.EnableSsl = true;
 
                 Error = "Envio";
@@ -783,12 +779,12 @@ namespace BririRen.galnorel.sistema.clases
                         char LetraChar = Convert.ToChar(Letra);
                         switch ((int)LetraChar)
                         {
-                            case (int)127:
+                            case 127:
                                 Letra = "";
                                 break;
 
                             default:
-                                if ((int)LetraChar >= 0 && (int)LetraChar <= 31)
+                                if (LetraChar >= 0 && LetraChar <= 31)
                                 {
                                     Letra = "";
                                 }
@@ -816,9 +812,7 @@ namespace BririRen.galnorel.sistema.clases
 
         public DataSet Mostrarvistaprevia(out string Error, string IdDocumento, string Listado, string Formato, string Previa = "")
         {
-            DataSet ds = new DataSet();
-
-            ds = this.CrearDataSet(out Error, IdDocumento, Listado, Formato, Previa);
+            DataSet ds = this.CrearDataSet(out Error, IdDocumento, Listado, Formato, Previa);
 
             if (Error != "") return ds;
 
