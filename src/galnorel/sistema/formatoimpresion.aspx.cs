@@ -125,7 +125,7 @@ namespace BririRen.galnorel.sistema
                     FormatoTicket.Visible = true;
                     LlenarFiltros();
                     clsFormatoImpresion FormatoImpresion = new clsFormatoImpresion();
-                    Grilla.DataSource = (DataTable)(FormatoImpresion.ListarTicket(Condicion, 0));
+                    Grilla.DataSource = FormatoImpresion.ListarTicket(Condicion, 0);
                     Grilla.DataBind();
                 }
                 else
@@ -176,7 +176,7 @@ namespace BririRen.galnorel.sistema
                 }
                 else
                 {
-                    Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(Condicion, 0));
+                    Grilla.DataSource = ImprimirDocumentos.ListarTicket(Condicion, 0);
                     Grilla.DataBind();
                     TxtFormulario.Text = "";
                     TxtForma.Text = "";
@@ -263,8 +263,7 @@ namespace BririRen.galnorel.sistema
             {
                 //Muestra el listado seleccionado por ID en pantalla
                 clsFormatoImpresion ImprimirDocumentos = new clsFormatoImpresion();
-                DataTable Registro = new DataTable();
-                Registro = ImprimirDocumentos.SeleccionarTicket(VarId.Value);
+                DataTable Registro = ImprimirDocumentos.SeleccionarTicket(VarId.Value);
                 TxtFormulario.Text = Registro.Rows[0]["Formulario"].ToString();
                 TxtForma.Text = Registro.Rows[0]["Forma"].ToString();
                 TxtSector.Text = Registro.Rows[0]["Sector"].ToString();
@@ -312,7 +311,7 @@ namespace BririRen.galnorel.sistema
         protected void CrearLista(string Condiciones, string OrdenarPor)
         {
             clsFormatoImpresion ImprimirDocumentos = new clsFormatoImpresion();
-            Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(Condiciones, 0));
+            Grilla.DataSource = ImprimirDocumentos.ListarTicket(Condiciones, 0);
             Grilla.DataBind();
             if (Grilla.Rows.Count == 0) LblAlerta.Text = "No se encontraron resultados";
         }
@@ -322,7 +321,7 @@ namespace BririRen.galnorel.sistema
         {
             clsFormatoImpresion ImprimirDocumentos = new clsFormatoImpresion();
             ImprimirDocumentos.EliminarTicket(VarId.Value);
-            Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(Condicion, 0));
+            Grilla.DataSource = ImprimirDocumentos.ListarTicket(Condicion, 0);
             Grilla.DataBind();
         }
 
@@ -330,7 +329,7 @@ namespace BririRen.galnorel.sistema
         protected void LnkNuevo_Click(object sender, EventArgs e)
         {
             clsFormatoImpresion ImprimirDocumentos = new clsFormatoImpresion();
-            Grilla.DataSource = (DataTable)(ImprimirDocumentos.ListarTicket(Condicion, 0));
+            Grilla.DataSource = ImprimirDocumentos.ListarTicket(Condicion, 0);
             Grilla.DataBind();
             TxtFormulario.Text = Request.QueryString["Condicion"];
             TxtForma.Text = Request.QueryString["Formato"];
@@ -357,9 +356,9 @@ namespace BririRen.galnorel.sistema
         {
             clsExportarDatos ExportarDatos = new clsExportarDatos();
             string Error = "";
-            string Preguntar = Request.QueryString["Formato"];
+            string Forma = Request.QueryString["Formato"];
             string Formulario = Request.QueryString["Condicion"];
-            ExportarDatos.Exportar(out Error, "formatoticket", "", "Formulario='" + Escapar(Formulario) + "' AND Forma='" + Escapar(Preguntar) + "'");
+            ExportarDatos.Exportar(out Error, "formatoticket", "", "Formulario='" + Escapar(Formulario) + "' AND Forma='" + Escapar(Forma) + "'");
         }
     }
 }

@@ -61,7 +61,7 @@ namespace BririRen.galnorel.sistema
 
                     foreach (DataTable Registro in Registros.Tables)
                     {
-                        this.ReportViewer1.LocalReport.DataSources.Add(new Microsoft.Reporting.WebForms.ReportDataSource(Registro.TableName, (DataTable)Registro));
+                        this.ReportViewer1.LocalReport.DataSources.Add(new Microsoft.Reporting.WebForms.ReportDataSource(Registro.TableName, Registro));
                     }
                 }
                 else if (wReportes == "true")
@@ -89,7 +89,7 @@ namespace BririRen.galnorel.sistema
 
                     clsReportes nReportes = new clsReportes();
 
-                    String wError2 = "";
+                    String wSubReporte = "";
 
                     try
                     {
@@ -97,13 +97,13 @@ namespace BririRen.galnorel.sistema
                         this.ReportViewer1.LocalReport.ReportPath = wRReporte;
                         TablasReporte = nReportes.ReporteResultante(wRId, wCFecha,
                             wFechaI, wFechaF, wCampo1, wCriterio1, wValor1a, wValor1b, wTCampo1,
-                            wCampo2, wCriterio2, wValor2a, wValor2b, wTCampo2, wCampoO, wFormaO, Lista, out wError2);
-                        if (wError2 != "")
+                            wCampo2, wCriterio2, wValor2a, wValor2b, wTCampo2, wCampoO, wFormaO, Lista, out wSubReporte);
+                        if (wSubReporte != "")
                             this.ReportViewer1.LocalReport.SubreportProcessing += LlenarSubreportProcessingEventHandler;
 
                         foreach (DataTable Registro in TablasReporte.Tables)
                         {
-                            this.ReportViewer1.LocalReport.DataSources.Add(new Microsoft.Reporting.WebForms.ReportDataSource(Registro.TableName, (DataTable)Registro));
+                            this.ReportViewer1.LocalReport.DataSources.Add(new Microsoft.Reporting.WebForms.ReportDataSource(Registro.TableName, Registro));
                         }
                     }
                     catch (Exception ex)
@@ -120,8 +120,7 @@ namespace BririRen.galnorel.sistema
                 }
                 if (wMostrar == "ZIP")
                 {
-                    DataTable TablaArchivos = new DataTable();
-                    TablaArchivos = nImprimirReporte.DeserializarTablaArchivos(out wError, Session["TablaZIP"].ToString());
+                    DataTable TablaArchivos = nImprimirReporte.DeserializarTablaArchivos(out wError, Session["TablaZIP"].ToString());
                     Session["TablaZIP"] = null;
                     nImprimirReporte.DescargaArchivo(out wError, TablaArchivos);
                 }
@@ -134,9 +133,8 @@ namespace BririRen.galnorel.sistema
 
         private void LlenarSubreportProcessingEventHandler(object sender, SubreportProcessingEventArgs e)
         {
-            DataTable TablaReportePrincipal = new DataTable();
-            TablaReportePrincipal = (DataTable)TablasReporte.Tables["SubReporte"];
-            e.DataSources.Add(new ReportDataSource("ReportePrincipal", (DataTable)TablaReportePrincipal));
+            DataTable TablaReportePrincipal = TablasReporte.Tables["SubReporte"];
+            e.DataSources.Add(new ReportDataSource("ReportePrincipal", TablaReportePrincipal));
         }
     }
 }

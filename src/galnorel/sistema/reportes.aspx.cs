@@ -32,8 +32,7 @@ namespace BririRen.galnorel.sistema
             if (Request.QueryString.Get("registro") != "IdNuevo")
             {
                 clases.clsReportes Datos = new clases.clsReportes();
-                DataTable Reporte = new DataTable();
-                Reporte = Datos.Seleccionar(Request.QueryString.Get("Id"));
+                DataTable Reporte = Datos.Seleccionar(Request.QueryString.Get("Id"));
                 TxtCategoria.Text = Reporte.Rows[0]["Categoria"].ToString();
                 TxtNombre.Text = Reporte.Rows[0]["Nombre"].ToString();
                 TxtArchivo.Text = Reporte.Rows[0]["Archivo"].ToString();
@@ -149,10 +148,10 @@ namespace BririRen.galnorel.sistema
         protected void LnkExportar_Click(object sender, EventArgs e)
         {
             if (!RegistroValidar()) return;
-            string path = "";
+            string Error = "";
             clases.clsExportarDatos Exportar = new clases.clsExportarDatos();
-            Exportar.Exportar(out path, "reportes", Request.QueryString.Get("Id"), "");
-            LblError.Text = path;
+            Exportar.Exportar(out Error, "reportes", Request.QueryString.Get("Id"), "");
+            LblError.Text = Error;
 
         }
     }

@@ -61,8 +61,7 @@ namespace BririRen.galnorel.sistema
             if (Request.QueryString.Get("registro") != "IdNuevo")
             {
                 clsReportes ObjReportes = new clsReportes();
-                DataTable TablaRegistro = new DataTable();
-                TablaRegistro = ObjReportes.SeleccionarCampos(Request.QueryString.Get("Id"));
+                DataTable TablaRegistro = ObjReportes.SeleccionarCampos(Request.QueryString.Get("Id"));
                 TxtIdReporte.Text = TablaRegistro.Rows[0]["IdReporte"].ToString();
                 TxtCampo.Text = TablaRegistro.Rows[0]["Campo"].ToString();
                 TxtAlias.Text = TablaRegistro.Rows[0]["Alias"].ToString();

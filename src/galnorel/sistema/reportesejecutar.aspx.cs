@@ -40,7 +40,7 @@ namespace BririRen.galnorel.sistema
 
         protected void ReporteEjecutar()
         {
-            string InstruccionSQL = "";
+            string SubReporte = "";
             string FechaInicio="";
             string FechaFin = "";
             string Campo1="";
@@ -101,9 +101,9 @@ namespace BririRen.galnorel.sistema
 
                     TablasReporte = Reportes.ReporteResultante(IdReporte, CampoFecha, FechaInicio, FechaFin, 
                         Campo1, Criterio1, Valor1a, Valor1b, TipoCampo1, Campo2, Criterio2, Valor2a, Valor2b, TipoCampo2,
-                        CampoOrdenamiento, FormaOrdenamiento, NombreReporte, out InstruccionSQL);
+                        CampoOrdenamiento, FormaOrdenamiento, NombreReporte, out SubReporte);
 
-                    if (InstruccionSQL != "")
+                    if (SubReporte != "")
                         ReportViewer1.LocalReport.SubreportProcessing += new SubreportProcessingEventHandler(LlenarSubreportProcessingEventHandler);
 
                     foreach( DataTable MiTabla in TablasReporte.Tables)
@@ -129,8 +129,7 @@ namespace BririRen.galnorel.sistema
 
         private void LlenarSubreportProcessingEventHandler(object sender, SubreportProcessingEventArgs e)
         {            
-            DataTable TablaSubReporte = new DataTable();
-            TablaSubReporte = TablasReporte.Tables["SubReporte"];
+            DataTable TablaSubReporte = TablasReporte.Tables["SubReporte"];
             e.DataSources.Add(new ReportDataSource("ReportePrincipal", TablaSubReporte));
         }
 

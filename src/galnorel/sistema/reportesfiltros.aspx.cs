@@ -37,8 +37,7 @@ namespace BririRen.galnorel.sistema
             if (Request.QueryString.Get("registro") != "IdNuevo")
             {
                 sistema.clases.clsReportes Reportes = new sistema.clases.clsReportes();
-                DataTable Filtros = new DataTable();
-                Filtros = Reportes.SeleccionarFiltros(Request.QueryString.Get("Id"));
+                DataTable Filtros = Reportes.SeleccionarFiltros(Request.QueryString.Get("Id"));
                 TxtIdReporte.Text = Filtros.Rows[0]["IdReporte"].ToString();
                 TxtCampo.Text = Filtros.Rows[0]["Campo"].ToString();
                 TxtAlias.Text = Filtros.Rows[0]["Alias"].ToString();

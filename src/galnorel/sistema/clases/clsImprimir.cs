@@ -18,8 +18,7 @@ namespace BririRen.galnorel.sistema.clases
         public void DescargarPDF(out string Error, LocalReport rptDocumento, string NombreDocumento = "")
         {
             Error = "";
-            MemoryStream Archivo = new MemoryStream();
-            Archivo = CrearPDF(out Error, rptDocumento);
+            MemoryStream Archivo = CrearPDF(out Error, rptDocumento);
 
             if (Error != "")
                 return;
@@ -48,8 +47,7 @@ namespace BririRen.galnorel.sistema.clases
         public void DescargarXLS(out string Error, LocalReport rptDocumento, string NombreDocumento = "")
         {
             Error = "";
-            MemoryStream Archivo = new MemoryStream();
-            Archivo = CrearXLS(out Error, rptDocumento);
+            MemoryStream Archivo = CrearXLS(out Error, rptDocumento);
 
             if (Error != "")
                 return;
@@ -88,9 +86,8 @@ namespace BririRen.galnorel.sistema.clases
             Error = "";
             try
             {
-                MemoryStream Archivo = new MemoryStream();
                 Byte[] mybytes = rptDocumento.Render(tipodearchivo, null, out mimeType, out encoding, out filenameExtension, out streams, out  warnings);
-                Archivo = new MemoryStream(mybytes);
+                MemoryStream Archivo = new MemoryStream(mybytes);
                 return Archivo;
             }
             catch (Exception ex)
@@ -112,9 +109,8 @@ namespace BririRen.galnorel.sistema.clases
             Error = "";
             try
             {
-                MemoryStream Archivo = new MemoryStream();
                 Byte[] mybytes = rptDocumento.Render(tipodearchivo, null, out mimeType, out encoding, out filenameExtension, out streams, out  warnings);
-                Archivo = new MemoryStream(mybytes);
+                MemoryStream Archivo = new MemoryStream(mybytes);
                 return Archivo;
             }
             catch (Exception ex)
@@ -131,8 +127,7 @@ namespace BririRen.galnorel.sistema.clases
             string NombreArchivo = "Corte.pdf";
             string Servicio = Session["ServicioContratado"].ToString();
 
-            LocalReport rptDocumento = new LocalReport();
-            rptDocumento = CrearLocalReport(out Error, Registro, Documento, TipoImpresion, Previa);
+            LocalReport rptDocumento = CrearLocalReport(out Error, Registro, Documento, TipoImpresion, Previa);
 
             if (Error != "")
                 return;
@@ -140,10 +135,9 @@ namespace BririRen.galnorel.sistema.clases
             DataTable Datos = new DataTable();
             MailMessage Mail = new MailMessage();
             SmtpClient ConexionMail = new SmtpClient();
-            MemoryStream ArchivoPDF = new MemoryStream();
             MemoryStream ArchivoXML = new MemoryStream();
 
-            ArchivoPDF = CrearPDF(out Error, rptDocumento);
+            MemoryStream ArchivoPDF = CrearPDF(out Error, rptDocumento);
             if (Error != "")
             {
                 return;
@@ -162,7 +156,7 @@ namespace BririRen.galnorel.sistema.clases
                     Mensaje = Mensaje + "Cualquier aclaración o comentario, a la direccion de correo: " + RegistroContacto + "\r\n\r\n Se anexan los archivos XML y PDF de su Factura Electrónica (CFDI)\r\n\r\n";
 
 
-                    string EmailReceptor = "mail.kelp.arvixe.com";
+                    string Servidor = "mail.kelp.arvixe.com";
                     string EmailEmisor = "cfdi001@empresa.example";
                     string EmailPassword = System.Configuration.ConfigurationManager.AppSettings["ContrasenaCorreo:" + EmailEmisor];
                     Error = "Una direccion de correo electronico esta mal escrita, verifiquela.";
@@ -199,7 +193,7 @@ namespace BririRen.galnorel.sistema.clases
                     Error = "Error en las propiedades de conexion. El correo NO fue enviado.";
                     ConexionMail.Credentials = new System.Net.NetworkCredential(EmailEmisor, EmailPassword);
                     ConexionMail.Port = 587;
-                    ConexionMail.Host = EmailReceptor;
+                    ConexionMail.Host = Servidor;
                     ConexionMail.EnableSsl = true;
                     //Enviar email
                     Error = "Error al enviar el correo. El correo NO fue enviado.";

@@ -23,10 +23,9 @@ namespace BririRen.galnorel.sistema.clases
         public DataSet Mostrar(out string Error, string Id, out byte[] Reporte, string Documento, string TipoDts, string IdCuenta, string Formato)
         {
             clsAccesoDatos Acceso = new clsAccesoDatos();
-            DataSet Datos = new DataSet();
             Reporte = null;
 
-            Datos = Mostrarvistaprevia(out Error, Id, Documento, TipoDts, IdCuenta, Formato);
+            DataSet Datos = Mostrarvistaprevia(out Error, Id, Documento, TipoDts, IdCuenta, Formato);
             if (Error != "")
                 return Datos;
 
