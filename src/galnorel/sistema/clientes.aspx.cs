@@ -59,10 +59,9 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
                 //Declara Variables
                 clsClientes ObjClientes = new clsClientes();
-                DataTable tablaRegistro = new DataTable();
 
                 //Consulta registro
-                tablaRegistro = ObjClientes.Seleccionar(IdRecibe);
+                DataTable tablaRegistro = ObjClientes.Seleccionar(IdRecibe);
 
                 //Llena variables
                 VarId.Value = tablaRegistro.Rows[0]["Id"].ToString();

@@ -39,8 +39,7 @@ namespace BririRen.galnorel.sistema
             }
             else if (Registro == "IdModificar")
             {
-                DataTable TablaRegistro = new DataTable();
-                TablaRegistro = ObjDescuentos.Seleccionar(Id, "");
+                DataTable TablaRegistro = ObjDescuentos.Seleccionar(Id, "");
                 TxtDescripcion.Text = TablaRegistro.Rows[0]["Descripcion"].ToString();
                 TxtDescuento.Text = TablaRegistro.Rows[0]["Descuento"].ToString();
                 TxtFechaAplica.Text = TablaRegistro.Rows[0]["AplicaDesde"].ToString();

@@ -281,20 +281,20 @@ namespace BririRen.galnorel.sistema
                     Grilla.Columns.Add(DataBoundField1);
                 }
                 
-                TemplateField temp = new TemplateField();
-                temp.ItemTemplate = new GridViewItemTemplate(GrillaCampos.Rows[GrillaCampos.Rows.Count-1].Cells[1].Text);
-                temp.HeaderText = GrillaCampos.Rows[GrillaCampos.Rows.Count - 1].Cells[1].Text;
-                temp.HeaderStyle.Width = 120;
-                temp.HeaderStyle.HorizontalAlign = HorizontalAlign.Center;
-                temp.ItemStyle.HorizontalAlign = HorizontalAlign.Center;
-                Grilla.Columns.Add(temp);
-                TemplateField temp1 = new TemplateField();
-                temp1.ItemTemplate = new GridViewItemTemplate("Guardar");
-                temp1.HeaderText = "Guardar";
-                temp1.HeaderStyle.Width = 60;
-                temp1.HeaderStyle.HorizontalAlign = HorizontalAlign.Center;
-                temp1.ItemStyle.HorizontalAlign = HorizontalAlign.Center;
-                Grilla.Columns.Add(temp1);
+                TemplateField ColumnaModificar = new TemplateField();
+                ColumnaModificar.ItemTemplate = new GridViewItemTemplate(GrillaCampos.Rows[GrillaCampos.Rows.Count-1].Cells[1].Text);
+                ColumnaModificar.HeaderText = GrillaCampos.Rows[GrillaCampos.Rows.Count - 1].Cells[1].Text;
+                ColumnaModificar.HeaderStyle.Width = 120;
+                ColumnaModificar.HeaderStyle.HorizontalAlign = HorizontalAlign.Center;
+                ColumnaModificar.ItemStyle.HorizontalAlign = HorizontalAlign.Center;
+                Grilla.Columns.Add(ColumnaModificar);
+                TemplateField ColumnaGuardar = new TemplateField();
+                ColumnaGuardar.ItemTemplate = new GridViewItemTemplate("Guardar");
+                ColumnaGuardar.HeaderText = "Guardar";
+                ColumnaGuardar.HeaderStyle.Width = 60;
+                ColumnaGuardar.HeaderStyle.HorizontalAlign = HorizontalAlign.Center;
+                ColumnaGuardar.ItemStyle.HorizontalAlign = HorizontalAlign.Center;
+                Grilla.Columns.Add(ColumnaGuardar);
 
                 Grilla.DataBind();
             }

@@ -38,8 +38,7 @@ namespace BririRen.galnorel.sistema
                 clsAccesoDatos AccesoDatos = new clsAccesoDatos();
                 clsGrupos Grupos = new clsGrupos();
 
-                DataTable tabla = new DataTable();
-                tabla = Grupos.Seleccionar(out Error, IdRecibe);
+                DataTable tabla = Grupos.Seleccionar(out Error, IdRecibe);
                 if (Error == "")
                 {
                     TxtDescripcion.Text = tabla.Rows[0]["Descripcion"].ToString();
@@ -56,8 +55,7 @@ namespace BririRen.galnorel.sistema
         public void LlenarGrilla()
         {
             clsGrupos Grupos = new clsGrupos();
-            DataTable tabla = new DataTable();
-            tabla = Grupos.Listar("", 0);
+            DataTable tabla = Grupos.Listar("", 0);
 
             Grilla.DataSource = tabla;
             Grilla.DataBind();

@@ -46,8 +46,7 @@ namespace BririRen.galnorel.sistema
                     VarPermisosModalPopupExtender.Show();
 
                 clsProveedores Proveedores = new clsProveedores();
-                DataTable DatosProveedores = new DataTable();
-                DatosProveedores = Proveedores.Seleccionar(IdRecibe);
+                DataTable DatosProveedores = Proveedores.Seleccionar(IdRecibe);
 
                 VarId.Value = DatosProveedores.Rows[0]["Id"].ToString();
                 TxtCodigo.Text = DatosProveedores.Rows[0]["Codigo"].ToString();

@@ -247,8 +247,7 @@ namespace BririRen.galnorel.sistema.clases
         public string ListaId(string Condicion)
         {
             string Lista = "";
-            DataTable Tabla = new DataTable();
-            Tabla = ListarId(Condicion, 0);
+            DataTable Tabla = ListarId(Condicion, 0);
 
             for (int i = 0; i < Tabla.Rows.Count; i++)
             {
@@ -408,10 +407,9 @@ namespace BririRen.galnorel.sistema.clases
             {
                 String[] Tex;
 
-                String Descripcion = CadenaTexto;
                 Char Delimitador = '.';
 
-                Tex = Descripcion.Split(Delimitador);
+                Tex = CadenaTexto.Split(Delimitador);
 
                 IdArticulo = Tex[0];
             }

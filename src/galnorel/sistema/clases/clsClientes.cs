@@ -217,11 +217,10 @@ namespace BririRen.galnorel.sistema.clases
         public string ListaId(string Condicion)
         {
             string lista = "";
-            DataTable table = new DataTable();
-            table = this.ListarId(Condicion, 0);
-            for (int i = 0; (i < table.Rows.Count); i++)
+            DataTable clientes = this.ListarId(Condicion, 0);
+            for (int i = 0; (i < clientes.Rows.Count); i++)
             {
-                lista = lista + "," + table.Rows[i]["Id"].ToString() + ",";
+                lista = lista + "," + clientes.Rows[i]["Id"].ToString() + ",";
             }
             return lista;
         }
@@ -230,7 +229,7 @@ namespace BririRen.galnorel.sistema.clases
         {
             string error;
             clsAccesoDatos datos = new clsAccesoDatos();
-            DataTable table = new DataTable();
+            DataTable table;
             this.ObtenerId(out error, out IdCliente, Buscar);
             this.Instruccion = "SELECT * FROM [Tabla]clientes WHERE Id=@IdCliente OR NombreEmpresa=@Buscar OR RazonSocial=@Buscar";
             if ((table = datos.RegistroConsultado(this.Instruccion, new SqlParameter("@IdCliente", IdCliente), new SqlParameter("@Buscar", Buscar))).Rows.Count > 0)

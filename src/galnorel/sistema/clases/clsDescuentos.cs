@@ -76,12 +76,12 @@ namespace BririRen.galnorel.sistema.clases
             string AplicaDesde, string TipoAplica)
         {
             Error = "";
-            string IdDocumento = "";
+            string IdDescuento = "";
             try
             {
                 Instruccion = "INSERT INTO [Tabla]Descuentos (Descripcion,Descuento,TipoDescuento,AplicaDesde,TipoAplica) VALUES ('" + (Descripcion ?? "").Replace("'", "''") + "',@Descuento,@TipoDescuento,@AplicaDesde,@TipoAplica)";
-                IdDocumento = Acceso.RegistroModificado(Instruccion, "descuentos", new SqlParameter("@Descuento", Descuento), new SqlParameter("@TipoDescuento", TipoDescuento), new SqlParameter("@AplicaDesde", AplicaDesde), new SqlParameter("@TipoAplica", TipoAplica));
-                RActividades.Agregar(IdDocumento, "Descuento", "Agregar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
+                IdDescuento = Acceso.RegistroModificado(Instruccion, "descuentos", new SqlParameter("@Descuento", Descuento), new SqlParameter("@TipoDescuento", TipoDescuento), new SqlParameter("@AplicaDesde", AplicaDesde), new SqlParameter("@TipoAplica", TipoAplica));
+                RActividades.Agregar(IdDescuento, "Descuento", "Agregar", Session["Usuario"].ToString(), Instruccion.Replace("'", ""));
             }
             catch (Exception ex)
             {

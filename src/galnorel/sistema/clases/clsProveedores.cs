@@ -276,7 +276,7 @@ namespace BririRen.galnorel.sistema.clases
         /// <summary>
         /// Método para mostrar listado de Proveedores
         /// </summary>
-        public DataTable ListadoAutocompletar(string Campos, string Condition, int Limite)
+        public DataTable ListadoAutocompletar(string Campos, string Condicion, int Limite)
         {
 
             clsAccesoDatos con = new clsAccesoDatos();
@@ -292,8 +292,8 @@ namespace BririRen.galnorel.sistema.clases
                 Instruccion = "SELECT " + Campos + " FROM " + Session["Rfc"] + Session["Sucursal"] + "Proveedores";
             }
 
-            if (Condition != "") //Para el autoCompletar de seleccionar proveedor
-                Instruccion = Instruccion + " WHERE " + Condition;
+            if (Condicion != "") //Para el autoCompletar de seleccionar proveedor
+                Instruccion = Instruccion + " WHERE " + Condicion;
 
             try
             {
@@ -317,12 +317,11 @@ namespace BririRen.galnorel.sistema.clases
         public void SeleccionarProveedor(string Buscar, out DataRow Datos)
         {
             clsAccesoDatos con = new clsAccesoDatos();
-            DataTable dtTabla = new DataTable();
 
             string Error, IdProveedor;
             ObtenerId(out Error, out IdProveedor, Buscar);
             Instruccion = "SELECT * FROM [Tabla]proveedores WHERE Id=@IdProveedor";
-            dtTabla = con.RegistroConsultado(Instruccion, new SqlParameter("@IdProveedor", IdProveedor));
+            DataTable dtTabla = con.RegistroConsultado(Instruccion, new SqlParameter("@IdProveedor", IdProveedor));
             Datos = dtTabla.Rows[0];
 
         }//SeleccionarProveedor
