@@ -76,7 +76,7 @@ namespace BririRen.galnorel.sistema
                         CellTxtId.Visible = true;
                         BtnImportarDatos.Text = "Exportar";
                     }
-                    CmbListaTablas.DataSource = (DataTable)(Acceso.RegistroConsultado(Consulta));
+                    CmbListaTablas.DataSource = Acceso.RegistroConsultado(Consulta);
                     CmbListaTablas.DataTextField = "NombreTabla";
                     CmbListaTablas.DataValueField = "NombreTabla";
                     CmbListaTablas.DataBind();
@@ -104,7 +104,7 @@ namespace BririRen.galnorel.sistema
         {
             string Error = "";
             string Exito = "";
-            clsImportarExcel Exportar = new clsImportarExcel();
+            clsImportarExcel Importador = new clsImportarExcel();
             clsAccesoDatos AccDatos = new clsAccesoDatos();
             string TablaImportar = Request.QueryString["tabla"];
             if (TablaImportar == "importartodo")
@@ -114,7 +114,7 @@ namespace BririRen.galnorel.sistema
                 if (ValidaPermiso == "1" || ValidaPermiso == "2")
                 {
                     if (VarExtension.Value == ".zip" || VarExtension.Value == ".ZIP")
-                        Error = Exportar.ImportarTodo(System.IO.Path.GetFileName(TxtNombreArchivo.Text.Replace('\\', '/')));
+                        Error = Importador.ImportarTodo(System.IO.Path.GetFileName(TxtNombreArchivo.Text.Replace('\\', '/')));
                     else
                         Error = "El archivo no contiene la extencion zip";
                     if (Error == "") Exito = "Proceso de recuperación exitoso.";
@@ -133,7 +133,7 @@ namespace BririRen.galnorel.sistema
                 if (ValidaPermiso == "1" || ValidaPermiso == "2")
                 {
                     if (VarExtension.Value == ".zip" || VarExtension.Value == ".ZIP")
-                        Error = Exportar.ImportarTablas(System.IO.Path.GetFileName(TxtNombreArchivo.Text.Replace('\\', '/')), CmbListaTablas.SelectedValue);
+                        Error = Importador.ImportarTablas(System.IO.Path.GetFileName(TxtNombreArchivo.Text.Replace('\\', '/')), CmbListaTablas.SelectedValue);
                     else
                         Error = "El archivo no contiene la extencion zip";
                     if (Error == "") Exito = "Proceso de recuperación exitoso.";
@@ -143,17 +143,17 @@ namespace BririRen.galnorel.sistema
             else
             {
                 if (TxtNombreArchivo.Text == "") Error = "No indicaste un archivo para importar los datos";
-                    else Error = Exportar.Importar(System.IO.Path.GetFileName(TxtNombreArchivo.Text.Replace('\\', '/')), VarExtension.Value, TxtNombreHoja.Text, TxtNombreTabla.Text, ChkEliminarAnteriores.Checked, VarIdAgregado.Value, "");
+                    else Error = Importador.Importar(System.IO.Path.GetFileName(TxtNombreArchivo.Text.Replace('\\', '/')), VarExtension.Value, TxtNombreHoja.Text, TxtNombreTabla.Text, ChkEliminarAnteriores.Checked, VarIdAgregado.Value, "");
                 TxtNombreArchivo.Text = "";
                 if (Error != "")
                 {
-                    Grilla.DataSource = (DataTable)(Exportar.ListarCampos(out Error, TxtNombreTabla.Text));
+                    Grilla.DataSource = Importador.ListarCampos(out Error, TxtNombreTabla.Text);
                     Grilla.DataBind();
                     Error = Error + " Compruebe que el formato del archivo sea (.xls)";
                 }
                 else
                 {
-                    Grilla.DataSource = (DataTable)(Exportar.ListarDatos(out Error, TxtNombreTabla.Text));
+                    Grilla.DataSource = Importador.ListarDatos(out Error, TxtNombreTabla.Text);
                     Grilla.DataBind();                    
                     Exito = "Proceso exitoso, se muestran los ultimos 100 registros ingresados" + "<br>" + "Ha finalizado el proceso de importacion.";
                 }
@@ -187,9 +187,9 @@ namespace BririRen.galnorel.sistema
                 if (Mostrar != "")
                 {
                     if (TipoBase == "general")
-                        Grilla.DataSource = (DataTable)(AccDatos.RegistroConsultado2(Mostrar));
+                        Grilla.DataSource = AccDatos.RegistroConsultado2(Mostrar);
                     else
-                        Grilla.DataSource = (DataTable)(AccDatos.RegistroConsultado(Mostrar));
+                        Grilla.DataSource = AccDatos.RegistroConsultado(Mostrar);
                     Grilla.DataBind();
                 }
             }

@@ -41,7 +41,7 @@ namespace BririRen.galnorel.sistema
             }
             else
             {
-                clsExportarDatos ObjImportarDatos = new clsExportarDatos();
+                clsExportarDatos ObjExportarDatos = new clsExportarDatos();
                 clsAutorizacion ObjAutorizar = new clsAutorizacion();
 
                 string Resultado = "";
@@ -49,7 +49,7 @@ namespace BririRen.galnorel.sistema
                 Permiso = ObjAutorizar.ValidaPermiso(Session["Usuario"].ToString(), Session["IdEmpresa"].ToString(), "EmpresasModificar");
                 if (Permiso == "1" || Permiso == "2")
                 {
-                    ObjImportarDatos.ExportarTodo(out Resultado);
+                    ObjExportarDatos.ExportarTodo(out Resultado);
                     LblError.Text = Resultado;
                 }
             }

@@ -87,11 +87,10 @@ namespace BririRen.galnorel.sistema.clases
             
             DataSet DatoSet = new DataSet();
             DataTable DatoTabla = new DataTable();
-            DataTable DatoTablaNombre = new DataTable();
             HttpContext context = HttpContext.Current;
             byte[] bytes = null;
             SQL = "SELECT CAST(table_name AS VARCHAR(50)) AS NombreTabla FROM INFORMATION_SCHEMA.TABLES WHERE table_name LIKE '%" + Session["Rfc"] + Session["sucursal"] + "%'";
-            DatoTablaNombre = ObjAcceso.RegistroConsultado(SQL);
+            DataTable DatoTablaNombre = ObjAcceso.RegistroConsultado(SQL);
 
             for (int i = 0; i < DatoTablaNombre.Rows.Count; i++)
             {

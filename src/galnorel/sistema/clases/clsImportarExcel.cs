@@ -18,9 +18,9 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos cnn = new clsAccesoDatos();
             string HojaLibro = Hoja + "$";
             string PathConexion = HttpContext.Current.Server.MapPath("arc\\" + RutaCompleta);
-            string Archivo = cnn.ConexionBD(); //Cadena de conexion
+            string CadenaConexion = cnn.ConexionBD(); //Cadena de conexion
             string StringConexion = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + PathConexion + NombreArchivo + ";Extended Properties=" + '"' + "Excel 8.0;HDR=YES" + '"';
-            string medicion = "";
+            string IdEntrada = "";
             string TipoDescuento = "";
             if (Extension == ".xlsx")
                 StringConexion = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=[" + PathConexion + NombreArchivo + "];Extended Properties=\"Excel 12.0 Xml;HDR=YES;IMEX=1\"";
@@ -30,7 +30,7 @@ namespace BririRen.galnorel.sistema.clases
                 try
                 {
                     datos.ReadXml(PathConexion + NombreArchivo);
-                    SqlBulkCopy InsercionMasiva = new SqlBulkCopy(Archivo);
+                    SqlBulkCopy InsercionMasiva = new SqlBulkCopy(CadenaConexion);
                     InsercionMasiva.DestinationTableName = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla;
 
                     if (EliminarAnteriores)
@@ -43,7 +43,7 @@ namespace BririRen.galnorel.sistema.clases
 
                         TipoDescuento = datos.Tables["documentopedido"].Rows[0]["TipoDescuento"].ToString();
                         string FolioDocumento = Folios.FolioDocumento("documentoentrada", "");
-                        Documento.Agregar(out medicion, FolioDocumento, "Entrada", datos.Tables["documentopedido"].Rows[0]["CondicionPago"].ToString(), datos.Tables["documentopedido"].Rows[0]["PorcentajeIntereses"].ToString(), Convert.ToInt32(datos.Tables["documentopedido"].Rows[0]["DiasCredito"].ToString()), datos.Tables["documentopedido"].Rows[0]["TipoDescuento"].ToString(), datos.Tables["documentopedido"].Rows[0]["PrecioPreferente"].ToString(), "", datos.Tables["documentopedido"].Rows[0]["DesglosarPrecio"].ToString(), datos.Tables["documentopedido"].Rows[0]["Vendedor"].ToString(), datos.Tables["documentopedido"].Rows[0]["Ruta"].ToString(), Session["Usuario"].ToString(), datos.Tables["documentopedido"].Rows[0]["Observaciones"].ToString(), datos.Tables["documentopedido"].Rows[0]["IdReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["CodigoReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["RfcReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["RazonSocialReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["NombreEmpresaReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["CalleReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["NoExteriorReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["NoInteriorReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["ColoniaReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["LocalidadReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["ReferenciaReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["MunicipioReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["EstadoReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["PaisReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["CodigoPostalReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["TelefonoReceptor"].ToString(), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["SubImporte"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Descuentos"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Importe"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["IepsTotal"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["IvaTotal"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["RetencionTotal"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["IsrTotal"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Total"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Abonos"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Devoluciones"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Intereses"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Saldo"].ToString()), datos.Tables["documentopedido"].Rows[0]["Adicional1"].ToString(), datos.Tables["documentopedido"].Rows[0]["Adicional2"].ToString(), datos.Tables["documentopedido"].Rows[0]["Adicional3"].ToString(), datos.Tables["documentopedido"].Rows[0]["adicional4"].ToString(), datos.Tables["documentopedido"].Rows[0]["Adicional5"].ToString(), cnn.FechaActual(), "DocumentoEntrada", "", "0");
+                        Documento.Agregar(out IdEntrada, FolioDocumento, "Entrada", datos.Tables["documentopedido"].Rows[0]["CondicionPago"].ToString(), datos.Tables["documentopedido"].Rows[0]["PorcentajeIntereses"].ToString(), Convert.ToInt32(datos.Tables["documentopedido"].Rows[0]["DiasCredito"].ToString()), datos.Tables["documentopedido"].Rows[0]["TipoDescuento"].ToString(), datos.Tables["documentopedido"].Rows[0]["PrecioPreferente"].ToString(), "", datos.Tables["documentopedido"].Rows[0]["DesglosarPrecio"].ToString(), datos.Tables["documentopedido"].Rows[0]["Vendedor"].ToString(), datos.Tables["documentopedido"].Rows[0]["Ruta"].ToString(), Session["Usuario"].ToString(), datos.Tables["documentopedido"].Rows[0]["Observaciones"].ToString(), datos.Tables["documentopedido"].Rows[0]["IdReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["CodigoReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["RfcReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["RazonSocialReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["NombreEmpresaReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["CalleReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["NoExteriorReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["NoInteriorReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["ColoniaReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["LocalidadReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["ReferenciaReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["MunicipioReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["EstadoReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["PaisReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["CodigoPostalReceptor"].ToString(), datos.Tables["documentopedido"].Rows[0]["TelefonoReceptor"].ToString(), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["SubImporte"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Descuentos"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Importe"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["IepsTotal"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["IvaTotal"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["RetencionTotal"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["IsrTotal"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Total"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Abonos"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Devoluciones"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Intereses"].ToString()), Convert.ToDouble(datos.Tables["documentopedido"].Rows[0]["Saldo"].ToString()), datos.Tables["documentopedido"].Rows[0]["Adicional1"].ToString(), datos.Tables["documentopedido"].Rows[0]["Adicional2"].ToString(), datos.Tables["documentopedido"].Rows[0]["Adicional3"].ToString(), datos.Tables["documentopedido"].Rows[0]["adicional4"].ToString(), datos.Tables["documentopedido"].Rows[0]["Adicional5"].ToString(), cnn.FechaActual(), "DocumentoEntrada", "", "0");
                     }
                     else if (Tabla == "formatoticket")
                     {
@@ -83,16 +83,15 @@ namespace BririRen.galnorel.sistema.clases
                         {
                             clsDesgloseDocumentos DesgloseDocumento = new clsDesgloseDocumentos();
                             foreach (DataRow fil in datos.Tables["desglosepedido"].Rows)
-                                DesgloseDocumento.Agregar(medicion, fil["IdArticulo"].ToString(), Convert.ToDouble(fil["Cantidad"]), fil["UnidadMedida"].ToString(), fil["NoIdentificacion"].ToString(), fil["Descripcion"].ToString(), Convert.ToDouble(fil["ValorUnitario"]), Convert.ToDouble(fil["Descuento"]), Convert.ToDouble(fil["Ieps"]), Convert.ToDouble(fil["Iva"]), Convert.ToDouble(fil["Retencion"]), Convert.ToDouble(fil["Isr"]), Convert.ToDouble(fil["SubImporte"]), Convert.ToDouble(fil["Descuentos"]), Convert.ToDouble(fil["Importe"]), Convert.ToDouble(fil["IepsTotal"]), Convert.ToDouble(fil["IvaTotal"]), Convert.ToDouble(fil["RetencionTotal"]), Convert.ToDouble(fil["IsrTotal"]), Convert.ToDouble(fil["Cantidad"]), TipoDescuento, Convert.ToDouble(fil["Costo"]), "desgloseentrada", "", "");
+                                DesgloseDocumento.Agregar(IdEntrada, fil["IdArticulo"].ToString(), Convert.ToDouble(fil["Cantidad"]), fil["UnidadMedida"].ToString(), fil["NoIdentificacion"].ToString(), fil["Descripcion"].ToString(), Convert.ToDouble(fil["ValorUnitario"]), Convert.ToDouble(fil["Descuento"]), Convert.ToDouble(fil["Ieps"]), Convert.ToDouble(fil["Iva"]), Convert.ToDouble(fil["Retencion"]), Convert.ToDouble(fil["Isr"]), Convert.ToDouble(fil["SubImporte"]), Convert.ToDouble(fil["Descuentos"]), Convert.ToDouble(fil["Importe"]), Convert.ToDouble(fil["IepsTotal"]), Convert.ToDouble(fil["IvaTotal"]), Convert.ToDouble(fil["RetencionTotal"]), Convert.ToDouble(fil["IsrTotal"]), Convert.ToDouble(fil["Cantidad"]), TipoDescuento, Convert.ToDouble(fil["Costo"]), "desgloseentrada", "", "");
 
-                            string Consulta = "UPDATE a SET a.Existencias = a.Existencias + d.Actualizados FROM [Tabla]articulos a INNER JOIN [Tabla]DesgloseEntrada d ON a.Descripcion = d.Descripcion WHERE d.IdDocumento =" + medicion;
+                            string Consulta = "UPDATE a SET a.Existencias = a.Existencias + d.Actualizados FROM [Tabla]articulos a INNER JOIN [Tabla]DesgloseEntrada d ON a.Descripcion = d.Descripcion WHERE d.IdDocumento =" + IdEntrada;
                             cnn.RegistroModificado(Consulta,"articulos");
                         }
                     }
                     if (Tabla == "articulos")
                     {
-                        Int32 IniciaComplementoArticulo = 0;
-                        IniciaComplementoArticulo = Convert.ToInt32(cnn.DatoTablas("SELECT IDENT_CURRENT('" + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla + "')")) - datos.Tables["articulos"].Rows.Count +1;
+                        Int32 IniciaComplementoArticulo = Convert.ToInt32(cnn.DatoTablas("SELECT IDENT_CURRENT('" + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla + "')")) - datos.Tables["articulos"].Rows.Count +1;
                         try
                         {
                             foreach (DataRow fil in datos.Tables["complementoarticulo"].Rows)
@@ -127,24 +126,24 @@ namespace BririRen.galnorel.sistema.clases
                 }
             }
             //Jala los datos de la hoja de excel con ExcelDataReader (los proveedores OLEDB de Jet/ACE solo existen en Windows)
-            FileStream conexionOLE = File.OpenRead(PathConexion + NombreArchivo);
-            ExcelDataReader.IExcelDataReader comando = null;
+            FileStream ArchivoExcel = File.OpenRead(PathConexion + NombreArchivo);
+            ExcelDataReader.IExcelDataReader LectorExcel = null;
 
             try
             {
-                comando = ExcelDataReader.ExcelReaderFactory.CreateReader(conexionOLE);
-                while (comando.Name != Hoja && comando.NextResult()) ;
-                if (comando.Name != Hoja)
+                LectorExcel = ExcelDataReader.ExcelReaderFactory.CreateReader(ArchivoExcel);
+                while (LectorExcel.Name != Hoja && LectorExcel.NextResult()) ;
+                if (LectorExcel.Name != Hoja)
                     throw new Exception("No existe la hoja " + Hoja + " en el archivo.");
                 if (EliminarAnteriores)
                     cnn.RegistroModificado("DELETE FROM " + Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla, "");
 
                 DataTable datos = new DataTable();
-                comando.Read(); //HDR=YES: la primera fila es el encabezado
-                for (int i = 0; i < comando.FieldCount; i++) datos.Columns.Add();
-                while (comando.Read()) { object[] Fila = new object[comando.FieldCount]; for (int i = 0; i < Fila.Length; i++) Fila[i] = comando.GetValue(i); datos.Rows.Add(Fila); }
+                LectorExcel.Read(); //HDR=YES: la primera fila es el encabezado
+                for (int i = 0; i < LectorExcel.FieldCount; i++) datos.Columns.Add();
+                while (LectorExcel.Read()) { object[] Fila = new object[LectorExcel.FieldCount]; for (int i = 0; i < Fila.Length; i++) Fila[i] = LectorExcel.GetValue(i); datos.Rows.Add(Fila); }
                 //Destino en base de datos
-                SqlBulkCopy InsercionMasiva = new SqlBulkCopy(Archivo);
+                SqlBulkCopy InsercionMasiva = new SqlBulkCopy(CadenaConexion);
                 InsercionMasiva.DestinationTableName = Session["Rfc"].ToString() + Session["Sucursal"].ToString() + Tabla;
                 InsercionMasiva.WriteToServer(datos);//Manda a la base de datos
                 return "";
@@ -155,9 +154,9 @@ namespace BririRen.galnorel.sistema.clases
             }
             finally
             {
-                conexionOLE.Close();
-                conexionOLE.Dispose();
-                if (comando != null) comando.Dispose();
+                ArchivoExcel.Close();
+                ArchivoExcel.Dispose();
+                if (LectorExcel != null) LectorExcel.Dispose();
                 File.Delete(PathConexion + NombreArchivo); //Elimina el archivo que se guarda en la carpeta arc
             }
         }
@@ -220,7 +219,7 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos cnn = new clsAccesoDatos();
             clsAccesoDatosGeneral gnn = new clsAccesoDatosGeneral();
             String path = HttpContext.Current.Server.MapPath("arc\\"); //Ruta del archivo a importar
-            string Archivo = cnn.ConexionBD(); //Cadena de conexion
+            string CadenaConexion = cnn.ConexionBD(); //Cadena de conexion
             DataTable tablas = new DataTable();
             DataSet datos = new DataSet();
             ZipFile Zip = new ZipFile();
@@ -284,7 +283,7 @@ namespace BririRen.galnorel.sistema.clases
 
 
 
-                SqlBulkCopy InsercionMasiva = new SqlBulkCopy(Archivo, SqlBulkCopyOptions.KeepIdentity);
+                SqlBulkCopy InsercionMasiva = new SqlBulkCopy(CadenaConexion, SqlBulkCopyOptions.KeepIdentity);
 
                 string SQL = "SELECT CAST(table_name AS VARCHAR(50)) AS NombreTabla FROM INFORMATION_SCHEMA.TABLES WHERE table_name LIKE '%" + Session["Rfc"] + Session["sucursal"] + "%'";
                 tablas = cnn.RegistroConsultado(SQL);
@@ -328,7 +327,7 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos cnn = new clsAccesoDatos();
             clsAccesoDatosGeneral gnn = new clsAccesoDatosGeneral();
             String path = HttpContext.Current.Server.MapPath("arc\\"); //Ruta del archivo a importar
-            string Archivo = cnn.ConexionBD(); //Cadena de conexion
+            string CadenaConexion = cnn.ConexionBD(); //Cadena de conexion
             ZipFile Zip = new ZipFile();
             string Err = "";
             try
@@ -390,7 +389,7 @@ namespace BririRen.galnorel.sistema.clases
                         }
                     }
 
-                    SqlBulkCopy InsercionMasiva = new SqlBulkCopy(Archivo, SqlBulkCopyOptions.KeepIdentity);
+                    SqlBulkCopy InsercionMasiva = new SqlBulkCopy(CadenaConexion, SqlBulkCopyOptions.KeepIdentity);
 
                     if (datos.Tables[datos.Tables.Count-1].ToString().ToLower().Contains(NombreTabla.ToLower()))
                     {
