@@ -161,7 +161,7 @@ namespace BririRen.galnorel.sistema
 
         protected void CmbList_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Grilla.PageSize = (int)Convert.ToInt16(CmbList.SelectedValue);
+            Grilla.PageSize = Convert.ToInt16(CmbList.SelectedValue);
             CrearLista("","");
         }
 

@@ -35,8 +35,7 @@ namespace BririRen.galnorel.sistema
                 PnlDatosConfiguracion.Visible = true;
             
             clsEmpresas nEmpresas = new clsEmpresas();
-            DataTable Registros = new DataTable();
-            Registros = nEmpresas.Seleccionar(wId);
+            DataTable Registros = nEmpresas.Seleccionar(wId);
             
             VarId.Value = Registros.Rows[0]["Id"].ToString();
     

@@ -31,11 +31,10 @@ namespace BririRen.galnorel.sistema
                 //Declara Variables
                 clsAccesoDatos ObjAcceso = new clsAccesoDatos();
                 clsRegistroActividades ObjRegistroActividades = new clsRegistroActividades();
-                DataTable tablaRegistro = new DataTable();
 
 
                 //Consulta registro
-                tablaRegistro = ObjRegistroActividades.Seleccionar(IdRecibe);
+                DataTable tablaRegistro = ObjRegistroActividades.Seleccionar(IdRecibe);
 
                 //Llena variables
                 VarId.Value = tablaRegistro.Rows[0]["Id"].ToString();

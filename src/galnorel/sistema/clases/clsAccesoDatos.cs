@@ -491,14 +491,10 @@ namespace BririRen.galnorel.sistema.clases
         /// <returns>Clave de acceso de la empresa al sistema</returns>
         public string LlenarSession(string Credencial="")
         {
-            string LoginCorreo = "";
             if (Credencial == "")
                 Credencial = User.Identity.Name;
 
-            LoginCorreo = Credencial;
-
-            DataTable DatosDeEmpresa = new DataTable();
-            DatosDeEmpresa = DatosEmpresa(LoginCorreo);
+            DataTable DatosDeEmpresa = DatosEmpresa(Credencial);
 
             try
             {
@@ -752,7 +748,7 @@ namespace BririRen.galnorel.sistema.clases
                     }
 
                     Bitmap TemBitmpap = new Bitmap(Ancho, Alto);
-                    using (Graphics g = Graphics.FromImage((System.Drawing.Image)TemBitmpap))
+                    using (Graphics g = Graphics.FromImage(TemBitmpap))
                     {
                         g.CompositingQuality = CompositingQuality.HighSpeed;
                         g.InterpolationMode = InterpolationMode.HighQualityBicubic;

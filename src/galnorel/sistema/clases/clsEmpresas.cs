@@ -18,7 +18,7 @@ namespace BririRen.galnorel.sistema.clases
         public string ComprobarDatos(string Rfc, string Sucursal, string Calle, string Municipio, string Estado, string CodigoPostal, string NombreContacto, string CorreoContacto, string ConfirmarCorreoContacto, byte[] CertificadoDigital, string ContrasenaCertificado, byte[] ClavePrivada, string FechaAprobacion, string NumeroAprobacion, string CadenaAprobacion, bool SContratado, string Accion,int Id, string RazonSocial, string Pais, string RegimenFiscal)
        {
             clsAccesoDatosGeneral AccesoDatosGeneral = new clsAccesoDatosGeneral();
-            string Error;
+            string Dato;
             if (RazonSocial == "" || Calle == "" || Municipio == "" || Estado == "" || CodigoPostal == "" || Pais == "" || NombreContacto == "" || CorreoContacto == "" || ConfirmarCorreoContacto == "")
                 return "Los campos marcados con * son obligatorios.";
             else if (Rfc.Length<12 || Rfc.Length>13)
@@ -29,8 +29,8 @@ namespace BririRen.galnorel.sistema.clases
             if (Accion == "Modificar")
             {
                 string ErrorConsulta;
-                Error = AccesoDatosGeneral.DatoTablas(out ErrorConsulta, "SELECT Rfc FROM empresas WHERE Rfc='" + Escapar(Rfc) + "' AND Sucursal='" + Escapar(Sucursal) + "'" +" AND Id <> " + Id);
-                if (Error != "Error")
+                Dato = AccesoDatosGeneral.DatoTablas(out ErrorConsulta, "SELECT Rfc FROM empresas WHERE Rfc='" + Escapar(Rfc) + "' AND Sucursal='" + Escapar(Sucursal) + "'" +" AND Id <> " + Id);
+                if (Dato != "Error")
                     return "Esta empresa fue creada previamente, verifica el RFC" ;
             }
 
@@ -139,11 +139,10 @@ namespace BririRen.galnorel.sistema.clases
         public bool PendientesDeCobro()
         {
             clsAccesoDatosGeneral AccesoDatosGeneral = new clsAccesoDatosGeneral();
-            DataTable tabla = new DataTable();
             string sql = "SELECT Id FROM empresas WHERE FechaCorte < GETDATE() AND Activo=1 AND (ServicioContratado LIKE '%CFDI%' OR ServicioContratado LIKE '%CBB%') ";
             string Error;
-            tabla = AccesoDatosGeneral.RegistroConsultado(out Error, sql);
-            if (tabla.Rows.Count > 0)
+            DataTable Pendientes = AccesoDatosGeneral.RegistroConsultado(out Error, sql);
+            if (Pendientes.Rows.Count > 0)
                 return true;
             else
                 return false;

@@ -16,9 +16,9 @@ namespace BririRen.galnorel.sistema.clases
             clsAccesoDatos Datos = new clsAccesoDatos();
             clsAccesoDatosGeneral DatosGeneral = new clsAccesoDatosGeneral();
 
-            string NumeroBD = DatosGeneral.DatoConfiguracion(out Error, "NombreBD");
-            string Rep = DatosGeneral.DatoTablas(out Error, "SELECT NombreBD FROM empresas WHERE Rfc='" + Escapar(RFC) + "' AND Sucursal='" + Escapar(Sucursal) + "'");
-            string Rep2 = DatosGeneral.DatoTablas(out Error, "SELECT NombreBD FROM empresas E INNER JOIN usuarios U ON E.Id=U.IdEmpresa WHERE Usuario='" + Escapar(Usuario) + "'");
+            string NombreBD = DatosGeneral.DatoConfiguracion(out Error, "NombreBD");
+            string EmpresaRepetida = DatosGeneral.DatoTablas(out Error, "SELECT NombreBD FROM empresas WHERE Rfc='" + Escapar(RFC) + "' AND Sucursal='" + Escapar(Sucursal) + "'");
+            string UsuarioRepetido = DatosGeneral.DatoTablas(out Error, "SELECT NombreBD FROM empresas E INNER JOIN usuarios U ON E.Id=U.IdEmpresa WHERE Usuario='" + Escapar(Usuario) + "'");
 
             if (RFC.Length < 12 || RFC.Length > 13)
                 return "El RFC esta capturado de forma incorrecta.";
@@ -56,17 +56,17 @@ namespace BririRen.galnorel.sistema.clases
                     Nombre = "G12B_CBB";
                 }
 
-                if (Rep != "Error")
+                if (EmpresaRepetida != "Error")
                     return "Esta empresa ya fue registrada previamente, revise el RFC y Nombre de Sucursal ingresados.";
 
-                else if (Rep2 != "Error")
+                else if (UsuarioRepetido != "Error")
                     return "Este usuario ya fue registrado previamente, revise el Nombre de Usuario ingresado.";
                 else
                 {
                     Error = AgregarEmpresa(RFC, RazonSocial, Curp, Sucursal, Calle, NoExterior, NoInterior, Colonia, Municipio, Localidad, Referencia, Estado, Pais,
                                                      CodigoPostal, Telefono, NombreContacto, TelefonoContacto, CelularContacto,
                                                      CorreoElectronico, CertificadoDigital, Contrasena, ClavePrivada, CedulaFiscal, CBB,
-                                                     Logotipo, FechaAprobacion, NumeroAprobacion, NumeroBD, CadenaAprobacion, Acepto, Nombre, RegimenFiscal, Usuario, ContrasenaUsuario);
+                                                     Logotipo, FechaAprobacion, NumeroAprobacion, NombreBD, CadenaAprobacion, Acepto, Nombre, RegimenFiscal, Usuario, ContrasenaUsuario);
                 }
             }
             return Error;
@@ -79,7 +79,7 @@ namespace BririRen.galnorel.sistema.clases
             //Se ejecuta la instrucción en la clase de acceso a datos.
             clsAccesoDatosGeneral Datos = new clsAccesoDatosGeneral();
             string Instruccion;
-            string Consulta;
+            string Error;
 
             string Campos = "(Rfc,RazonSocial,Curp,Sucursal,Calle,NoExterior,NoInterior,Colonia," +
                      "Localidad,Referencia,Municipio,Estado,Pais,CodigoPostal,Telefono" +
@@ -92,9 +92,9 @@ namespace BririRen.galnorel.sistema.clases
 
             Instruccion = "INSERT INTO empresas " + Campos;
 
-            string Id = Datos.RegistroModificado(out Consulta, Instruccion, "empresas");
+            string Id = Datos.RegistroModificado(out Error, Instruccion, "empresas");
 
-            if (Consulta != "") return Consulta;
+            if (Error != "") return Error;
 
             else
             {
@@ -102,20 +102,20 @@ namespace BririRen.galnorel.sistema.clases
                 if (ServicioContratado.Contains("CFDI"))
                 {
                     Instruccion = "UPDATE empresas SET CertificadoDigital=@Datos WHERE Id=" + Id;
-                    Datos.InsertarArchivo(out Consulta, Instruccion, CertificadoDigital);
+                    Datos.InsertarArchivo(out Error, Instruccion, CertificadoDigital);
                     Instruccion = "UPDATE empresas SET ClavePrivada=@Datos WHERE Id=" + Id;
-                    Datos.InsertarArchivo(out Consulta, Instruccion, ClavePrivada);
+                    Datos.InsertarArchivo(out Error, Instruccion, ClavePrivada);
                 }
                 else if (ServicioContratado.Contains("CBB"))
                 { 
                     Instruccion = "UPDATE empresas SET CedulaFiscal=@Datos WHERE Id=" + Id;
-                    Datos.InsertarArchivo(out Consulta, Instruccion, CedulaFiscal);
+                    Datos.InsertarArchivo(out Error, Instruccion, CedulaFiscal);
                     Instruccion = "UPDATE empresas SET CodigoBidimensional=@Datos WHERE Id=" + Id;
-                    Datos.InsertarArchivo(out Consulta, Instruccion, CBB);
+                    Datos.InsertarArchivo(out Error, Instruccion, CBB);
                 }
 
                 Instruccion = "UPDATE empresas SET Logotipo=@Datos WHERE Id=" + Id;
-                Datos.InsertarArchivo(out Consulta, Instruccion, Logotipo);
+                Datos.InsertarArchivo(out Error, Instruccion, Logotipo);
 
 
                 Campos = "(IdEmpresa,Usuario,Nombre,Correo,Contrasena,Calle,NoExterior,NoInterior,Colonia,Localidad,Referencia,Municipio,Estado,Pais,CodigoPostal,Telefono" +
@@ -133,9 +133,9 @@ namespace BririRen.galnorel.sistema.clases
                 devoluciones, ventas y facturas.En las ventas y facturas que pueda cancelar.*/
 
                 Instruccion = "INSERT INTO usuarios " + Campos;
-                Datos.RegistroModificado(out Consulta, Instruccion, "");
+                Datos.RegistroModificado(out Error, Instruccion, "");
 
-                if (Consulta != "") return Consulta;
+                if (Error != "") return Error;
                 else return "";
             }
         }
@@ -144,9 +144,8 @@ namespace BririRen.galnorel.sistema.clases
         {
             string Error;
             clsAccesoDatosGeneral DatosGeneral = new clsAccesoDatosGeneral();
-            DataTable Tabla = new DataTable();
 
-            Tabla = DatosGeneral.RegistroConsultado(out Error, "SELECT * FROM empresas e INNER JOIN usuarios u ON e.Id=u.IdEmpresa WHERE Rfc='" + Escapar(RFC) + "' AND Usuario='" + Escapar(Usuario) + "'");
+            DataTable Tabla = DatosGeneral.RegistroConsultado(out Error, "SELECT * FROM empresas e INNER JOIN usuarios u ON e.Id=u.IdEmpresa WHERE Rfc='" + Escapar(RFC) + "' AND Usuario='" + Escapar(Usuario) + "'");
 
             if (Tabla.Rows.Count == 0)
                 return "Este RFC o Usuario no estan registrados.";
