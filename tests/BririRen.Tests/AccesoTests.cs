@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BririRen.Tests
 {
-    // Issue 3: primera visita, registro, entrada, contrasena olvidada y salida.
+    // Primera visita, registro, entrada, contrasena olvidada y salida.
     [Collection("Programa")]
     public class AccesoTests
     {

@@ -9,7 +9,7 @@ using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
-    // Issue 4: listado comun, empresa, usuarios, configuraciones, respaldo, registro de actividades
+    // Listado comun, empresa, usuarios, configuraciones, respaldo, registro de actividades
     // y el cambio de usuario de la pagina maestra.
     [Collection("Programa")]
     public class AdministracionTests

@@ -10,7 +10,7 @@ using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
-    // Issue 5: catalogos (clientes, articulos, proveedores, grupos, descuentos), modificacion masiva,
+    // Catalogos (clientes, articulos, proveedores, grupos, descuentos), modificacion masiva,
     // imagen de los articulos y autocompletar.
     [Collection("Programa")]
     public class CatalogosTests

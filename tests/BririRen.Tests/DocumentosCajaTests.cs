@@ -10,7 +10,7 @@ using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
-    // Issue 8: cajas, cobros y pagos, cancelaciones, corte de caja, mostrar e imprimir documentos, formatos de impresion.
+    // Cajas, cobros y pagos, cancelaciones, corte de caja, mostrar e imprimir documentos, formatos de impresion.
     [Collection("Programa")]
     public class DocumentosCajaTests
     {

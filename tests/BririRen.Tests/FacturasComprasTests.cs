@@ -8,7 +8,7 @@ using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
-    // Issue 9: facturas.aspx (factura y nota de credito de una empresa CBB) y compras.aspx.
+    // La pagina facturas.aspx (factura y nota de credito de una empresa CBB) y compras.aspx.
     [Collection("Programa")]
     public class FacturasComprasTests
     {

@@ -8,7 +8,7 @@ using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
-    // Issue 6: importar de Excel y XML, la consola SQL, restaurar respaldos, exportar a CSV y migrar.
+    // Importar de Excel y XML, la consola SQL, restaurar respaldos, exportar a CSV y migrar.
     [Collection("Programa")]
     public class ImportarExportarTests
     {

@@ -9,7 +9,7 @@ using static BririRen.Tests.ClienteWeb;
 
 namespace BririRen.Tests
 {
-    // Issue 7: definir un reporte, ejecutarlo desde el reporteador, verlo y descargarlo.
+    // Definir un reporte, ejecutarlo desde el reporteador, verlo y descargarlo.
     [Collection("Programa")]
     public class ReportesTests
     {
