@@ -18,7 +18,7 @@ namespace BririRen.galnorel.sistema.clases
         public string ComprobarDatos(string Rfc, string Sucursal, string Calle, string Municipio, string Estado, string CodigoPostal, string NombreContacto, string CorreoContacto, string ConfirmarCorreoContacto, byte[] CertificadoDigital, string ContrasenaCertificado, byte[] ClavePrivada, string FechaAprobacion, string NumeroAprobacion, string CadenaAprobacion, bool SContratado, string Accion,int Id, string RazonSocial, string Pais, string RegimenFiscal)
        {
             clsAccesoDatosGeneral AccesoDatosGeneral = new clsAccesoDatosGeneral();
-            string Dato;
+            string RfcExistente;
             if (RazonSocial == "" || Calle == "" || Municipio == "" || Estado == "" || CodigoPostal == "" || Pais == "" || NombreContacto == "" || CorreoContacto == "" || ConfirmarCorreoContacto == "")
                 return "Los campos marcados con * son obligatorios.";
             else if (Rfc.Length<12 || Rfc.Length>13)
@@ -29,8 +29,8 @@ namespace BririRen.galnorel.sistema.clases
             if (Accion == "Modificar")
             {
                 string ErrorConsulta;
-                Dato = AccesoDatosGeneral.DatoTablas(out ErrorConsulta, "SELECT Rfc FROM empresas WHERE Rfc='" + Escapar(Rfc) + "' AND Sucursal='" + Escapar(Sucursal) + "'" +" AND Id <> " + Id);
-                if (Dato != "Error")
+                RfcExistente = AccesoDatosGeneral.DatoTablas(out ErrorConsulta, "SELECT Rfc FROM empresas WHERE Rfc='" + Escapar(Rfc) + "' AND Sucursal='" + Escapar(Sucursal) + "'" +" AND Id <> " + Id);
+                if (RfcExistente != "Error")
                     return "Esta empresa fue creada previamente, verifica el RFC" ;
             }
 
