@@ -76,7 +76,8 @@ namespace BririRen.Tests
             Assert.Contains("checked", Regex.Match(u.Html, "<input[^>]*ChkClientesConsultar[^>]*>").Value);
             Assert.DoesNotContain("checked", Regex.Match(u.Html, "<input[^>]*ChkUsuariosConsultar[^>]*>").Value);
             Assert.Equal(Segundo, Entrar(Segundo, "Clave2").Get("sistema/index.aspx").Etiqueta("LblUsuario"));
-            c.Post(Abrir(c, "Usuario", Segundo), "LnkGuardar", D("ctl00$contenido$TxtContrasena", "Cla\\ve2", "TxtConfirmarContrasena", "Cla\\ve2"));
+            c.Post(Abrir(c, "Usuario", Segundo), "LnkGuardar", D("ctl00$contenido$TxtContrasena", "Cla\\ve2", "TxtConfirmarContrasena", "Cla\\ve2", "ChkReportesConsultar", "on"));
+            Assert.Contains("checked", Regex.Match(Abrir(c, "Usuario", Segundo).Html, "<input[^>]*ChkReportesConsultar[^>]*>").Value); // un permiso marcado al modificar se guarda
             Assert.Equal(Segundo, Entrar(Segundo, "Cla\\ve2").Get("sistema/index.aspx").Etiqueta("LblUsuario")); // la diagonal invertida se guarda tal cual
         }
 

@@ -262,6 +262,7 @@ namespace BririRen.galnorel.sistema.clases
                     "RechazosCrear = " + RechazosCrear + "," +
                     "RechazosConsultar = " + RechazosConsultar + "," +
                     "RechazosCancelar = " + RechazosCancelar + "," +
+                    "ReportesConsultar = " + ReportesConsultar + "," +
                     "PagosCrear = " + PagosCrear + "," +
                     "PagosConsultar = " + PagosConsultar + "," +
                     "PagosCancelar = " + PagosCancelar + "," +
